@@ -1,0 +1,8 @@
+namespace SOLRENEX.Welravik.Server.Services.PLC.Properties
+{
+    public interface IConverter
+    {
+        double ToDouble(int value);
+        int ToValue(double value);
+    }
+}

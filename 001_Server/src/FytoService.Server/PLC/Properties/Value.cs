@@ -1,0 +1,14 @@
+using System;
+using SOLRENEX.Welravik.Server.Services.Log;
+using SOLRENEX.Hardware.PLC;
+using SOLRENEX.ServiceModel.MsgBus.Server;
+using DateTime = System.DateTime;
+
+namespace SOLRENEX.Welravik.Server.Services.PLC.Properties
+{
+    public interface IPlcVar
+    {
+        void ReadFrom(IO io);
+        void WriteTo(IO io);
+    }
+}

@@ -1,0 +1,69 @@
+using System;
+using SOLRENEX.ServiceModel;
+using SOLRENEX.ServiceModel.MsgBus.Server;
+using SOLRENEX.Utils.Loggers;
+
+namespace SOLRENEX.Welravik.Server.Services.Monitor
+{
+    public class LevelDetector : Detector
+    {
+
+        private IntProp prop;
+        private int level;
+        private string message;
+        private string typ;
+
+        public LevelDetector(string name, IntProp prop,string min, string max, string typ, string caption,string message)
+            : base(name, DetectorState.init,caption)
+        {
+            this.prop = prop;
+            this.message = message;
+            this.typ = typ;
+
+            if (!string.IsNullOrEmpty(max))
+            {
+                level = int.Parse(max);
+                prop.OnChange += TestMax;
+            }
+            if (!string.IsNullOrEmpty(min))
+            {
+                level = int.Parse(min);
+                prop.OnChange += TestMin;
+            }
+
+            prop.OnValueSet += Prop_OnValueSet;
+        }
+
+        private void Prop_OnValueSet(Property prop)
+        {
+            prop.OnValueSet -= Prop_OnValueSet;
+            State = DetectorState.ok;
+        }
+
+        private void TestMax(Property prop)
+        {
+            bool test = this.prop.Value >= level;
+            if (test && State == TranslateToTxt(typ))
+                return;
+
+            State =  test ? TranslateToTxt(typ): DetectorState.ok;
+            if (test) Date = DateTime.Now;
+            InvokeSignal(this);
+        }
+        private void TestMin(Property prop)
+        {
+            bool test = this.prop.Value <= level;
+            if (test && State == TranslateToTxt(typ))
+                return;
+
+            State = test ? TranslateToTxt(typ) : DetectorState.ok;
+            if (test) Date = DateTime.Now;
+            InvokeSignal(this);
+        }
+
+        public override string GetMessage()
+        {
+            return message;
+        }
+    }
+}

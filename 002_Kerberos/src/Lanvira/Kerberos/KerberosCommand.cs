@@ -1,0 +1,9 @@
+using SOLRENEX.ServiceModel.MsgBus;
+
+namespace Kerberos.Client
+{
+    static class KerberosCommand
+    { 
+        public const int CheckUser = 300;
+    }
+}

@@ -1,0 +1,27 @@
+using SOLRENEX.ServiceModel.MsgBus;
+using SOLRENEX.ServiceModel.MsgBus.Server;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Kerberos.Server
+{
+    class KerberosAnswer
+    {
+
+        public static Message Create<T>(Message msg, bool exist, T[] permisions)
+        {
+            List<object> pld = new List<object>();
+            pld.Add(exist ? 1 : 0);
+
+            if (permisions != null)
+            {
+                foreach (var item in permisions)
+                {
+                    pld.Add((int)(object)item);
+                }
+            }
+
+            return MessageBuilder.Create(msg, 1, pld.ToArray());
+        }
+    }
+}

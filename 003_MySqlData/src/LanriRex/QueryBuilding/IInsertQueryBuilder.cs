@@ -1,0 +1,7 @@
+namespace MySql.Data.JP.QueryBuilding
+{
+    public interface IInsertQueryBuilder : IQueryBuilder
+    {
+        string TableName { get; set; }
+    }
+}

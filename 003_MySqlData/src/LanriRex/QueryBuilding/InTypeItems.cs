@@ -1,0 +1,8 @@
+namespace MySql.Data.JP.QueryBuilding
+{
+    public enum InTypeItems
+    {
+        In,
+        NotIn
+    }
+}

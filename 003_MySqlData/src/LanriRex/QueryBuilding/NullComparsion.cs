@@ -1,0 +1,8 @@
+namespace MySql.Data.JP.QueryBuilding
+{
+    public enum NullComparsion
+    {
+        IsNull,
+        IsNotNull
+    }
+}

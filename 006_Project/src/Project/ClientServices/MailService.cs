@@ -1,0 +1,44 @@
+using System;
+using SOLRENEX.ServiceModel;
+using SOLRENEX.ServiceModel.MsgBus;
+using SOLRENEX.ServiceModel.MsgBus.Client;
+using SOLRENEX.Smtp;
+
+namespace SOLRENEX.Welravik.ClientServices
+{
+    public class MailService : Service, ISmtpSettings
+    {
+        public MailService(IChannel<Message> channel) : base(channel, "email", "mail")
+        {
+        }
+
+        public string[] GetAddresses()
+        {
+            return null;
+        }
+
+        public void AddEmail(string addr)
+	    {
+	    }
+
+        public void RemoveEmail(string addr)
+	    {
+	    }
+
+        public void SendEmail(string subject, string body)
+	    {
+	    }
+
+        public SmtpSettings Settings { get; set; }
+
+	    public void SendEmail(string addr, string subject, string body)
+	    {
+            var req = MessageBuilder.CreateQuery(ServiceID, ChannelID, MessageTypes.SEND_MAIL, addr, subject, body);
+            var rsp = Query(req);
+            if (rsp.Error != ErrorCodes.NOERROR)
+            {
+                throw new Exception(string.Format("Send Email failed: {0}", rsp.Payload[0]));
+            }
+	    }
+    }
+}

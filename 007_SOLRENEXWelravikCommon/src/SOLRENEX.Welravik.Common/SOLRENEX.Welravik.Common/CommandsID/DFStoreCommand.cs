@@ -1,0 +1,7 @@
+namespace SOLRENEX.Welravik.Common
+{
+    public static class DFStoreCommand
+    {
+        public const int GetFile = 350;
+    }
+}

@@ -1,0 +1,9 @@
+namespace SOLRENEX.Welravik.Protocol
+{
+    public enum ProgramStatus
+    {
+        Ok,
+        Stoped,
+        Error,
+    }
+}

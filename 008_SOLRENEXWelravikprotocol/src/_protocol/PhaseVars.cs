@@ -1,0 +1,16 @@
+using System;
+using System.Collections.Generic;
+using SOLRENEX.Utils.Loggers;
+using SOLRENEX.Welravik.Protocol.Flowcharts.Varables;
+using SOLRENEX.Welravik.Protocol.Phases.Binding;
+
+namespace SOLRENEX.Welravik.Protocol
+{
+  public enum VarType { Undef, Int, String, Float, Vector, Process }
+  public class PhaseVars : Dictionary<string, IPhaseVar>
+  {
+    public PhaseVars()
+    { }
+  }
+
+}

@@ -1,0 +1,80 @@
+using SOLRENEX.ServiceModel.MsgBus.Server;
+using SOLRENEX.Utils;
+using SOLRENEX.Utils.Extensions;
+using SOLRENEX.Utils.Loggers;
+using System.Collections.Generic;
+using System.Data.Common;
+
+namespace SOLRENEX.Welravik.Server.Services.DbStorage
+{
+	[ XConfig(typeof(DbStorageServiceConfig)) ]
+	public class DbStorageService : Service
+	{
+		public static readonly string TypeID = "db-storage";
+
+		private static readonly ILogger logger = Logger.GetLogger(typeof(DbStorageService));
+
+		private DbStorageServiceConfig cfg;
+		
+		private List<DbTableStorer> tableStorers = new List<DbTableStorer>();
+
+		private BoolProp Fail = new BoolProp("Fail", false);
+
+		public DbStorageService(IPoolService pool, DbStorageServiceConfig cfg, string path) : base(pool, cfg.Name)
+		{
+			this.cfg = cfg;
+			this.Insert(Fail, true);
+
+			IDbProvider prov = new MysSqlProvider(cfg.Db);
+
+			foreach (DbTableConfig tablecfg in cfg.Tables)
+			{
+				DbTableStorer storer = new DbTableStorer(pool, tablecfg, prov);
+				storer.OnAfterInsert += AfterInsert;
+				tableStorers.Add(storer);
+			}
+
+			var loggercfg = cfg.Logger;
+			if (loggercfg != null)
+			{
+				string table = loggercfg.Table;
+				LogLevel level = loggercfg.Level;
+				Logger.Add(new DbLogger(prov, table, level));
+			}
+		}
+
+		public override void Start()
+		{
+			foreach (var sorer in tableStorers)
+			{
+				sorer.Start();
+			}
+
+			base.Start();
+		}
+
+		public override void Stop()
+		{
+			foreach (var sorer in tableStorers)
+			{
+				sorer.Stop();
+			}
+			base.Stop();
+		}
+
+		private void AfterInsert(DbTableStorer storer)
+		{
+			if (storer.Fail)
+			{
+				logger.Error("Error in store row to table:{0}", storer.TableName);
+			}
+
+			bool fail = false;
+			foreach (var sorer in tableStorers)
+			{
+				fail |= sorer.Fail;
+			}
+			Fail.SetModel(fail);
+		}
+	}
+}

@@ -1,0 +1,8 @@
+namespace SOLRENEX.Welravik.Server.Services.Fyto
+{
+	interface IRegulator
+	{
+		void Regulate();
+		void Reset();
+	}
+}

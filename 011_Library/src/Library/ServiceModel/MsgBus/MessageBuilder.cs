@@ -1,0 +1,24 @@
+namespace SOLRENEX.ServiceModel.MsgBus
+{
+	public class MessageBuilder
+	{
+		public static Message CreateQuery(int serviceID, int channelID, int command, params object[] args)
+		{
+			var seq = SeqID.Generate();
+			var msg = new Message(null, seq, serviceID, channelID, command, ErrorCode.OK, args);
+			return msg;
+		}
+
+		public static Message Create(Message src, int error, params object[] args)
+		{
+			return new Message(src, error, args);
+		}
+
+		public static Message Create(IDispatcher<Message> sender, int serviceID, int channelID, int command, int error, params object[] args)
+		{
+			SeqID.Generate();
+			var msg = new Message(sender, 0, serviceID, channelID, command, error, args);
+			return msg;
+		}
+	}
+}

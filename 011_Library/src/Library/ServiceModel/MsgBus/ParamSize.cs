@@ -1,0 +1,22 @@
+namespace SOLRENEX.ServiceModel.MsgBus
+{
+	public static class ParamSize
+	{
+		public static int Get(ParamType type)
+		{
+			return size[(int)type];
+		}
+
+		private static readonly int[] size = { 0, 4, 8, 0, 0, 8, 1, 1, 2, 4 };
+		private const int UNKNOWN = 0;
+		private const int INT32 = 4;
+		private const int DOUBLE = 8;
+		private const int STRING = 0;
+		private const int BYTEARRAY = 0;
+		private const int LONG = 8;
+		private const int BOOL = 1;
+		private const int BYTE = 1;
+		private const int INT16 = 2;
+		private const int FLOAT = 4;
+	}
+}

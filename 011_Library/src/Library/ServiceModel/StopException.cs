@@ -1,0 +1,12 @@
+using System;
+
+namespace SOLRENEX.ServiceModel
+{
+	public class StopException : Exception
+	{
+		public StopException()
+			: base()
+		{
+		}
+	}
+}

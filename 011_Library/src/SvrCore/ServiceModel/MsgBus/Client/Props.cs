@@ -1,0 +1,135 @@
+using System;
+
+namespace SOLRENEX.ServiceModel.MsgBus.Client
+{
+    using Server;
+
+    public class Property<T> : Prop<T>
+    {
+        private IService service;
+
+        public Property(IService service, string name, T init) : base(name, init)
+        {
+            this.service = service;
+            service.OnMessage += Receive;
+        }
+
+        public override void Set(object value)
+        {
+            var nv = Convert(value);
+            nv = AdjustValue(nv);
+
+            var msg = MessageBuilder.CreateQuery(service.ServiceID, service.ChannelID, 9, Name, value);	// CMD 9
+            var res = ((IChannel<Message>)service).Query(msg);
+            if (res.Error != 1)
+            {
+                throw new Exception(string.Format("Set {0} : {1}", Name, (string)res.Payload[0]));
+            }
+        }
+
+        public override void SetModel(T value)
+        {
+            Value = value;
+            InvokeChange();
+        }
+
+        public void Refersh()
+        {
+            var msg = MessageBuilder.CreateQuery(service.ServiceID, service.ChannelID, 7, Name);
+            var res = ((IChannel<Message>)service).Query(msg);
+            if (res.Error != 1)
+            {
+                throw new Exception(string.Format("Refresh {0} : {1}", Name, (string)res.Payload[0]));
+            }
+        }
+
+        private void Receive(Message message)
+        {
+            if (message.Error != 1)
+                return;
+
+            if (message.Command != 7)
+                return;
+
+            if (!((string)message.Payload[0]).Equals(Name, StringComparison.OrdinalIgnoreCase))
+                return;
+
+            var value = message.Payload[1];
+            var v = Convert(value);
+            SetModel(v);
+        }
+    }
+
+    public class BoolProp : Property<bool>
+    {
+        public BoolProp(IService service, string name, bool init) : base(service, name, init)
+        {
+        }
+
+        public BoolProp(IService service, string name) : this(service, name, false)
+        {
+        }
+
+        protected override bool Convert(object value)
+        {
+            if (value is int)
+            {
+                return ((int)value) > 0;
+            }
+
+            return (bool)value;
+        }
+    }
+
+    public class DoubleProp : Property<double>
+    {
+        public DoubleProp(IService service, string name) : base(service, name, 0)
+        {
+        }
+
+        protected override double Convert(object value)
+        {
+            if (value is int)
+            {
+                value = (double)(int)value;
+            }
+
+            return (double)value;
+        }
+    }
+
+    public class IntProp : Property<int>
+    {
+        public IntProp(IService service, string name) : base(service, name, 0)
+        {
+        }
+
+        protected override int Convert(object value)
+        {
+            if (value is double)
+            {
+                value = (int)Math.Round((double)value);
+            }
+
+            return (int)value;
+        }
+    }
+    
+    public class LongProp : Property<long>
+    {
+        public LongProp(IService service, string name) : base(service, name, 0)
+        {
+        }
+    }
+
+    public class TextProp : Property<string>
+    {
+        public TextProp(IService service, string name) : base(service, name, string.Empty)
+        {
+        }
+
+        public TextProp(IService service, string name, string init) : base(service, name, init)
+        {
+        }
+    }
+}

@@ -1,0 +1,484 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+using SOLRENEX.ServiceModel.IO;
+using SOLRENEX.Utils;
+using SOLRENEX.Utils.Extensions;
+using SOLRENEX.Utils.Loggers;
+
+namespace SOLRENEX.ServiceModel.MsgBus.Server
+{
+    //----------------------------------------------
+    //----------------------------------------------
+    public class Service : Module, IService, IEnumerable<Property>
+    {
+        private static readonly ILogger logger = Logger.GetLogger<Service>();
+        
+        public int ID
+        {
+            get;
+            protected set;
+        }
+
+        //----------------------------------------------
+        protected PropertyList all = new PropertyList();
+        protected IPoolService pool;
+
+        //----------------------------------------------
+        public Service(IPoolService pool, string name) : base(name)
+        {
+            ID = UniqID.Generate();
+            this.pool = pool;
+
+            all.OnChange += PropChange;
+
+            if (pool != null)
+            {
+                pool.Insert(this);
+            }
+        }
+
+        public virtual void Send(Message message)
+        {
+            pool.Send(message);
+        }
+
+        public void Insert(Property prop, string name, bool visible)
+        {
+            all.Insert(prop, name, visible);
+
+            // if prop.Name not equal name then insert to 
+            if (!String.Equals(name, prop.Name, StringComparison.OrdinalIgnoreCase))
+            {
+                // insert to tail list as default
+                all.Insert(prop, prop.Name, visible);
+            }
+        }
+
+        public void Insert(Property prop, bool visible)
+        {
+            all.Insert(prop, prop.Name, visible);
+        }
+
+        public virtual Property GetProperty(string name)
+        {
+            return all.Get(name);
+        }
+
+        public virtual Property TryGetProperty(string name)
+        {
+            return all.TryGet(name);
+        }
+
+        public Prop<T> GetProperty<T>(string name)
+        {
+            return (Prop<T>)GetProperty(name);
+        }
+
+        public Prop<T> TryGetProperty<T>(string name)
+        {
+            return (Prop<T>)TryGetProperty(name);
+        }
+
+        public virtual void Execute(Message message)
+        {
+            int cmd = message.Command;
+
+            switch (cmd)
+            {
+                // open service
+                case 1:
+                    OpenService(message);
+                    break;
+                // close service
+                case 2:
+                    CloseService(message);
+                    break;
+                // set prop
+                case 3:
+                case 4:
+                case 5:
+                case 6:
+                case 9:
+                    SetProperty(message);
+                    break;
+                case 7:
+                    Refresh(message);
+                    break;
+                case 8:
+                    RefreshAll(message);
+                    break;
+                case 1000:
+                    Ping(message);
+                    break;
+                // error
+                default:
+                    var msg = string.Format("Execute -> {0}: Invalid command ID: {1}", Name, message.Command);
+                    throw new ErrorException(-12, msg);
+            }
+        }
+
+        public virtual T GetInterface<T>()
+        {
+            if (typeof(T) == typeof(IPoolService))
+            {
+                return (T)pool;
+            }
+            return default(T);
+        }
+        
+        //----------------------------------------------
+        //----------------------------------------------
+        public virtual void OpenService(Message message)
+        {
+            var msg = MessageBuilder.Create(message, 1, ID, "Open service successful");
+            Send(msg);
+        }
+
+        public virtual void CloseService(Message message)
+        {
+            var msg = MessageBuilder.Create(message, 1, "Close service successful");
+            Send(msg);
+        }
+
+        protected virtual TimeSpan EstimateTimeout(string trayID)
+        {
+            return TimeSpan.FromMinutes(10);
+        }
+
+        //----------------------------------------------
+        // private impl
+        //----------------------------------------------
+        private void RefreshAll(Message message)
+        {
+            var msg = MessageBuilder.Create(message, 1, "OK");
+            Send(msg);
+
+            foreach (var item in all)
+            {
+                if (item.Visible)
+                {
+                    var name = item.Name;
+                    var value = item.Prop.Get();
+
+                    Send(MessageBuilder.Create(message.Sender, ID, message.ChannelID, 7, 1, name, value));
+                }
+            }
+
+            Send(MessageBuilder.Create(message.Sender, ID, message.ChannelID, 7, 1, "sync-all", true));
+        }
+
+        private void Refresh(Message message)
+        {
+            var name = (string)message.Payload[0];
+            var value = all.Get(name).Get();
+            var msg = MessageBuilder.Create(message, 1, name, value);
+            Send(msg);
+        }
+
+        private void SetProperty(Message message)
+        {
+            var n = (string)message.Payload[0];
+            var v = message.Payload[1];
+            var prop = all.Get(n);
+            var msg = MessageBuilder.Create(message, 1, "OK");
+
+            Send(msg);
+            prop.Set(v);
+        }
+
+        private void Ping(Message message)
+        {
+            var msg = MessageBuilder.Create(message, 1);
+            Send(msg);
+        }
+
+        //----------------------------------------------
+        private void PropChange(Property prop, string name, bool visible)
+        {
+            if (visible)
+            {
+                var msg = MessageBuilder.Create(null, ID, 0, 7, 1, name, prop.Get());
+
+                try
+                {
+                    pool.Send(msg);
+                }
+                catch (Exception ex)
+                {
+                    logger.Error("Property {0} change: {1}", name, ex.Message);
+                }
+            }
+        }
+
+        //----------------------------------------------
+        public IEnumerator<Property> GetEnumerator()
+        {
+            return all.Select(item => item.Prop).GetEnumerator();
+        }
+
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
+        {
+            return GetEnumerator();
+        }
+    }
+
+    //------------------------------------------------------------------
+    //------------------------------------------------------------------
+    public class PoolService : Service, IPoolService, IEnumerable<IService>
+    {
+        private static readonly ILogger logger = Logger.GetLogger(typeof(PoolService));
+
+        //----------------------------------------------
+        private IChannel<Message> channel;
+
+        private List<IService> serviceList = new List<IService>();
+        private Dictionary<int, IService> serviceIDMap = new Dictionary<int, IService>();
+        private Dictionary<string, IService> serviceNameMap = new Dictionary<string, IService>();
+
+        //----------------------------------------------
+        //----------------------------------------------
+        public PoolService(IChannel<Message> channel) : this(channel, "pool")
+        {
+        }
+
+        public PoolService(IChannel<Message> channel, string name) : base(null, name)
+        {
+            this.channel = channel;
+            this.pool = this;
+
+            ID = 0;
+            Insert(this);
+        }
+
+        public override void Send(Message message)
+        {
+            channel.Send(message);
+        }
+
+        public void Insert(IService service)
+        {
+            serviceIDMap[service.ID] = service;
+            serviceNameMap[service.Name] = service;
+            serviceList.Add(service);
+        }
+
+        public override void Start()
+        {
+            channel.OnMessage += Receive;
+
+            foreach (var item in serviceList)
+            {
+                logger.Debug("Service {0} - StartService", item.Name);
+                if ((object)item != this)
+                {
+                    item.Start();
+                }
+            }
+
+            base.Start();
+        }
+        
+        public override void Stop()
+        {
+            foreach (var item in serviceList.Reverse<IService>())
+            {
+                logger.Debug("Service {0}.DoneService", item.Name);
+                if ((object)item != this)
+                {
+                    item.Stop();
+                }
+            }
+
+            base.Stop();
+            
+            channel.OnMessage -= Receive;
+        }
+        
+        //----------------------------------------------
+        public T GetService<T>()
+        {
+            var s = TryGetService<T>();
+            if (s == null)
+            {
+                throw new ErrorException(-9, "Unknown service type: {0}", typeof(T).PrettyName());
+            }
+            return s;
+        }
+
+        public T GetService<T>(string name)
+        {
+            var s = TryGetService<T>(name);
+            if (s == null)
+            {
+                throw new ErrorException(-11, "Unknown service name: {0}", name);
+            }
+            return s;
+        }
+
+        public T TryGetService<T>()
+        {
+            return (T)(object)serviceList.FirstOrDefault(item => item is T);
+        }
+
+        public T TryGetService<T>(string name)
+        {
+            if (!serviceNameMap.Keys.Contains(name))
+            {
+                return default(T);
+            }
+
+            if (serviceNameMap[name] is T)
+            {
+                return (T)(object)serviceNameMap[name];
+            }
+
+            return default(T);
+        }
+
+        public T[] TryGetServices<T>()
+        {
+            return serviceList.Where(item => item is T)
+                              .Select(item => ((T)(object)item))
+                              .ToArray();
+        }
+
+        //----------------------------------------------
+        public override Property GetProperty(string name)
+        {
+            // source.name
+            var tokens = name.Split('.');
+            if (tokens.Length > 1)
+            {
+                var source = tokens[0];
+                var realname = string.Empty;
+
+                for (var i = 1; i < tokens.Length; i++)
+                {
+                    realname = Names.Combine(realname, tokens[i]);
+                }
+
+                return GetProperty(source, realname);
+            }
+
+            return base.GetProperty(name);
+        }
+
+        public override Property TryGetProperty(string name)
+        {
+            // source.name
+            var tokens = name.Split('.');
+            if (tokens.Length > 1)
+            {
+                var source = tokens[0];
+                var realname = string.Empty;
+
+                for (var i = 1; i < tokens.Length; i++)
+                {
+                    realname = Names.Combine(realname, tokens[i]);
+                }
+
+                return TryGetProperty(source, realname);
+            }
+
+            return base.TryGetProperty(name);
+        }
+
+        //----------------------------------------------
+        public override void OpenService(Message message)
+        {
+            var name = (string)message.Payload[0];
+            if (!serviceNameMap.ContainsKey(name))
+            {
+                throw new ErrorException(-11, String.Format("OpenService: Invalid service name:{0}", name));
+            }
+
+            if (name != Name)
+            {
+                serviceNameMap[name].Execute(message);
+            }
+            else
+            {
+                base.OpenService(message);
+            }
+        }
+
+        //----------------------------------------------
+        public new IEnumerator<IService> GetEnumerator()
+        {
+            return serviceList.GetEnumerator();
+        }
+
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
+        {
+            return GetEnumerator();
+        }
+
+        //----------------------------------------------
+        private Property GetProperty(string source, string name)
+        {
+            if (String.IsNullOrEmpty(source))
+            {
+                throw new ErrorException(-11, "Service name is empty");
+            }
+
+            var service = TryGetService<Service>(source);
+            if (service == null)
+            {
+                throw new ErrorException(-11, String.Format("Service: {0} not exists", source));
+            }
+
+            return service.GetProperty(name);
+        }
+
+        private Property TryGetProperty(string source, string name)
+        {
+            if (String.IsNullOrEmpty(source))
+            {
+                return null;
+            }
+
+            var service = this.TryGetService<Service>(source);
+            if (service == null)
+            {
+                return null;
+            }
+
+            return service.TryGetProperty(name);
+        }
+
+        //----------------------------------------------
+        private void Receive(Message message)
+        {
+            var serviceID = message.ServiceID;
+            if (serviceIDMap.ContainsKey(serviceID))
+            {
+                try
+                {
+                    serviceIDMap[serviceID].Execute(message);
+                }
+                catch (ErrorException ex)
+                {
+                    logger.Error(ex.Message);
+
+                    var respond = MessageBuilder.Create(message, ex.Error, ex.Message);
+                    Send(respond);
+                }
+                catch (Exception ex)
+                {
+                    logger.Error(ex.Message);
+
+                    var respond = MessageBuilder.Create(message, 0, ex.Message);
+                    Send(respond);
+                }
+            }
+            else
+            {
+                string msg2 = string.Format("Service.Receive -> invalid service id:{0}", serviceID);
+                var msg3 = MessageBuilder.Create(message, -10, msg2);
+                Send(msg3);
+            }
+        }
+    }
+}

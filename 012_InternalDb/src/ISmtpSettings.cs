@@ -1,0 +1,18 @@
+using Microsoft.Win32;
+using SOLRENEX.Utils;
+using SOLRENEX.Utils.Loggers;
+using System.Linq.Expressions;
+using System.Security.Cryptography.X509Certificates;
+using System.Net.Security;
+using System.Runtime.CompilerServices;
+using System.Security;
+using System.Net.Mail;
+using System.Windows.Forms;
+
+namespace SOLRENEX.Smtp
+{
+    public interface ISmtpSettings
+    {
+        SmtpSettings Settings { get; set; }
+    }
+}
