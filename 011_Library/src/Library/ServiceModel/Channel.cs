@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 
-using SOLRENEX.ServiceModel.Extensions;
 using SOLRENEX.ServiceModel.IO;
 
 using SOLRENEX.Utils;

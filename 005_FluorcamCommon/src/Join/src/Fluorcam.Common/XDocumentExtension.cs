@@ -19,7 +19,7 @@ namespace SOLRENEX.Fluorcam.Common
                 return (def);
             }
 
-            return ((dynamic)(a));
+            return ((T)(dynamic)(a));
         }
 
         public static bool WriteAttribute<T>(this XDocument doc, string path, string attribute, string value)

@@ -75,7 +75,7 @@ namespace SOLRENEX.ServiceModel.MsgBus.Server
                 }
             };
 
-            foreach (var subprop in prop)
+            foreach (Property subprop in prop)
             {
                 Insert(subprop, name + subprop.Name, visible);
             }

@@ -102,12 +102,17 @@ namespace SOLRENEX.Utils.Loggers {
 
         private static string GetFriendlyOSName()
         {
-            ManagementObjectSearcher mos = new ManagementObjectSearcher("SELECT * FROM Win32_OperatingSystem");
+            object res = null;
+            try
+            {
+                ManagementObjectSearcher mos = new ManagementObjectSearcher("SELECT * FROM Win32_OperatingSystem");
 
-            var res = mos.Get()
-                .OfType<ManagementObject>()
-                .Select(x => x.GetPropertyValue("Caption"))
-                .FirstOrDefault();
+                res = mos.Get()
+                    .OfType<ManagementObject>()
+                    .Select(x => x.GetPropertyValue("Caption"))
+                    .FirstOrDefault();
+            }
+            catch (Exception) { }
 
             if (res == null)
                 return "Unknown";
