@@ -6,6 +6,7 @@ using SOLRENEX.Utils;
 
 namespace  SOLRENEX.Welravik.Server.Services.PLC
 {
+    [XConfig(typeof(PlcConfig))]
     public class PlcCreator
     {
         static PlcService plc;

@@ -17,7 +17,6 @@ using SOLRENEX.Welravik.Server.Services.Kerberos;
 using SOLRENEX.Welravik.Server.Services.SmtpReport;
 using SOLRENEX.Welravik.Server.Controls;
 using SOLRENEX.ServiceModel.MsgBus.Server;
-using SOLRENEX.Utils.Collections;
 
 namespace SOLRENEX.Welravik.Server
 {

@@ -291,6 +291,7 @@ namespace SOLRENEX.Welravik.Server.Services.Gsm
     /// <summary>
     /// Reprezentuje GSM modem.
     /// </summary>
+    [XConfig(typeof(GsmConfig))]
     public class GsmService : Service, Hardware.Gsm.IGsm, IPhoneList
     {
         public static readonly ILogger logger = Logger.GetLogger(typeof(GsmService));

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 
 namespace PlantScreen.Services.Influx
 {
+	[SOLRENEX.Utils.XConfig(typeof(InfluxConfig))]
 	public class InfluxService : Service
 	{
 		public const String NAME = "influxdb";

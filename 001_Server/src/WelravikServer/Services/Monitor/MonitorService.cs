@@ -14,6 +14,7 @@ using SOLRENEX.Welravik.Protocol;
 
 namespace SOLRENEX.Welravik.Server.Services.Monitor
 {
+    [SOLRENEX.Utils.XConfig(typeof(MonitorConfig))]
     public class MonitorService : Service, IDetectorList
     {
         public static readonly ILogger logger = Logger.GetLogger(typeof(MonitorService));
