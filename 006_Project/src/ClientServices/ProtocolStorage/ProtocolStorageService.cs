@@ -66,7 +66,7 @@ namespace SOLRENEX.Welravik.ClientServices
             Message query = MessageBuilder.CreateQuery(ServiceID, ChannelID, 500, SlotStr);
             Message response = Query(query);
 
-            if (response.Error != Errors.NO_ERROR)
+            if (response.Error != ErrorCode.OK)
             {
                 throw new Exception($"Store slot fail: {(string)((object[])response.Payload)[0]}");
             }
@@ -77,7 +77,7 @@ namespace SOLRENEX.Welravik.ClientServices
             Message query = MessageBuilder.CreateQuery(ServiceID, ChannelID, 501, order);
             Message response = Query(query);
 
-            if (response.Error != Errors.NO_ERROR)
+            if (response.Error != ErrorCode.OK)
             {
                 throw new Exception($"Read slot fail: {(string)((object[])response.Payload)[0]}");
             }
@@ -90,7 +90,7 @@ namespace SOLRENEX.Welravik.ClientServices
             Message query = MessageBuilder.CreateQuery(ServiceID, ChannelID, 502);
             Message response = Query(query);
 
-            if (response.Error != Errors.NO_ERROR)
+            if (response.Error != ErrorCode.OK)
             {
                 throw new Exception($"Read slots fail: {(string)((object[])response.Payload)[0]}");
             }

@@ -18,7 +18,7 @@ namespace SOLRENEX.Welravik.ClientServices
 
         public Stream GetFile(DateTime time)
         {
-            var req = MessageBuilder.CreateQuery(ServiceID, ChannelID, MessageTypes.READ, time);
+            var req = MessageBuilder.CreateQuery(ServiceID, ChannelID, DFStoreCommand.GetFile, time);
             var rsp = Query(req);
             return GetStream(rsp);
         }

@@ -20,9 +20,9 @@ namespace SOLRENEX.Welravik.ClientServices
 
         public void AddPhone(string phone, string description)
         {
-            var req = MessageBuilder.CreateQuery(ServiceID, ChannelID, MessageTypes.SMS_ADD, phone, description);
+            var req = MessageBuilder.CreateQuery(ServiceID, ChannelID, GsmCommand.AddPhone, phone, description);
 			var rsp = Query(req);
-            if (rsp.Error != ErrorCodes.NOERROR)
+            if (rsp.Error != ErrorCode.OK)
             {
                 throw new Exception(string.Format("Add phone failed: {0}", rsp.Payload[0]));
             }
@@ -30,9 +30,9 @@ namespace SOLRENEX.Welravik.ClientServices
 
         public string[] GetNumbers()
         {
-			var req = MessageBuilder.CreateQuery(ServiceID, ChannelID, MessageTypes.SMS_ADD);
+			var req = MessageBuilder.CreateQuery(ServiceID, ChannelID, GsmCommand.GetNumbers);
 			var rsp = Query(req);
-			if (rsp.Error != ErrorCodes.NOERROR)
+			if (rsp.Error != ErrorCode.OK)
 			{
 				throw new Exception(string.Format("Get Numbers failed: {0}", rsp.Payload[0]));
 			}
@@ -41,9 +41,9 @@ namespace SOLRENEX.Welravik.ClientServices
 
         public void RemovePhone(string phone)
         {
-			var req = MessageBuilder.CreateQuery(ServiceID, ChannelID, MessageTypes.SMS_REMOVE, phone);
+			var req = MessageBuilder.CreateQuery(ServiceID, ChannelID, GsmCommand.RemovePhone, phone);
 			var rsp = Query(req);
-			if (rsp.Error != ErrorCodes.NOERROR)
+			if (rsp.Error != ErrorCode.OK)
 			{
 				throw new Exception(string.Format("Remove phone failed: {0}", rsp.Payload[0]));
 			}
@@ -51,9 +51,9 @@ namespace SOLRENEX.Welravik.ClientServices
 
         public void SendSMS(string subject, string body)
         {
-            var req = MessageBuilder.CreateQuery(ServiceID, ChannelID, MessageTypes.SMS_MULTI, subject, body);
+            var req = MessageBuilder.CreateQuery(ServiceID, ChannelID, GsmCommand.SendMultiSMS, subject, body);
 			var rsp = Query(req);
-			if (rsp.Error != ErrorCodes.NOERROR)
+			if (rsp.Error != ErrorCode.OK)
 			{
 				throw new Exception(string.Format("Send Multi SMS failed: {0}", rsp.Payload[0]));
 			}
@@ -72,9 +72,9 @@ namespace SOLRENEX.Welravik.ClientServices
 
 		public void SendSMS(string phone, string subject, string body)
 		{
-			var req = MessageBuilder.CreateQuery(ServiceID, ChannelID, MessageTypes.SMS_ADDRESS, phone, subject, body);
+			var req = MessageBuilder.CreateQuery(ServiceID, ChannelID, GsmCommand.SendSMS, phone, subject, body);
 			var rsp = Query(req);
-			if (rsp.Error != ErrorCodes.NOERROR)
+			if (rsp.Error != ErrorCode.OK)
 			{
 				throw new Exception(string.Format("Send Multi SMS failed: {0}", rsp.Payload[0]));
 			}
@@ -82,10 +82,10 @@ namespace SOLRENEX.Welravik.ClientServices
 
 		public bool TestPresent()
 		{
-			var req = MessageBuilder.CreateQuery(ServiceID, ChannelID, MessageTypes.PRESENT);
+			var req = MessageBuilder.CreateQuery(ServiceID, ChannelID, GsmCommand.TestPresent);
 			var rsp = Query(req); 
-			if (rsp.Error == ErrorCodes.NOERROR) return true;
-			if (rsp.Error == MessageBusError.NOSERVICE) return false;
+			if (rsp.Error == ErrorCode.OK) return true;
+			if (rsp.Error == ErrorCode.HARDWARE_FAIL) return false;
 			throw new Exception(string.Format("Test Present failed: {0}", rsp.Payload[0]));
 		}
     }

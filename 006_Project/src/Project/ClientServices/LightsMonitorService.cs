@@ -21,9 +21,9 @@ namespace SOLRENEX.Welravik.ClientServices
 		{
 			try
 			{
-				var req = MessageBuilder.CreateQuery(ServiceID, ChannelID, MonitorMsgTypes.READ_UPTIMES);
+				var req = MessageBuilder.CreateQuery(ServiceID, ChannelID, LightsMonitorCommand.ReadMotoHours);
 				var rsp = channel.Query(req);
-				if (rsp.Error != ErrorCodes.NOERROR) throw new Exception(rsp.GetParam<string>(0));
+				if (rsp.Error != ErrorCode.OK) throw new Exception(rsp.GetParam<string>(0));
 				return rsp.GetParam<string>(0);
 			}
 			catch (Exception e)
@@ -38,9 +38,9 @@ namespace SOLRENEX.Welravik.ClientServices
 			try
 			{
 				var tnum = LightType.GetId(type);
-				var req = MessageBuilder.CreateQuery(ServiceID, ChannelID, MonitorMsgTypes.SET_UPTIMES, tnum, index, uptime);
+				var req = MessageBuilder.CreateQuery(ServiceID, ChannelID, LightsMonitorCommand.SetMotoHour, tnum, index, uptime);
 				var rsp = channel.Query(req);
-				if (rsp.Error != ErrorCodes.NOERROR) throw new Exception(rsp.GetParam<string>(0));
+				if (rsp.Error != ErrorCode.OK) throw new Exception(rsp.GetParam<string>(0));
 			}
 			catch (Exception e)
 			{

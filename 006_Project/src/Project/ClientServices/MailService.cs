@@ -33,9 +33,9 @@ namespace SOLRENEX.Welravik.ClientServices
 
 	    public void SendEmail(string addr, string subject, string body)
 	    {
-            var req = MessageBuilder.CreateQuery(ServiceID, ChannelID, MessageTypes.SEND_MAIL, addr, subject, body);
+            var req = MessageBuilder.CreateQuery(ServiceID, ChannelID, MailCommand.SendEmail, addr, subject, body);
             var rsp = Query(req);
-            if (rsp.Error != ErrorCodes.NOERROR)
+            if (rsp.Error != ErrorCode.OK)
             {
                 throw new Exception(string.Format("Send Email failed: {0}", rsp.Payload[0]));
             }

@@ -50,9 +50,9 @@ namespace SOLRENEX.Welravik.ClientServices
 		public bool StartProtocol(string time)
 		{
 			try {
-				var req = MessageBuilder.CreateQuery(ServiceID, ChannelID, MessageTypes.START, time);
+				var req = MessageBuilder.CreateQuery(ServiceID, ChannelID, FytoCommand.FytoStart, time);
 				var rsp = channel.Query(req);
-				return rsp.Error == ErrorCodes.NOERROR;
+				return rsp.Error == ErrorCode.OK;
 			} 
 			catch (Exception e)
 			{
@@ -65,9 +65,9 @@ namespace SOLRENEX.Welravik.ClientServices
 		{
 			try
 			{
-				var req = MessageBuilder.CreateQuery(ServiceID, ChannelID, MessageTypes.STOP);
+				var req = MessageBuilder.CreateQuery(ServiceID, ChannelID, FytoCommand.FytoStop);
 				var rsp = channel.Query(req);
-				return rsp.Error == ErrorCodes.NOERROR;
+				return rsp.Error == ErrorCode.OK;
 			}
 			catch (Exception e)
 			{
