@@ -1,7 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.IO;
+using System.Xml.Linq;
+using SOLRENEX.Fluorcam.Common;
 using SOLRENEX.ServiceModel;
+using SOLRENEX.Utils;
 using SOLRENEX.ServiceModel.IO;
 using SOLRENEX.ServiceModel.MsgBus;
 using SOLRENEX.Utils.Loggers;
@@ -85,6 +89,77 @@ namespace Welravik.Tests
 			Assert.Equal(LogLevel.WARN, line.Level);
 			Assert.Equal("FrameworkTests", line.Logger);
 			Assert.DoesNotContain(sink.Lines, l => l.Text == "after");
+		}
+	}
+
+	public class FluorcamCommonTests
+	{
+		public class LampConfig : XConfig
+		{
+			public LampConfig(XElement root) : base(root) { }
+			public int Power { get { return ReadAttribute<int>("lamp", "power"); } }
+			public string Mode { get { return ReadValueDef("mode", "auto"); } }
+		}
+
+		[XConfig(typeof(LampConfig))]
+		public class LampPlugin : IPlugin
+		{
+			public readonly LampConfig Config;
+			public LampPlugin(LampConfig config) { Config = config; }
+			public string Name { get { return "lamp"; } }
+			public void Start() { }
+			public void Stop() { }
+		}
+
+		[NameID(ID = "lamp-state")]
+		public class LampState : IStorable
+		{
+			public int Power;
+			public void LoadFrom(Stream stream) { Power = new BinaryReader(stream).ReadInt32(); }
+			public void SaveTo(Stream stream) { new BinaryWriter(stream).Write(Power); }
+		}
+
+		[Fact]
+		public void PluginManagerLoadsPluginByTypeNameWithItsConfigSection()
+		{
+			var cfg = XConfig.Parse("<plugins><plugin type='" + typeof(LampPlugin).AssemblyQualifiedName + "'><lamp power='40'/></plugin></plugins>")
+				.GetSections<PluginConfig>("plugin");
+			var manager = new PluginManager();
+			manager.LoadPlugins(cfg);
+
+			var plugin = (LampPlugin)manager.Single();
+			Assert.Equal(40, plugin.Config.Power);
+			Assert.Equal("auto", plugin.Config.Mode);
+		}
+
+		[Fact]
+		public void StorableObjectIsWrittenWithItsClassIdAndReadBack()
+		{
+			ClassFactory.Register("lamp-state", typeof(LampState));
+			var stream = new MemoryStream();
+			stream.WriteObject(new LampState { Power = 77 });
+			stream.Position = 0;
+			Assert.Equal(77, stream.ReadObject<LampState>().Power);
+
+			var file = Path.GetTempFileName();
+			new LampState { Power = 5 }.SaveToFile(file);
+			var loaded = new LampState();
+			loaded.LoadFromFile(file);
+			Assert.Equal(5, loaded.Power);
+		}
+
+		[Fact]
+		public void FrameDataSavedAndLoaded()
+		{
+			var frame = new FrameData(3, 2, 12, 2);
+			frame.Pixels[4] = 4000;
+			var stream = new MemoryStream();
+			frame.SaveTo(stream);
+			stream.Position = 0;
+			var copy = new FrameData();
+			copy.LoadFrom(stream);
+			Assert.Equal(new[] { 3, 2, 12, 2 }, new[] { copy.Width, copy.Height, copy.Bits, copy.Bytes });
+			Assert.Equal(frame.Pixels, copy.Pixels);
 		}
 	}
 }
