@@ -62,7 +62,7 @@ namespace SOLRENEX.ServiceModel
 
 		public void Stop()
 		{
-			foreach (var s in channels) s.Stop();
+			foreach (var s in channels.ToArray()) s.Stop();
 			server.Stop();
 		}
 
