@@ -233,7 +233,7 @@ namespace SOLRENEX.Welravik.Server
         };
       }
 
-      if (servers[0].login != null)
+      else if (servers[0].login != null)
       {
         login.UserName = "admin";
         login.OnLogin += (object sender, EventArgs arg) =>
