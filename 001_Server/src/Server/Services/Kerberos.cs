@@ -12,7 +12,7 @@ namespace SOLRENEX.Welravik.Server.Services.Kerberos
      {
          TextProp Configure;
          
-         public WelravikKerberos(PoolService pool, KerberosConfig cfg, string path) : base(pool, string.Format(@"Data Source={0}\passwords.sdf",path))
+         public WelravikKerberos(PoolService pool, KerberosConfig cfg, string path) : base(pool, "Data Source=" + System.IO.Path.Combine(path, "passwords.sdf"))
          {
              string cfgText = cfg.ConfigText;
              this.Configure = new TextProp("configure", cfgText);

@@ -1,9 +1,11 @@
+using SOLRENEX.ServiceModel.MsgBus;
 using SOLRENEX.ServiceModel.MsgBus.Server;
 using SOLRENEX.Smtp;
 using System;
 using SOLRENEX.Utils.Loggers;
 using System.Net.Mail;
 using System.IO;
+using SOLRENEX.Welravik.Common;
 
 namespace SOLRENEX.Welravik.Server.Services.Smtp
 {
@@ -48,10 +50,10 @@ namespace SOLRENEX.Welravik.Server.Services.Smtp
         {
             switch (msg.Command)
             {
-                case SmtpCommands.SEND:
+                case MailCommand.SendEmail:
                     CmdSendEmail(msg);
                     break;
-                case SmtpCommands.ADD_EMAIL:
+                case MailCommand.AddEmail:
                     CmdAddEmail(msg);
                     break;
                 default:
