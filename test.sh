@@ -7,7 +7,9 @@ build tests/Welravik.Tests/Welravik.Tests.csproj || { echo "0 passed, 1 failed";
 start_servers
 trap stop_servers EXIT
 OUT="$ROOT/tests/Welravik.Tests/bin/Release/net48"
-cd "$OUT" && mono "$HOME/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" \
+mkdir -p "$DATA/home"
+# the tests keep the (Mono file) registry, ~/.mono/registry, in the data folder
+cd "$OUT" && HOME="$DATA/home" mono "$HOME/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" \
 	Welravik.Tests.dll -noshadow -parallel none -xml "$DATA/results.xml" "$@"
 rc=$?
 passed=$(grep -o 'passed="[0-9]*"' "$DATA/results.xml" 2>/dev/null | head -1 | tr -dc 0-9)

@@ -6,7 +6,7 @@ DATA="${WELRAVIK_DATA:-$ROOT/.data}"
 MYSQL_PORT=${WELRAVIK_MYSQL_PORT:-13306}
 INFLUX_PORT=${WELRAVIK_INFLUX_PORT:-18086}
 SMTP_PORT=${WELRAVIK_SMTP_PORT:-12525}
-export WELRAVIK_MYSQL_PORT=$MYSQL_PORT WELRAVIK_INFLUX_PORT=$INFLUX_PORT WELRAVIK_SMTP_PORT=$SMTP_PORT
+export WELRAVIK_DATA=$DATA WELRAVIK_MYSQL_PORT=$MYSQL_PORT WELRAVIK_INFLUX_PORT=$INFLUX_PORT WELRAVIK_SMTP_PORT=$SMTP_PORT
 
 install_missing() {
 	local need=""
@@ -38,7 +38,7 @@ start_mariadb() {
 		mariadb-install-db --no-defaults --datadir="$d" --user=root --auth-root-authentication-method=normal >"$DATA/mysql-install.log" 2>&1 || return 1
 	fi
 	mariadbd --no-defaults --datadir="$d" --socket="$d/mysql.sock" --port=$MYSQL_PORT --bind-address=127.0.0.1 \
-		--user=root --pid-file="$d/mysql.pid" >"$DATA/mysql.log" 2>&1 &
+		--user=root --pid-file="$d/mysql.pid" --old-mode=UTF8_IS_UTF8MB3,NO_NULL_COLLATION_IDS >"$DATA/mysql.log" 2>&1 &
 	for i in $(seq 60); do
 		mariadb --no-defaults -S "$d/mysql.sock" -uroot -e 'select 1' >/dev/null 2>&1 && break
 		sleep 1
@@ -74,7 +74,7 @@ CONF
 }
 
 start_smtp() {
-	/usr/bin/python3 -m aiosmtpd -n -l 127.0.0.1:$SMTP_PORT >"$DATA/smtp.log" 2>&1 &
+	PYTHONUNBUFFERED=1 /usr/bin/python3 -m aiosmtpd -n -l 127.0.0.1:$SMTP_PORT >"$DATA/smtp.log" 2>&1 &
 	echo $! >"$DATA/smtp.pid"
 }
 

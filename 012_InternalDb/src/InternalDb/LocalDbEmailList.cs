@@ -29,7 +29,7 @@ namespace SOLRENEX.Smtp.SqlCe
 
         public static LocalDbEmailList Create(string path)
         {
-            return new LocalDbEmailList(new SqlCeConnection("Data Source=" + path + "\\config.sdf"));
+            return new LocalDbEmailList(new SqlCeConnection("Data Source=" + System.IO.Path.Combine(path, "config.sdf")));
         }
 
         public void AddEmail(string email)

@@ -26,6 +26,7 @@ namespace SOLRENEX.Welravik.Server.Services.Smtp
             {
                 settings = value;
                 settings.Write(@"HKEY_CURRENT_USER\Software\SOLRENEX\Smtp");
+                smtp = new SOLRENEX.Smtp.Smtp(settings, data);
             }
         }
 

@@ -155,6 +155,7 @@ namespace Kerberos.Server
                     updated.hash = password.GetUnstableHashCode();
                     updated.permissions = User.ToText(permissions);
                     dataBase.SubmitChanges();
+                    LoadUsers();
                 }
 
 
@@ -173,6 +174,7 @@ namespace Kerberos.Server
                 {
                     dataBase.Users.Single(x => x.name == name).permissions = User.ToText(permissions);
                     dataBase.SubmitChanges();
+                    LoadUsers();
                 }
             }
             catch (Exception ex)
