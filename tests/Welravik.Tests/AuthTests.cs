@@ -3,6 +3,9 @@ using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using SOLRENEX.Authentication;
+using SOLRENEX.ServiceModel;
+using SOLRENEX.ServiceModel.IO.Tcp;
+using SOLRENEX.ServiceModel.MsgBus;
 using SOLRENEX.ServiceModel.MsgBus.Server;
 using SOLRENEX.Welravik.Server.Services.Kerberos;
 using Xunit;
@@ -15,6 +18,12 @@ namespace Welravik.Tests
 		class Users : Kerberos.Server.KerberosService<FytoPermision>
 		{
 			public Users(string path) : base(new PoolService(null), "Data Source=" + Path.Combine(path, "passwords.sdf")) { }
+			public Users(PoolService pool, string path) : base(pool, "Data Source=" + Path.Combine(path, "passwords.sdf")) { }
+		}
+
+		class UsersClient : Kerberos.Client.KerberosService<FytoPermision>
+		{
+			public UsersClient(IChannel<Message> channel) : base(channel) { }
 		}
 
 		internal static string NewFolder()
@@ -61,6 +70,32 @@ namespace Welravik.Tests
 			users.RemoveUser("anna");
 			Assert.Null(Check(users, "anna", "new"));
 			Assert.Equal(new[] { "boris" }, users.GetUsers().Select(u => u.Name));
+		}
+
+		[Fact]
+		public void CheckUserCommandOverTheBusAnswersWithThePermissions()
+		{
+			var port = Bus.FreePort();
+			var server = new MessageServer(new TcpServer(port));
+			var pool = new PoolService(server);
+			new Users(pool, NewFolder()).AddUser("anna", "secret", new[] { FytoPermision.View, FytoPermision.System });
+			server.Start();
+			pool.Start();
+			var channel = new MessageChannel("127.0.0.1", port, 5);
+			try
+			{
+				var client = new UsersClient(channel);
+				channel.Start();
+				Bus.WaitUntil(() => client.Openned);
+
+				Assert.Equal(new[] { FytoPermision.View, FytoPermision.System }, client.CheckUser("anna", "secret"));
+				Assert.Null(client.CheckUser("anna", "wrong"));
+			}
+			finally
+			{
+				channel.Stop();
+				server.Stop();
+			}
 		}
 
 		static string Port(string name, int def)
