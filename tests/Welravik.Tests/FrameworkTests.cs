@@ -54,11 +54,11 @@ namespace Welravik.Tests
 		{
 			var buffer = new ByteBuffer(16);
 			buffer.Put(BitConverter.GetBytes(0x01020304));
-			buffer.Put(5);
+			buffer.Put((byte)5);
 			buffer.Flip();
 			Assert.Equal(0x01020304, buffer.ReadInt());
 			buffer.Compact();
-			buffer.Put(6);
+			buffer.Put((byte)6);
 			buffer.Flip();
 			Assert.Equal(2, buffer.Remaining);
 			Assert.Equal(new byte[] { 5, 6 }, buffer.ReadArray(2));

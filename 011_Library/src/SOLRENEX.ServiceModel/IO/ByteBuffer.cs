@@ -55,6 +55,11 @@ namespace SOLRENEX.ServiceModel.IO
 			Buffer.BlockCopy(data, offset, Data, Take(count), count);
 		}
 
+		public void Put(int value)
+		{
+			Put(BitConverter.GetBytes(value));
+		}
+
 		public void PutText(string text)
 		{
 			Put(Encoding.ASCII.GetBytes(text));

@@ -108,5 +108,17 @@ namespace SOLRENEX.Hardware.Pen.SpectraPen
       }
 
       public delegate void Progress(int percent);
+
+      // type tags of the answer values, as DataConvert.ValueID reads them
+      public enum DataFlags
+      {
+          ASCIIZ = DataConvert.ValueID.U16,
+          SCOPE = DataConvert.ValueID.U32,
+          SINGLE_ARRAY = DataConvert.ValueID.Float,
+          SINGLE_VALUE = DataConvert.ValueID.Float,
+          CONST_TABLE = DataConvert.ValueID.Double,
+          PROTOCOL = DataConvert.ValueID.String,
+          WAIT_PAR = DataConvert.ValueID.Wait
+      }
   }
 }

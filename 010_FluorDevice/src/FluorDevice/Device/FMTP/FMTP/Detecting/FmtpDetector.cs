@@ -4,6 +4,7 @@ using SOLRENEX.Utils.Loggers;
 using SOLRENEX.ServiceModel;
 using System.Threading;
 using SOLRENEX.ServiceModel.IO.Serial;
+using SOLRENEX.ServiceModel.IO;
 using System.Collections.Generic;
 
 namespace SOLRENEX.Hardware.Fmtp {
