@@ -41,6 +41,7 @@ namespace SOLRENEX.Hardware.Common
             {
                 if (State != ModuleState.Created && State != ModuleState.Stopped)
                     throw new ModuleException("{0} : Start from {1}", Name, State);
+                signal.Reset();
                 SetState(ModuleState.Starting);
                 Task.Factory.StartNew(() => ProcessLoop());
             }

@@ -27,7 +27,7 @@ namespace SOLRENEX.Hardware.Pen.AquaPen {
           logger.Debug(e.Message);
         }
         result.Stop();
-        result.WaitForState(ModuleState.STOP);
+        result.WaitForState(ModuleState.STOPPED);
         return null;
       }
     }

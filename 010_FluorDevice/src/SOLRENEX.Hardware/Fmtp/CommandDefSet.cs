@@ -11,7 +11,7 @@ namespace SOLRENEX.Hardware.Fmtp
     {
         private static Dictionary<String, CommandDefSet> cache = new Dictionary<string, CommandDefSet>();
 
-        private static readonly string DEF_PATH = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"Fmtp\Commands"));
+        private static readonly string DEF_PATH = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Fmtp", "Commands"));
 
         public Dictionary<int, CommandDef> Commands { get; private set; }
 

@@ -27,7 +27,7 @@ namespace SOLRENEX.Hardware.Fmtp
 
         private void FmtpChannel_OnState(IModule module, ModuleState state)
         {
-            if (state == ModuleState.READY)
+            if (state == ModuleState.Running)
             {
                 this.Info.Type = GetDeviceType();
                 this.Info.Name = GetDeviceName();

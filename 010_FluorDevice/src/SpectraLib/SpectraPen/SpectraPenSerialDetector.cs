@@ -77,7 +77,7 @@ namespace SOLRENEX.Hardware.Pen.SpectraPen
                     logger.Debug(ex.Message);
                 }
                 channel.Stop();
-                channel.WaitForState(ModuleState.NotRegistered);
+                channel.WaitForState(ModuleState.STOPPED);
                 return null;
             }
         }

@@ -40,7 +40,7 @@ namespace SOLRENEX.Hardware.Byte7
                 try
                 {
                     channel.Start();
-                    channel.WaitForState(ModuleState.STARTED, TimeSpan.FromSeconds(0.5));
+                    channel.WaitForState(ModuleState.READY, TimeSpan.FromSeconds(0.5));
                     logger.Debug(channel.Transport.Name);
                     channel.Send(new Command(AddressType.ALL, 1, 39, 96, false));
                     if (speed != 96)

@@ -2,21 +2,21 @@ using SOLRENEX.ServiceModel;
 
 namespace SOLRENEX.Hardware.Common
 {
-    public class CalibratedLight : Light
+    public class CalibratedLight : Light, ICalibratedLight
     {
         private ILightCalibration calibration;
 
         public CalibratedLight(string caption, Prop<int> light, int min, int max, double safeValue) : base (caption, light, min, max, safeValue)
         {
-
+            calibration = new EmptyCalibration(max - min, min);
         }
 
-        protected int PercentToInt(double percent)
+        protected override int PercentToInt(double percent)
         {
             return calibration.PercentToInt(percent);
         }
 
-        protected double IntToPercent(int value)
+        protected override double IntToPercent(int value)
         {
             return calibration.IntToPercent(value);
         }

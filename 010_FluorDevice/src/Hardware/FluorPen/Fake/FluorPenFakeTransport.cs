@@ -65,6 +65,7 @@ namespace SOLRENEX.Hardware.Pen.FluorPen.Fake {
             default: throw new SimException("Unknown command");
           }
         }
+        if (cmd == null) { inputBuffer.Compact(); return; }
         cmd.Execute(inputBuffer, outputBuffer);
         if (cmd.IsDone()) {
           cmd = null;
@@ -339,7 +340,7 @@ namespace SOLRENEX.Hardware.Pen.FluorPen.Fake {
   public class FluorPenConst {
 
 
-    public static string FAKE_DIRECTORY = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location), @"Pen\FluorPen\Fake"));
+    public static string FAKE_DIRECTORY = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location), "Pen", "FluorPen", "Fake"));
 
     public const byte ID_TIME = 0;
     public const byte ID_QY = 1;

@@ -78,7 +78,7 @@ namespace SOLRENEX.Hardware.Pen.FluorPen
                 }
 
                 channel.Stop();
-                channel.WaitForState(ModuleState.DOWN);
+                channel.WaitForState(ModuleState.STOPPED);
 
                 return null;
             }

@@ -18,6 +18,6 @@ namespace SOLRENEX.Hardware.SimplePacket.Fluorcam
             public const byte FW_INIT = 0x09;
             public const byte FW_POS = 0x0A;
         }
-        public static string FAKE_DIRECTORY = System.IO.Path.GetFullPath(System.IO.Path.Combine(System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), @"SimplePacket\Fluorcam\Fake"));
+        public static string FAKE_DIRECTORY = System.IO.Path.GetFullPath(System.IO.Path.Combine(System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "SimplePacket", "Fluorcam", "Fake"));
     }
 }

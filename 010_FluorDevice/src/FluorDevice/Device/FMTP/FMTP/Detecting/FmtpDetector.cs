@@ -91,7 +91,7 @@ namespace SOLRENEX.Hardware.Fmtp {
 								// open com-port connection
 								channel.Start();
 								// wait while connected with some delay
-								channel.WaitForState(ModuleState.Connected, TimeSpan.FromSeconds(1));
+								channel.WaitForState(ModuleState.READY, TimeSpan.FromSeconds(1));
 								// read identifier
 								uint deviceID = ReadID(channel);
 								if (id == ANY) {
@@ -105,7 +105,7 @@ namespace SOLRENEX.Hardware.Fmtp {
 								logger.Warn(ex.Message);
 							}
 							channel.Stop();
-							channel.WaitForState(ModuleState.Disposed);
+							channel.WaitForState(ModuleState.STOPPED);
 						}
 					}
 					catch (Exception ex) {

@@ -21,7 +21,7 @@ namespace SOLRENEX.Hardware.SimplePacket.Fluorcam.Fake
         {
             Channel<Packet, SimplePacketProcessor> chn = new Channel<Packet, SimplePacketProcessor>(new SimplePacketFakeTransport(fakeDirectory, "local-fake"),256);
             chn.Start();
-            chn.WaitForState(ModuleState.STARTED);
+            chn.WaitForState(ModuleState.READY);
             return chn;
         }
     }

@@ -24,6 +24,8 @@ namespace SOLRENEX.Hardware.Fmtp.Fake.Parts
             {
                 case (short)SOLRENEX.Fmtp.CoreCommandSet.GET_DEVICENAME:
                     return new Command((short)SOLRENEX.Fmtp.CoreCommandSet.RET_DEVICENAME, message.SeqID,  Name);
+                case (short)CoreCommandSet.PING:
+                    return new Command((short)CoreCommandSet.RET_OK, message.SeqID);
                 case (short)CoreCommandSet.STORE_DEVICENAME:
                     return new Command((short)CoreCommandSet.RET_OK, message.SeqID);
                 case (short)CoreCommandSet.GET_NETWORKID:

@@ -20,7 +20,7 @@ namespace SOLRENEX.Hardware.Fmtp.Fake {
 			var transport = new FmtpFakeTransport(this.DeviceName);
 			var channel = new Channel<Command, FmtpProcessor>(transport, 256);
 			channel.Start();
-			channel.WaitForState(ModuleState.Connected);
+			channel.WaitForState(ModuleState.READY);
 			AdjustChannel(channel);
 			return channel;
 		}

@@ -89,6 +89,7 @@ namespace SOLRENEX.Hardware.Pen.SpectraPen.Fake
         		}	
 
         		
+        		if(cmd == null) { inputBuffer.Compact(); return; }
         		cmd.Execute(inputBuffer, outputBuffer); //запуск симулятора команди команди
         		//виконання команди завершено
         		if(cmd.IsDone())

@@ -15,6 +15,6 @@ namespace SOLRENEX.Hardware.Pen.SpectraPen
         public const string NAME = "SpectraPen";
         public const string VERSION = "1.3.0.1";
 
-        public static string FAKE_DIRECTORY = System.IO.Path.GetFullPath(Path.Combine(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location),@"Pen\SpectraPen\Fake"));
+        public static string FAKE_DIRECTORY = System.IO.Path.GetFullPath(Path.Combine(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location),"Pen", "SpectraPen", "Fake"));
     }
 }
