@@ -83,7 +83,7 @@ namespace SOLRENEX.Hardware.Byte7
 
         private void Detect()
         {
-            while (true)
+            while (State != ModuleState.Stopped)
             {
                 IChannel<Command> found = null;
                 try

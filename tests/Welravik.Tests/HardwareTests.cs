@@ -1,0 +1,204 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading;
+using SOLRENEX.Fluorcam.Common;
+using SOLRENEX.Fmtp;
+using SOLRENEX.Hardware.Byte7;
+using SOLRENEX.Hardware.Common;
+using SOLRENEX.Hardware.Fmtp;
+using SOLRENEX.Hardware.Fmtp.Fake;
+using SOLRENEX.Hardware.Gsm;
+using SOLRENEX.Hardware.Gsm.Fake;
+using SOLRENEX.Hardware.Pen.FluorPen;
+using SOLRENEX.Hardware.Pen.FluorPen.Fake;
+using SOLRENEX.Hardware.Pen.SpectraPen;
+using SOLRENEX.Hardware.Pen.SpectraPen.Fake;
+using SOLRENEX.Hardware.PLC;
+using SOLRENEX.Hardware.PLC.Fake;
+using SOLRENEX.Hardware.SimplePacket.Fluorcam;
+using SOLRENEX.Hardware.SimplePacket.Fluorcam.Fake;
+using SOLRENEX.ServiceModel;
+using Xunit;
+using Byte7Command = SOLRENEX.Hardware.Byte7.Command;
+using FmtpCommand = SOLRENEX.Hardware.Fmtp.Command;
+
+namespace Welravik.Tests
+{
+	public class HardwareTests
+	{
+		static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
+
+		static string TempDir()
+		{
+			var dir = Path.Combine(Path.GetTempPath(), "hw-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(dir);
+			return dir;
+		}
+
+		static void Stop(IModule channel)
+		{
+			channel.Stop();
+			channel.WaitForState(ModuleState.Stopped, Wait);
+		}
+
+		[Fact]
+		public void FluorPenMeasuresFtAndQyThroughItsChannelOnTheFake()
+		{
+			var channel = new FluorPenChannel(new FluorPenFakeDetector(TempDir()));
+			channel.Start();
+			channel.WaitForState(ModuleState.Running, Wait);
+
+			var ft = channel.Query(new CommandFt()).Answer;
+			Assert.InRange((int)ft[1], 1500, 2500);
+			Assert.InRange((int)ft[2], 500, 1500);
+
+			var qy = channel.Query(new CommandQy()).Answer;
+			Assert.InRange((int)qy[1], 1500, 2500);
+			Assert.Equal(4000, (int)qy[3]);
+			Assert.Equal(1000, (int)qy[4]);
+			Assert.True(channel.MC() < channel.MS());
+			Assert.Equal("2.2.1.1", channel.Version);
+			Stop(channel);
+		}
+
+		[Fact]
+		public void SpectraPenTakesSpectrumAndConstantsThroughItsChannelOnTheFake()
+		{
+			var channel = new SpectraPenChannel(new SpectraPenFakeDetector(TempDir()));
+			channel.Start();
+			channel.WaitForState(ModuleState.Running, Wait);
+
+			var spectrum = channel.SPC("RC2", null);
+			Assert.Equal(new uint[] { 100 }, (uint[])spectrum[0]);
+			Assert.Equal(256, ((float[])spectrum[1]).Length);
+			Assert.Equal(new double[] { 0, 1, 0, 0, 0, 0 }, (double[])channel.SPC("RC5", null)[0]);
+			Stop(channel);
+		}
+
+		[Fact]
+		public void GsmChannelSendsSmsAndTestsPresenceOnTheFakeModem()
+		{
+			var gsm = new GsmChannel(new GsmFakeTransport());
+			gsm.Start();
+			Assert.True(gsm.TestPresent());
+			gsm.SendSMS("123456789", "alarm", "temperature high");
+			gsm.Stop();
+		}
+
+		[Fact]
+		public void Byte7LightIsSetAndReadBackAndProbesReadOnTheFakeBoards()
+		{
+			var device = new Byte7Device(new Byte7FakeDetector(1));
+			device.Start();
+			device.WaitForState(ModuleState.Ready, Wait);
+
+			var light = new SOLRENEX.Hardware.Byte7.Light(device, 1, 0, "light1", "Light 1", 0, 1022, 10.0);
+			light.Set(50.0);
+			var readBack = new SOLRENEX.Hardware.Byte7.Light(device, 1, 0, "light1", "Light 1", 0, 1022, 10.0);
+			readBack.ReadValue();
+			Assert.True(readBack.State.Value);
+			Assert.Equal(50.0, readBack.Percent.Value);
+
+			// a setter writes the register as Byte7Setter does, a probe reads it
+			device.Send(new Byte7Command(AddressType.Plc, 2, 0x21, 235, false));
+			var probe = new Sensor10b(device, 2, 0x21, 10f, 1, "t", "T");
+			probe.ReadValue();
+			Assert.Equal(23.5, probe.Value);
+			Assert.False(probe.Fail.Value);
+
+			light.StartSafeMode();
+			readBack.ReadValue();
+			Assert.Equal(10.0, readBack.Percent.Value, 1);
+			device.Stop();
+		}
+
+		[Fact]
+		public void FmtpInstrumentIsFoundAndQueriedThroughFmtpChannelOnItsFake()
+		{
+			var channel = new FmtpChannel(new FmtpFakeDetector("PeristalticPump"));
+			var running = new ManualResetEvent(false);
+			channel.OnState += (m, s) => { if (s == ModuleState.Running) running.Set(); };
+			channel.Start();
+			Assert.True(running.WaitOne(Wait));
+
+			Assert.Equal("PeristalticPump", channel.Info.Type);
+			Assert.Equal("1.2", channel.Info.FwVersion);
+			Assert.Equal(1u, channel.Info.ID);
+			Assert.Equal(100, channel.Query(new FmtpCommand((short)PPumpCommandSet.SET_STATE, true)).CommandID);
+			var all = channel.Query(new FmtpCommand((short)PPumpCommandSet.GET_ALL)).Data;
+			Assert.Equal(new object[] { (sbyte)0, true, 10f, 1f, 10f }, all);
+			Assert.Equal((short)PPumpCommandSet.ERR_BAD_PARAM, channel.Query(new FmtpCommand((short)PPumpCommandSet.SET_SPEED, 2f)).CommandID);
+			Stop(channel);
+		}
+
+		[Fact]
+		public void FmtpCommandSetsLoadForEveryFakeDevice()
+		{
+			foreach (var name in new[] { "common/core", "base", "MultiCultivator", "MultiCultivator-OD", "PeristalticPump", "TurbidoStat", "GasMixer", "AutomaticScanner", "MultiSensor" })
+				new FmtpFakeTransport(name);
+			Assert.Equal("SetValveMask", CommandDefSet.GetCommandDefSet("TurbidoStat").GetDefinition(1011).Name);
+		}
+
+		[Fact]
+		public void FluorcamFakeServesAFrame()
+		{
+			var dir = TempDir();
+			var picture = new FrameData(4, 2, 12, 2);
+			for (int i = 0; i < 8; i++) picture.Pixels[i] = (ushort)(100 * i);
+			using (var file = File.Create(Path.Combine(dir, "picture.dumm"))) picture.SaveTo(file);
+
+			var camera = new FluorcamDevice(new SimplePacketFakeDetector(dir));
+			camera.Start();
+			camera.WaitForState(ModuleState.Running, Wait);
+			var frame = camera.RM(TimeSpan.FromSeconds(2));
+			Assert.Equal(4, frame.Width);
+			Assert.Equal(2, frame.Height);
+			Assert.Equal(picture.Pixels, frame.Pixels);
+			Stop(camera);
+		}
+
+		[Fact]
+		public void FakeIOWordsAndBitsReadThroughPlcMemAndCache()
+		{
+			var io = new FakeIO();
+			io[10] = 0x1234;
+			io[11, 3] = true;
+			io[11, 0] = true;
+			io[11, 0] = false;
+			Assert.Equal(8, io[11]);
+			Assert.True(io.ReadBit(11, 3, (int)DataType.WORD));
+
+			var mem = new PlcMem(10, 2, io);
+			Assert.Equal(0x1234, mem[10]);
+			Assert.Equal(8, mem[11]);
+			var cache = new PlcCache(io, 4);
+			Assert.Equal(0x1234, cache.ReadUInt16(10, (int)DataType.WORD));
+			Assert.True(cache.ReadBit(11, 3, (int)DataType.WORD));
+		}
+
+		[Fact]
+		public void CalibratedLightMapsPercentThroughItsCalibration()
+		{
+			var register = new Prop<int>("light", 0);
+			var light = new CalibratedLight("Light", register, 0, 1000, 10);
+			Assert.IsAssignableFrom<ICalibratedLight>(light);
+			light.Set(50.0);
+			Assert.Equal(500, register.Value);
+
+			var calibration = new LightCalibration(1000, 0);
+			calibration.SetData(new CalibrationData(new List<double> { 0, 25, 50, 75, 100 }, new List<double> { 0, 10, 30, 60, 100 }));
+			var file = Path.Combine(TempDir(), "light.cal");
+			calibration.Save(file);
+			light.SetCalibration(new LightCalibration(file));
+			light.Set(0.0);
+			light.Set(50.0);
+			Assert.Equal(675, register.Value);
+
+			register.Set(0);
+			Assert.False(light.State.Value);
+			register.Set(675);
+			Assert.Equal(50.0, light.Percent.Value, 0);
+		}
+	}
+}
