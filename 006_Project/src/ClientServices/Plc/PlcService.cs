@@ -68,7 +68,7 @@ namespace SOLRENEX.Welravik.ClientServices
         
 
 
-        public PlcService(IChannel<Message> channel) : base(channel, "PLC", "plc")
+        public PlcService(IChannel<Message> channel) : base(channel, "plc", "plc")
         {
             Light1 = new Light(this, "White1");
             Light2 = new Light(this, "White2");

@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using SOLRENEX.ServiceModel;
 using SOLRENEX.ServiceModel.MsgBus;
 using SOLRENEX.ServiceModel.MsgBus.Client;
+using SOLRENEX.Welravik.Common;
 
 namespace SOLRENEX.Welravik.ClientServices
 {

@@ -2,13 +2,14 @@ using System;
 using SOLRENEX.ServiceModel;
 using SOLRENEX.ServiceModel.MsgBus;
 using SOLRENEX.ServiceModel.MsgBus.Client;
+using SOLRENEX.Welravik.Common;
 using SOLRENEX.Smtp;
 
 namespace SOLRENEX.Welravik.ClientServices
 {
     public class MailService : Service, ISmtpSettings
     {
-        public MailService(IChannel<Message> channel) : base(channel, "email", "mail")
+        public MailService(IChannel<Message> channel) : base(channel, "mail", "mail")
         {
         }
 
@@ -19,6 +20,11 @@ namespace SOLRENEX.Welravik.ClientServices
 
         public void AddEmail(string addr)
 	    {
+            var rsp = Query(MessageBuilder.CreateQuery(ServiceID, ChannelID, MailCommand.AddEmail, addr));
+            if (rsp.Error != ErrorCode.OK)
+            {
+                throw new Exception(string.Format("Add Email failed: {0}", rsp.Payload[0]));
+            }
 	    }
 
         public void RemoveEmail(string addr)
