@@ -4,9 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using SOLRENEX.Utils.Extensions;
-using SOLRENEX.Welravik.Protocol.Flowcharts.Varables;
-using SOLRENEX.Welravik.Protocol.Flowcharts.Binding;
-using SOLRENEX.Welravik.Protocol.Phases.Binding;
 
 namespace SOLRENEX.Welravik.Protocol
 {

@@ -6,12 +6,9 @@ using System.Threading;
 using System.Threading.Tasks;
 using SOLRENEX.Utils.Loggers;
 using SOLRENEX.Utils.Extensions;
-using SOLRENEX.Welravik.Protocol.Flowcharts.Varables;
-using SOLRENEX.Welravik.Protocol.Phases.Binding;
 
 namespace SOLRENEX.Welravik.Protocol
 {
-  public enum ProgramStatus { Ok, Error, Stoped }
   public class PhaseProgram : SerialGroupPhase, ITimeObject
   {
     private static readonly ILogger logger = Logger.GetLogger(typeof(PhaseProgram));
@@ -180,6 +177,7 @@ namespace SOLRENEX.Welravik.Protocol
       {
         logger.Info("PhaseProgram.END status:{0} message:'{1}'", status, message);
         ProtocolRun = null;
+        run = false;
         Task.Factory.StartNew(() => { if (OnEnd != null) OnEnd.Invoke(status, message); });
       }
     }

@@ -1,8 +1,6 @@
 using SOLRENEX.Welravik.Protocol.Phases;
 using Newtonsoft.Json.Linq;
 using SOLRENEX.Utils.Loggers;
-using SOLRENEX.Welravik.Protocol.Flowcharts.Varables;
-using SOLRENEX.Welravik.Protocol.Phases.Binding;
 
 namespace SOLRENEX.Welravik.Protocol
 {

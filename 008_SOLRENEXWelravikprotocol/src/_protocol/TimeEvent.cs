@@ -1,5 +1,4 @@
 using System;
-using SOLRENEX.Welravik.Protocol.Phases.Binding;
 using SOLRENEX.Utils.Extensions;
 
 namespace SOLRENEX.Welravik.Protocol

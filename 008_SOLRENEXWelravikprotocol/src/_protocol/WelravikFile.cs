@@ -26,7 +26,15 @@ namespace SOLRENEX.Welravik.Protocol
       fileDialog.DefaultExt = "fyt";
       if (fileDialog.ShowDialog() == DialogResult.OK)
       {
-        using (var fstream = File.OpenRead(fileDialog.FileName))
+        return Load(fileDialog.FileName);
+      }
+      return false;
+
+    }
+    public bool Load(string fileName)
+    {
+      {
+        using (var fstream = File.OpenRead(fileName))
         {
           using (BinaryReader reader = new BinaryReader(fstream))
           {
@@ -40,8 +48,6 @@ namespace SOLRENEX.Welravik.Protocol
         }
         return true;
       }
-      return false;
-
     }
     public bool Save()
     {
@@ -52,7 +58,14 @@ namespace SOLRENEX.Welravik.Protocol
       var res = (fileDialog.ShowDialog() == DialogResult.OK);
       if (res)
       {
-        using (var fstream = File.Create(fileDialog.FileName))
+        Save(fileDialog.FileName);
+      }
+      return res;
+    }
+    public void Save(string fileName)
+    {
+      {
+        using (var fstream = File.Create(fileName))
         {
           using (BinaryWriter writer = new BinaryWriter(fstream))
           {
@@ -63,7 +76,6 @@ namespace SOLRENEX.Welravik.Protocol
           }
         }
       }
-      return res;
     }
   }
 }

@@ -98,6 +98,7 @@ namespace SOLRENEX.Welravik.Server.Services.DFStore
         }
         public override void Stop()
         {
+            DataTimer.Stop();
             base.Stop();
         }
 

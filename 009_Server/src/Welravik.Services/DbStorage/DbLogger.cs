@@ -1,8 +1,6 @@
 using SOLRENEX.Utils;
 using SOLRENEX.Utils.Loggers;
-using SOLRENEX.Hardware.Common.Persistence;
 using SOLRENEX.Hardware.Common;
-using SOLRENEX.Utils.Threading;
 using SOLRENEX.Utils.Extensions;
 
 namespace SOLRENEX.Welravik.Server.Services.DbStorage

@@ -211,7 +211,7 @@ namespace SOLRENEX.Welravik.Server.Services.Fyto
                 alias = string.IsNullOrEmpty(alias) ? prop.Name : alias;
                 Insert(prop, alias, true);
 
-                var pvar = prop as IPhaseVar;
+                var pvar = prop as IPhaseVar ?? new PropertyVar(prop);
                 this.pvar.Add(alias, pvar);
 
                 if (prop is ILight)
@@ -472,6 +472,24 @@ namespace SOLRENEX.Welravik.Server.Services.Fyto
                     light.StopSafeMode();
                 }
             }
+        }
+    }
+
+    // A pool property (a PLC setpoint, a plain Prop) that a protocol writes to
+    class PropertyVar : IPhaseVar
+    {
+        private Property prop;
+        public PropertyVar(Property prop)
+        {
+            this.prop = prop;
+        }
+        public void Set(object value)
+        {
+            prop.Set(value);
+        }
+        public string GetName()
+        {
+            return prop.Name;
         }
     }
 

@@ -86,13 +86,13 @@ namespace SOLRENEX.Welravik.Server.Services.ProtocolManager
         {
             switch (msg.Command)
             {
-                case (int)Commands.StoreSlot:
+                case (int)ProtocolStorageCommand.StoreSlot:
                     StoreSlot(msg);
                     break;
-                case (int)Commands.ReadSlot:
+                case (int)ProtocolStorageCommand.ReadSlot:
                     ReadSlot(msg);
                     break;
-                case (int)Commands.ReadSlots:
+                case (int)ProtocolStorageCommand.ReadSlots:
                     ReadSlots(msg);
                     break;
                 default:
@@ -103,9 +103,8 @@ namespace SOLRENEX.Welravik.Server.Services.ProtocolManager
 
         private void ReadSlots(Message msg)
         {
-            var unit = msg.GetArgument<int>(0);
             var str = JsonConvert.SerializeObject(Data);
-            var re = MessageBuilder.Create(msg, (int)MsgStatus.OK, 1, str);
+            var re = MessageBuilder.Create(msg, (int)ErrorCode.OK, str);
             Send(re);
         }
 
@@ -113,7 +112,7 @@ namespace SOLRENEX.Welravik.Server.Services.ProtocolManager
         {
             var order = msg.GetArgument<int>(0);
             var str = JsonConvert.SerializeObject(this[order]);
-            var re = MessageBuilder.Create(msg, (int)MsgStatus.OK, 1, str);
+            var re = MessageBuilder.Create(msg, (int)ErrorCode.OK, str);
             Send(re);
         }
         
@@ -126,7 +125,7 @@ namespace SOLRENEX.Welravik.Server.Services.ProtocolManager
             }
             CheckOrder(slot.Order);
 
-            Message re = MessageBuilder.Create(msg, (int)MsgStatus.OK);
+            Message re = MessageBuilder.Create(msg, (int)ErrorCode.OK);
             Send(re);
             Store(slot);
             TextData.SetModel(JsonConvert.SerializeObject(Data));

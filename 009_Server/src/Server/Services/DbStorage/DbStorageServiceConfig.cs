@@ -200,7 +200,7 @@ namespace SOLRENEX.Welravik.Server.Services.DbStorage
 
 		private DbConfig GetDbConfig()
 		{
-			return new DbConfig(Root.Document.Element("configuration").Element("dbAccess"));
+			return new DbConfig(Root.Parent.Element("dbAccess"));
 		}
 
 		private LogLevel ReadLevel()

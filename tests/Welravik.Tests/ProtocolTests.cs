@@ -1,0 +1,98 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+using Newtonsoft.Json.Linq;
+using SOLRENEX.ServiceModel;
+using SOLRENEX.ServiceModel.IO;
+using SOLRENEX.ServiceModel.MsgBus;
+using SOLRENEX.ServiceModel.MsgBus.Server;
+using SOLRENEX.Welravik.Protocol;
+using Xunit;
+
+namespace Welravik.Tests
+{
+	/// <summary>The bus side of a PoolService: keeps what the pool sends, hands client messages to the pool</summary>
+	public class ProtoBus : IChannel<Message>
+	{
+		public readonly List<Message> Sent = new List<Message>();
+		public readonly PoolService Pool;
+		public event MessageHandler<Message> OnMessage;
+		public event ModuleStatehandler OnState;
+		public string Name { get { return "bus"; } }
+		public ModuleState State { get { return ModuleState.READY; } }
+		public ITransport Transport { get { return null; } }
+
+		public ProtoBus() { Pool = new PoolService(this); }
+
+		public void Start() { }
+		public void Stop() { }
+		public void Send(Message message) { lock (Sent) Sent.Add(message); }
+		public Message Query(Message message) { return Query(message, TimeSpan.Zero); }
+		public Message Query(Message message, TimeSpan timeout)
+		{
+			OnMessage(message);
+			lock (Sent) return Sent.Last(m => m.SeqID == message.SeqID && m.Command == message.Command);
+		}
+
+		/// <summary>Sends a client query to a service of the pool and returns its reply</summary>
+		public Message Ask(Service service, int command, params object[] args)
+		{
+			return Query(MessageBuilder.CreateQuery(service.ID, 0, command, args));
+		}
+
+		/// <summary>The config element of the first service in a configure.xml text</summary>
+		public static XElement ServiceXml(string device)
+		{
+			return XDocument.Parse("<configuration>" + device + "</configuration>").Root.Element("device").Element("service");
+		}
+
+		public static string NewDir()
+		{
+			var dir = Path.Combine(Path.GetTempPath(), "welravik-tests", Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(dir);
+			return dir;
+		}
+	}
+
+	public class ProtocolTests
+	{
+		class Recorder : IPhaseVar
+		{
+			public readonly List<object> Values = new List<object>();
+			public void Set(object value) { Values.Add(value); }
+			public string GetName() { return "temp"; }
+		}
+
+		const string Protocol = @"{ ""description"": ""d"", ""repeat"": 1, ""logic"": """", ""sections"": [ { ""parts"": [ {
+			""group-name"": ""Temperature"", ""type"": ""temp"", ""union-tag"": ""t"", ""unit"": ""C"", ""vars"": [ ""temp"" ],
+			""phases"": [
+				{ ""type"": ""ramp"", ""start"": 0, ""end"": 10, ""duration"": ""00:00:10"", ""step"": ""00:00:05"" },
+				{ ""type"": ""const"", ""value"": 7, ""duration"": ""00:00:05"" } ] } ] } ] }";
+
+		[Fact]
+		public void ProtocolFromJsonGeneratesEventsAndFytFileRoundTrips()
+		{
+			var recorder = new Recorder();
+			var program = new PhaseProgram(new PhaseVars { { "temp", recorder } });
+			program.ReadFrom(JObject.Parse(Protocol));
+
+			var start = new DateTime(2024, 1, 1, 8, 0, 0);
+			var events = program[0].GetStepList(start, null).Cast<SettingEvent>().ToArray();
+			Assert.Equal(new[] { "0:0", "5:5", "10:10", "10:7", "15:7" },
+				events.Select(e => (e.time - start).TotalSeconds + ":" + e.value));
+			foreach (var e in events)
+				e.Execute();
+			Assert.Equal(new object[] { 0, 5, 10, 7, 7 }, recorder.Values);
+			Assert.Equal(TimeSpan.FromSeconds(15), program.GetDuration());
+
+			var file = Path.Combine(ProtoBus.NewDir(), "p.fyt");
+			new WelravikFile { Protocol = program.ToJSONString(), Description = "tomato" }.Save(file);
+			var loaded = new WelravikFile();
+			Assert.True(loaded.Load(file));
+			Assert.Equal("tomato", loaded.Description);
+			Assert.True(JToken.DeepEquals(JObject.Parse(program.ToJSONString()), JObject.Parse(loaded.Protocol)));
+		}
+	}
+}

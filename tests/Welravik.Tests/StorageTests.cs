@@ -1,0 +1,116 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using MySql.Data.MySqlClient;
+using Newtonsoft.Json;
+using SOLRENEX.ServiceModel.MsgBus;
+using SOLRENEX.ServiceModel.MsgBus.Server;
+using SOLRENEX.Utils.Loggers;
+using SOLRENEX.Welravik.Common;
+using SOLRENEX.Welravik.Server.Services.DbStorage;
+using SOLRENEX.Welravik.Server.Services.ProtocolManager;
+using Xunit;
+
+namespace Welravik.Tests
+{
+	public class StorageTests
+	{
+		static readonly string MysqlPort = Environment.GetEnvironmentVariable("WELRAVIK_MYSQL_PORT") ?? "13306";
+
+		[Fact]
+		public void ProtocolSlotsStoreReadAndSurviveRestart()
+		{
+			var dir = ProtoBus.NewDir();
+			var xml = ProtoBus.ServiceXml("<device name='t' port='1'><service type='protocol-storage' name='protocols'/></device>");
+			var bus = new ProtoBus();
+			var storage = new ProtocolStorage(bus.Pool, new ProtocolStorageConfig(xml), dir);
+			bus.Pool.Start();
+
+			var slot = new ProtocolSlot { Order = 3, Name = "tomato", Protocol = "{}", Description = "d" };
+			Assert.Equal(ErrorCode.OK, bus.Ask(storage, 500, JsonConvert.SerializeObject(slot)).Error);
+			var read = bus.Ask(storage, 501, 3);
+			Assert.Equal("tomato", JsonConvert.DeserializeObject<ProtocolSlot>((string)read.Payload[0]).Name);
+			bus.Pool.Stop();
+
+			var bus2 = new ProtoBus();
+			var storage2 = new ProtocolStorage(bus2.Pool, new ProtocolStorageConfig(xml), dir);
+			bus2.Pool.Start();
+			var slots = JsonConvert.DeserializeObject<ProtocolSlot[]>((string)bus2.Ask(storage2, 502).Payload[0]);
+			Assert.Equal(100, slots.Length);
+			Assert.Equal(new[] { "tomato", "{}", "d" }, new[] { slots[2].Name, slots[2].Protocol, slots[2].Description });
+			Assert.True(slots[3].IsEmpty);
+			Assert.NotEqual(ErrorCode.OK, bus2.Ask(storage2, 501, 101).Error);
+			bus2.Pool.Stop();
+		}
+
+		static MySqlConnection Db()
+		{
+			var conn = new MySqlConnection("Server=127.0.0.1;Port=" + MysqlPort + ";Database=welravik;Uid=welravik;Pwd=welravik");
+			conn.Open();
+			return conn;
+		}
+
+		static void Sql(string text)
+		{
+			using (var conn = Db())
+				new MySqlCommand(text, conn).ExecuteNonQuery();
+		}
+
+		static List<object[]> Rows(string text)
+		{
+			var rows = new List<object[]>();
+			using (var conn = Db())
+			using (var reader = new MySqlCommand(text, conn).ExecuteReader())
+				while (reader.Read())
+				{
+					var row = new object[reader.FieldCount];
+					reader.GetValues(row);
+					rows.Add(row);
+				}
+			return rows;
+		}
+
+		[Fact]
+		public void DbStorageWritesRowsPerPeriodAndOnChangeAndLogRowsAtItsLevel()
+		{
+			// climate and log come from sql/20_storage.sql; the fan column is missing and must be added
+			Sql("TRUNCATE TABLE climate; ALTER TABLE climate DROP COLUMN IF EXISTS fan; " +
+				"DROP TABLE IF EXISTS rh_change; CREATE TABLE rh_change (`date` DATETIME NOT NULL)");
+			var xml = ProtoBus.ServiceXml("<device name='t' port='1'><dbAccess><dbName>welravik</dbName>" +
+				"<dbAddress>127.0.0.1</dbAddress><dbPort>" + MysqlPort + "</dbPort><userName>welravik</userName>" +
+				"<password>welravik</password></dbAccess><service type='db-storage' name='db'>" +
+				"<table name='climate' period='00:00:00.3'><variables><from source='plc'>" +
+				"<var name='Temp' column='temperature' type='FLOAT' divide='10'/><var name='Fan' column='fan' type='FLOAT'/>" +
+				"</from></variables></table>" +
+				"<table name='rh_change' period='01:00:00' atchange='true'><variables>" +
+				"<var name='plc.Rh' column='humidity' type='FLOAT'/></variables></table>" +
+				"<logger level='warn' table='log'/></service></device>");
+			var bus = new ProtoBus();
+			var plc = new Service(bus.Pool, "plc");
+			var rh = new DoubleProp("Rh", 40);
+			plc.Insert(new IntProp("Temp", 215), true);
+			plc.Insert(new BoolProp("Fan", true), true);
+			plc.Insert(rh, true);
+			var db = new DbStorageService(bus.Pool, new DbStorageServiceConfig(xml), ProtoBus.NewDir());
+			bus.Pool.Start();
+
+			rh.Set(55.5);
+			rh.Set(60);
+			var mark = Guid.NewGuid().ToString("N");
+			var log = Logger.GetLogger("DbStorageTest");
+			log.Info("info " + mark);
+			log.Warn("warn " + mark);
+			Thread.Sleep(1000);
+			bus.Pool.Stop();
+
+			var climate = Rows("SELECT temperature, fan FROM climate");
+			Assert.InRange(climate.Count, 2, 4);
+			Assert.All(climate, r => Assert.Equal(new object[] { 21.5f, 1f }, r));
+			Assert.Equal(new object[] { 55.5f, 60f }, Rows("SELECT humidity FROM rh_change").Select(r => r[0]));
+			Assert.Equal(new[] { "WARN warn " + mark }, Rows("SELECT `level`, `text`, `from` FROM log WHERE `text` LIKE '%" + mark + "'")
+				.Select(r => r[0] + " " + r[1]));
+			Assert.False((bool)db.GetProperty("Fail").Get());
+		}
+	}
+}
