@@ -19,7 +19,7 @@ namespace Welravik.Tests
 		public readonly List<Message> Sent = new List<Message>();
 		public readonly PoolService Pool;
 		public event MessageHandler<Message> OnMessage;
-		public event ModuleStatehandler OnState;
+		public event ModuleStatehandler OnState { add { } remove { } }
 		public string Name { get { return "bus"; } }
 		public ModuleState State { get { return ModuleState.READY; } }
 		public ITransport Transport { get { return null; } }

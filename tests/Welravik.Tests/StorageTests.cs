@@ -51,10 +51,11 @@ namespace Welravik.Tests
 			return conn;
 		}
 
-		static void Sql(string text)
+		static void Sql(params string[] texts)
 		{
 			using (var conn = Db())
-				new MySqlCommand(text, conn).ExecuteNonQuery();
+				foreach (var text in texts)
+					new MySqlCommand(text, conn).ExecuteNonQuery();
 		}
 
 		static List<object[]> Rows(string text)
@@ -74,23 +75,23 @@ namespace Welravik.Tests
 		[Fact]
 		public void DbStorageWritesRowsPerPeriodAndOnChangeAndLogRowsAtItsLevel()
 		{
-			// climate and log come from sql/20_storage.sql; the fan column is missing and must be added
-			Sql("TRUNCATE TABLE climate; ALTER TABLE climate DROP COLUMN IF EXISTS fan; " +
-				"DROP TABLE IF EXISTS rh_change; CREATE TABLE rh_change (`date` DATETIME NOT NULL)");
+			// climate and log come from sql/20_storage.sql; the humidity column of the new table must be added
+			var change = "rh_" + Guid.NewGuid().ToString("N");
+			Sql("TRUNCATE TABLE climate", "CREATE TABLE " + change + " (`date` DATETIME NOT NULL)");
 			var xml = ProtoBus.ServiceXml("<device name='t' port='1'><dbAccess><dbName>welravik</dbName>" +
 				"<dbAddress>127.0.0.1</dbAddress><dbPort>" + MysqlPort + "</dbPort><userName>welravik</userName>" +
 				"<password>welravik</password></dbAccess><service type='db-storage' name='db'>" +
 				"<table name='climate' period='00:00:00.3'><variables><from source='plc'>" +
-				"<var name='Temp' column='temperature' type='FLOAT' divide='10'/><var name='Fan' column='fan' type='FLOAT'/>" +
+				"<var name='Temp' column='temperature' type='FLOAT' divide='10'/><var name='Lights' column='light' type='FLOAT'/>" +
 				"</from></variables></table>" +
-				"<table name='rh_change' period='01:00:00' atchange='true'><variables>" +
+				"<table name='" + change + "' period='01:00:00' atchange='true'><variables>" +
 				"<var name='plc.Rh' column='humidity' type='FLOAT'/></variables></table>" +
 				"<logger level='warn' table='log'/></service></device>");
 			var bus = new ProtoBus();
 			var plc = new Service(bus.Pool, "plc");
 			var rh = new DoubleProp("Rh", 40);
 			plc.Insert(new IntProp("Temp", 215), true);
-			plc.Insert(new BoolProp("Fan", true), true);
+			plc.Insert(new BoolProp("Lights", true), true);
 			plc.Insert(rh, true);
 			var db = new DbStorageService(bus.Pool, new DbStorageServiceConfig(xml), ProtoBus.NewDir());
 			bus.Pool.Start();
@@ -104,10 +105,11 @@ namespace Welravik.Tests
 			Thread.Sleep(1000);
 			bus.Pool.Stop();
 
-			var climate = Rows("SELECT temperature, fan FROM climate");
+			var climate = Rows("SELECT temperature, light FROM climate");
 			Assert.InRange(climate.Count, 2, 4);
 			Assert.All(climate, r => Assert.Equal(new object[] { 21.5f, 1f }, r));
-			Assert.Equal(new object[] { 55.5f, 60f }, Rows("SELECT humidity FROM rh_change").Select(r => r[0]));
+			Assert.Equal(new object[] { 55.5f, 60f }, Rows("SELECT humidity FROM " + change).Select(r => r[0]));
+			Sql("DROP TABLE " + change);
 			Assert.Equal(new[] { "WARN warn " + mark }, Rows("SELECT `level`, `text`, `from` FROM log WHERE `text` LIKE '%" + mark + "'")
 				.Select(r => r[0] + " " + r[1]));
 			Assert.False((bool)db.GetProperty("Fail").Get());

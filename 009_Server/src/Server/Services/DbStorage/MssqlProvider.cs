@@ -64,7 +64,8 @@ namespace SOLRENEX.Welravik.Server.Services.DbStorage
 			List<string> list = new List<string>();
 			using (DbConnection conn = CreateConnection())
 			{
-				var cmdStr = "SELECT COLUMN_NAME FROM information_schema.COLUMNS WHERE TABLE_NAME = @table and TABLE_SCHEMA = @schema";
+				// information_schema is utf8mb3 on MariaDB, a charset MySql.Data 6.9 cannot read
+				var cmdStr = "SELECT CONVERT(COLUMN_NAME USING utf8mb4) AS COLUMN_NAME FROM information_schema.COLUMNS WHERE TABLE_NAME = @table and TABLE_SCHEMA = @schema";
 
 				conn.Open();
 				var cmd = new MySqlCommand(cmdStr, (MySqlConnection)conn);
