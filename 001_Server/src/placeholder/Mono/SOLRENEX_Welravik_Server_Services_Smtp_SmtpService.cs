@@ -1,9 +1,11 @@
+using SOLRENEX.ServiceModel.MsgBus;
 using SOLRENEX.ServiceModel.MsgBus.Server;
 using SOLRENEX.Smtp;
 using System;
 using SOLRENEX.Utils.Loggers;
 using System.Net.Mail;
 using System.IO;
+using SOLRENEX.Welravik.Common;
 
 namespace SOLRENEX.Welravik.Server.Services.Smtp
 {
@@ -24,6 +26,7 @@ namespace SOLRENEX.Welravik.Server.Services.Smtp
             {
                 settings = value;
                 settings.Write(@"HKEY_CURRENT_USER\Software\SOLRENEX\Smtp");
+                smtp = new SOLRENEX.Smtp.Smtp(settings, data);
             }
         }
 
@@ -48,10 +51,10 @@ namespace SOLRENEX.Welravik.Server.Services.Smtp
         {
             switch (msg.Command)
             {
-                case SmtpCommands.SEND:
+                case MailCommand.SendEmail:
                     CmdSendEmail(msg);
                     break;
-                case SmtpCommands.ADD_EMAIL:
+                case MailCommand.AddEmail:
                     CmdAddEmail(msg);
                     break;
                 default:
