@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Xml.Linq;
 using Newtonsoft.Json.Linq;
 using SOLRENEX.ServiceModel;
@@ -9,6 +11,7 @@ using SOLRENEX.ServiceModel.IO;
 using SOLRENEX.ServiceModel.MsgBus;
 using SOLRENEX.ServiceModel.MsgBus.Server;
 using SOLRENEX.Welravik.Protocol;
+using SOLRENEX.Welravik.Server.Services.Fyto;
 using Xunit;
 
 namespace Welravik.Tests
@@ -93,6 +96,88 @@ namespace Welravik.Tests
 			Assert.True(loaded.Load(file));
 			Assert.Equal("tomato", loaded.Description);
 			Assert.True(JToken.DeepEquals(JObject.Parse(program.ToJSONString()), JObject.Parse(loaded.Protocol)));
+		}
+
+		/// <summary>A pool with a "plc" holding the TempTarget setpoint and the Fyto service built from its config</summary>
+		class Chamber
+		{
+			public readonly ProtoBus Bus = new ProtoBus();
+			public readonly IntProp Target = new IntProp("TempTarget", 0);
+			public readonly List<int> Values = new List<int>();
+			public readonly FytoService Fyto;
+
+			public Chamber(string dir)
+			{
+				new Service(Bus.Pool, "plc").Insert(Target, true);
+				Target.OnChange += p => { lock (Values) Values.Add(Target.Value); };
+				var xml = ProtoBus.ServiceXml("<device name='t' port='1'><service type='welravik' name='welravik'>" +
+					"<settings><run>true</run></settings><variables><from source='plc'>" +
+					"<var name='TempTarget' alias='temp'/></from></variables></service></device>");
+				Fyto = new FytoService(Bus.Pool, new FytoConfig(xml), dir);
+				Bus.Pool.Start();
+			}
+
+			public bool Busy { get { return (bool)Fyto.GetProperty("busy").Get(); } }
+
+			public Message Start(string protocol)
+			{
+				if (protocol != null)
+					Assert.Equal(ErrorCode.OK, Bus.Ask(Fyto, 9, "protocol", protocol).Error);
+				return Bus.Ask(Fyto, 200, DateTime.Now.ToString(CultureInfo.InvariantCulture));
+			}
+		}
+
+		static string TempProtocol(string phases)
+		{
+			return @"{ ""repeat"": 1, ""logic"": """", ""sections"": [ { ""parts"": [ { ""group-name"": ""T"", ""type"": ""temp"",
+				""union-tag"": ""t"", ""unit"": ""C"", ""vars"": [ ""temp"" ], ""phases"": [ " + phases + " ] } ] } ] }";
+		}
+
+		[Fact]
+		public void FytoRunsRampAndConstOnPoolPropertyStartsAgainAndStopsOn201()
+		{
+			var chamber = new Chamber(ProtoBus.NewDir());
+			var protocol = TempProtocol(@"{ ""type"": ""ramp"", ""start"": 10, ""end"": 20, ""duration"": ""00:00:02"", ""step"": ""00:00:01"" },
+				{ ""type"": ""const"", ""value"": 25, ""duration"": ""00:00:01"" }");
+
+			Assert.Equal(ErrorCode.OK, chamber.Start(protocol).Error);
+			Bus.WaitUntil(() => chamber.Busy);
+			Bus.WaitUntil(() => !chamber.Busy);
+			Assert.Equal(new[] { 10, 15, 20, 25 }, chamber.Values);
+
+			// a protocol that ended by itself starts again; 201 stops it
+			chamber.Target.Set(0);
+			Assert.Equal(ErrorCode.OK, chamber.Start(null).Error);
+			Bus.WaitUntil(() => chamber.Busy && chamber.Target.Value == 10);
+			Assert.Equal(ErrorCode.OK, chamber.Bus.Ask(chamber.Fyto, 201).Error);
+			Bus.WaitUntil(() => !chamber.Busy);
+			var stopped = chamber.Target.Value;
+			Thread.Sleep(1200);
+			Assert.Equal(stopped, chamber.Target.Value);
+			chamber.Bus.Pool.Stop();
+		}
+
+		[Fact]
+		public void FytoRestartedResumesTheRunningProtocolFromItsSavedState()
+		{
+			var dir = ProtoBus.NewDir();
+			var first = new Chamber(dir);
+			var protocol = TempProtocol(@"{ ""type"": ""const"", ""value"": 33, ""duration"": ""01:00:00"" }");
+			first.Start(protocol);
+			Bus.WaitUntil(() => first.Busy && first.Target.Value == 33);
+			first.Bus.Pool.Stop();
+
+			var second = new Chamber(dir);
+			Bus.WaitUntil(() => second.Busy && second.Target.Value == 33);
+			Assert.Equal(protocol, second.Fyto.GetProperty("protocol").Get());
+			second.Bus.Ask(second.Fyto, 201);
+			Bus.WaitUntil(() => !second.Busy);
+			second.Bus.Pool.Stop();
+
+			var third = new Chamber(dir);
+			Thread.Sleep(300);
+			Assert.False(third.Busy);
+			third.Bus.Pool.Stop();
 		}
 	}
 }

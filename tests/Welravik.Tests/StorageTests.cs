@@ -1,6 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Text;
 using System.Threading;
 using MySql.Data.MySqlClient;
 using Newtonsoft.Json;
@@ -9,6 +13,7 @@ using SOLRENEX.ServiceModel.MsgBus.Server;
 using SOLRENEX.Utils.Loggers;
 using SOLRENEX.Welravik.Common;
 using SOLRENEX.Welravik.Server.Services.DbStorage;
+using SOLRENEX.Welravik.Server.Services.DFStore;
 using SOLRENEX.Welravik.Server.Services.ProtocolManager;
 using Xunit;
 
@@ -113,6 +118,38 @@ namespace Welravik.Tests
 			Assert.Equal(new[] { "WARN warn " + mark }, Rows("SELECT `level`, `text`, `from` FROM log WHERE `text` LIKE '%" + mark + "'")
 				.Select(r => r[0] + " " + r[1]));
 			Assert.False((bool)db.GetProperty("Fail").Get());
+		}
+
+		[Fact]
+		public void DFStoreWritesTheDayFileUntilStopAndAnswers350WithItsBytes()
+		{
+			var dir = ProtoBus.NewDir();
+			var xml = ProtoBus.ServiceXml("<device name='t' port='1'><service type='df-store' name='dfstore'><variables>" +
+				"<from source='plc'><var name='Temp' column='T'/><var name='Rh'/></from></variables></service></device>");
+			var bus = new ProtoBus();
+			var plc = new Service(bus.Pool, "plc");
+			plc.Insert(new IntProp("Temp", 21), true);
+			plc.Insert(new IntProp("Rh", 40), true);
+			var store = new DFStoreService(bus.Pool, new DFStoreConfig(xml), dir);
+			bus.Pool.Start();
+			// the service writes a line every 60 s: run its timer faster
+			((System.Timers.Timer)typeof(DFStoreService).GetField("DataTimer", BindingFlags.NonPublic | BindingFlags.Instance)
+				.GetValue(store)).Interval = 100;
+
+			var file = Path.Combine(dir, "data", DateTime.Now.ToString("d.MM.yyyy", CultureInfo.InvariantCulture) + ".csv");
+			Bus.WaitUntil(() => File.Exists(file) && File.ReadAllLines(file).Length >= 3);
+			Assert.Equal(ErrorCode.INVALID_PARAM_TYPE, bus.Ask(store, 350, "no date").Error);
+			bus.Pool.Stop();
+			var bytes = File.ReadAllBytes(file);
+			Thread.Sleep(300);
+			Assert.Equal(bytes, File.ReadAllBytes(file));
+
+			var lines = Encoding.UTF8.GetString(bytes).TrimEnd().Split('\n').Select(l => l.TrimEnd('\r')).ToArray();
+			Assert.Equal("Date\tT\tRh", lines[0]);
+			Assert.All(lines.Skip(1), l => Assert.EndsWith("\t21\t40", l));
+			var query = MessageBuilder.CreateQuery(store.ID, 0, 350, DateTime.Now.ToString(CultureInfo.InvariantCulture));
+			store.Execute(query);
+			Assert.Equal(bytes, (byte[])bus.Sent.Last(m => m.SeqID == query.SeqID).Payload[0]);
 		}
 	}
 }
