@@ -21,6 +21,9 @@ namespace SOLRENEX.Welravik.Server.Services.Spectrometer
 
         public string CmdGetConst { get { return base.ReadValue<string>("getconst"); } }
 
+        // the SpectraPen fake instead of the spectrometer
+        public string Fake { get { return base.ReadAttributeDef<string>("fake", string.Empty); } }
+
         public SpectrumConfig(System.Xml.Linq.XElement root) : base(root)
         {
         }

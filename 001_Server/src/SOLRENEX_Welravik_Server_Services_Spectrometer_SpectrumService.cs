@@ -3,12 +3,13 @@ using System.Threading;
 using System.Threading.Tasks;
 
 using SOLRENEX.ServiceModel;
+using SOLRENEX.ServiceModel.MsgBus;
 using SOLRENEX.ServiceModel.MsgBus.Server;
 using SOLRENEX.Hardware;
-using SOLRENEX.Hardware.Ozone;
 using SOLRENEX.Utils;
 using SOLRENEX.Utils.Loggers;
 using SOLRENEX.Hardware.Pen.SpectraPen;
+using SOLRENEX.Hardware.Pen.SpectraPen.Fake;
 using SOLRENEX.Hardware.Pen;
 using SOLRENEX.Welravik.Common;
 using Newtonsoft.Json;
@@ -56,7 +57,10 @@ namespace SOLRENEX.Welravik.Server.Services.Spectrometer
 
             terminated = new ManualResetEvent(false);
 
-            channel = new SOLRENEX.Hardware.Pen.SpectraPen.SpectraPenChannel(new SOLRENEX.Hardware.Pen.SpectraPen.SpectraPenSerialDetector(PenDetector.ANY));
+            if (string.IsNullOrEmpty(cfg.Fake))
+                channel = new SOLRENEX.Hardware.Pen.SpectraPen.SpectraPenChannel(new SOLRENEX.Hardware.Pen.SpectraPen.SpectraPenSerialDetector(PenDetector.ANY));
+            else
+                channel = new SpectraPenChannel(new SpectraPenFakeDetector(path));
 
             channel.OnState += new ModuleStatehandler(Channel_OnState);
         }
@@ -65,7 +69,7 @@ namespace SOLRENEX.Welravik.Server.Services.Spectrometer
         {
             switch (state)
             {
-                case ModuleState.READY:
+                case ModuleState.Running:
                     lock (locker)
                     {
                         try
@@ -84,7 +88,7 @@ namespace SOLRENEX.Welravik.Server.Services.Spectrometer
                         }
                     }
                     break;
-                case ModuleState.ERROR:
+                case ModuleState.Failed:
                     hwpresent.SetModel(false);
                     break;
             }
@@ -101,7 +105,7 @@ namespace SOLRENEX.Welravik.Server.Services.Spectrometer
                         {
                             try
                             {
-                                if (channel.State != ModuleState.READY)
+                                if (channel.State != ModuleState.Running)
                                     continue;
 
                                 Spectrum data=null;
@@ -144,7 +148,7 @@ namespace SOLRENEX.Welravik.Server.Services.Spectrometer
             terminated.Set();
 
             channel.Stop();
-            channel.WaitForState(ModuleState.FAULTED);
+            channel.WaitForState(ModuleState.Stopped);
             if (measureTask != null)
                 Task.WaitAll(measureTask);
 

@@ -172,6 +172,10 @@ namespace SOLRENEX.Welravik.Server
             pages[i].Add("Report", smtpReportControl);
             smtpReportControl.Attach(ReportService); 
           }
+
+          var plcService = servers[i].TryGetService<Services.PLC.PlcService>();
+          if (plcService != null)
+            pages[i].Add("Fake PLC", ((SOLRENEX.Hardware.PLC.Fake.FakeIO)plcService.plc).CreateControls());
         }
       }
       catch (Exception e)

@@ -63,9 +63,8 @@ namespace SOLRENEX.Welravik.Server.Services.PLC.Fake
 
         void Simulate()
         {
-            while (true)
+            while (!stopped.WaitOne(100))
             {
-                Thread.Sleep(100);
                 simulateUnits(temperature.Value, F1_T_Actual);
                 simulateUnits(temperature.Value, F2_T_Actual);
                 simulateUnits(humidity.Value, F1_Rh_Actual);

@@ -1,10 +1,8 @@
-using SOLRENEX.Welravik.Server.Services.PLC.Util;
 using SOLRENEX.Utils;
 using SOLRENEX.Hardware.PLC.Fake;
 using SOLRENEX.Welravik.Server.Services.PLC.Fake.UserControls;
 using System.Collections.Generic;
 using SOLRENEX.Hardware.PLC;
-using SOLRENEX.Core.Log;
 using System;
 using System.Threading;
 using System.IO;
@@ -20,7 +18,7 @@ namespace SOLRENEX.Welravik.Server.Services.PLC.Fake
     /// </summary>
     public class ConfigFile : ValueConfig
     {
-        private const string DEFAULT_PATH_PREFIX   = @"C:\Temp\";
+        private static readonly string DEFAULT_PATH_PREFIX = App.DataPath;
         private const string DEFAULT_PATH_POSTFIX  = ".config";
         ///Path of the config file
         private readonly string filePath;
@@ -87,6 +85,8 @@ namespace SOLRENEX.Welravik.Server.Services.PLC.Fake
           new Dictionary<string, object>();
 
         protected FakeIO io;
+
+        protected ManualResetEvent stopped = new ManualResetEvent(false);
 
         /// <summary>
         /// Overloaded constructor
@@ -159,6 +159,7 @@ namespace SOLRENEX.Welravik.Server.Services.PLC.Fake
         public override void Terminate()
         {
             state.Write();
+            stopped.Set();
         }
 
         /// <summary>
@@ -243,12 +244,11 @@ namespace SOLRENEX.Welravik.Server.Services.PLC.Fake
                 return;
             Task.Factory.StartNew(() =>
             {
-                while (true)
+                while (!stopped.WaitOne(100))
                 {
                     simulateUnit(tActuals, tSets);
                     simulateUnit(rhActuals, rhSets);
                     simulateUnit(co2Actuals, co2Sets);
-                    Thread.Sleep(100);
                 }
             }, TaskCreationOptions.LongRunning);
         }

@@ -8,7 +8,6 @@ using System.Xml.Serialization;
 using System.Data.SqlServerCe;
 using System.Data.Linq;
 using System.Data.Linq.Mapping;
-using SOLRENEX.Utils.Linq;
 using SOLRENEX.Utils;
 using SOLRENEX.Welravik.Common;
 using SOLRENEX.Utils.Loggers;
@@ -16,6 +15,7 @@ using SOLRENEX.ServiceModel.IO.Serial;
 using SOLRENEX.Welravik.Protocol;
 using SOLRENEX.ServiceModel.IO;
 using SOLRENEX.Hardware.Gsm;
+using SOLRENEX.Hardware.Gsm.Fake;
 using System.IO;
 using SOLRENEX.Welravik.ClientServices;
 
@@ -43,7 +43,7 @@ namespace SOLRENEX.Welravik.Server.Services.Gsm
         public FileDbPhoneList(string path)
         {
             this.s = new XmlSerializer(this.phones.GetType());  
-            this.path = string.Format(@"{0}\phone.xml", path); 
+            this.path = Path.Combine(path, "phone.xml"); 
             this.LoadNumbers();
         }
 
@@ -256,6 +256,10 @@ namespace SOLRENEX.Welravik.Server.Services.Gsm
         /// </summary>
         public string Port { get { return this.ReadAttribute<string>("port"); } }
         /// <summary>
+        /// Atribut "fake": misto modemu na portu fake modem
+        /// </summary>
+        public string Fake { get { return this.ReadAttributeDef<string>("fake", string.Empty); } }
+        /// <summary>
         /// Konstruktor
         /// </summary>
         /// <param name="root"></param>
@@ -291,6 +295,7 @@ namespace SOLRENEX.Welravik.Server.Services.Gsm
     /// <summary>
     /// Reprezentuje GSM modem.
     /// </summary>
+    [XConfig(typeof(GsmConfig))]
     public class GsmService : Service, Hardware.Gsm.IGsm, IPhoneList
     {
         public static readonly ILogger logger = Logger.GetLogger(typeof(GsmService));
@@ -344,6 +349,10 @@ namespace SOLRENEX.Welravik.Server.Services.Gsm
                 proxy.Proxy.Ready.OnChange += ((p) => this.Ready.SetModel((bool)(p.Get())));
                 this.gsm = proxy;    
             }
+            else if (!string.IsNullOrEmpty(cfg.Fake))
+            {
+                this.gsm = new GsmChannel(new GsmFakeTransport());
+            }
             else
             {
                 this.gsm = new GsmChannel(new SerialTransport(cfg.Port, 115200));
@@ -358,10 +367,22 @@ namespace SOLRENEX.Welravik.Server.Services.Gsm
         {
             switch (pck.Command)
             {
-                case 402:
+                case GsmCommand.SendSMS:
                     CmdSendSMS(pck);
                     break;
-                case 407:
+                case GsmCommand.AddPhone:
+                    CmdAddPhone(pck);
+                    break;
+                case GsmCommand.RemovePhone:
+                    CmdRemovePhone(pck);
+                    break;
+                case GsmCommand.GetNumbers:
+                    CmdGetNumbers(pck);
+                    break;
+                case GsmCommand.SendMultiSMS:
+                    CmdSendMultiSMS(pck);
+                    break;
+                case GsmCommand.TestPresent:
                     CmdTestPresent(pck);
                     break;
                 default:
@@ -388,6 +409,10 @@ namespace SOLRENEX.Welravik.Server.Services.Gsm
             lock (this.locker)
             {
                 this.data.AddPhone(phone,description); 
+                if (this.OnPhonesChange != null)
+                {
+                    this.OnPhonesChange(this, null); 
+                }
             }
         }
         /// <summary>
@@ -485,6 +510,56 @@ namespace SOLRENEX.Welravik.Server.Services.Gsm
             try
             {
                 this.SendSMS(no, subject, body);
+                ack = msg.Create(1); 
+            }
+            catch (Exception ex)
+            {
+                ack = msg.Create(0, ex.Message); 
+            }
+            this.Send(ack);
+        }
+        /// <summary>
+        /// Prijem paketu AddPhone
+        /// </summary>
+        /// <param name="msg">GSM protokol</param>
+        void CmdAddPhone(Message msg)
+        {
+            this.AddPhone(msg.GetArgument<string>(0), msg.GetArgument<string>(1));
+            this.Send(msg.Create(1));
+        }
+        /// <summary>
+        /// Prijem paketu RemovePhone
+        /// </summary>
+        /// <param name="msg">GSM protokol</param>
+        void CmdRemovePhone(Message msg)
+        {
+            this.RemovePhone(msg.GetArgument<string>(0));
+            this.Send(msg.Create(1));
+        }
+        /// <summary>
+        /// Prijem paketu GetNumbers: cisla jsou parametry odpovedi
+        /// </summary>
+        /// <param name="msg">GSM protokol</param>
+        void CmdGetNumbers(Message msg)
+        {
+            this.Send(msg.Create(1, this.GetNumbers().Cast<object>().ToArray()));
+        }
+        /// <summary>
+        /// Prijem paketu SendMultiSMS: SMS na vsechna cisla ze seznamu
+        /// </summary>
+        /// <param name="msg">GSM protokol</param>
+        void CmdSendMultiSMS(Message msg)
+        {
+            Message ack;
+            string subject = msg.GetArgument<string>(0);
+            string body = msg.GetArgument<string>(1);
+
+            try
+            {
+                foreach (string no in this.GetNumbers())
+                {
+                    this.SendSMS(no, subject, body);
+                }
                 ack = msg.Create(1); 
             }
             catch (Exception ex)

@@ -1,5 +1,4 @@
 using System;
-using SOLRENEX.Welravik.Server.Services.Log;
 using SOLRENEX.Hardware.PLC;
 using SOLRENEX.ServiceModel.MsgBus.Server;
 using DateTime = System.DateTime;

@@ -2,10 +2,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using SOLRENEX.Welravik.Server.Services.PLC.Fake.UserControls;
-using SOLRENEX.Welravik.Server.Services.PLC.Util;
 using SOLRENEX.Hardware.PLC.Fake;
-using SOLRENEX.Hardware.PLC.Exceptions;
-using SOLRENEX.Core.Log;
 using SOLRENEX.Utils;
 
 namespace SOLRENEX.Welravik.Server.Services.PLC.Fake {

@@ -79,7 +79,7 @@ namespace SOLRENEX.Welravik.Server.Services.Byte7
         {
             try
             {
-                double v = (double)value;
+                double v = System.Convert.ToDouble(value);
                 int val = (int)Math.Round(v * this.divide);
                 Command cmd = new Command(SOLRENEX.Hardware.Byte7.AddressType.Plc, this.address, this.opcode, val, false);
                 this.channel.Send(cmd);

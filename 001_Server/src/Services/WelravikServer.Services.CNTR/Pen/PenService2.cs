@@ -1,4 +1,5 @@
 using SOLRENEX.Hardware.Pen.FluorPen;
+using SOLRENEX.Hardware.Pen.FluorPen.Fake;
 using SOLRENEX.ServiceModel;
 using SOLRENEX.ServiceModel.MsgBus.Server;
 using SOLRENEX.Utils;
@@ -62,7 +63,10 @@ namespace SOLRENEX.Welravik.Server.Services.Pen
             var ftSec = cfg.FtPeriod;
             var qySec = cfg.QyPeriod;
 
-            channel = new SOLRENEX.Hardware.Pen.FluorPen.FluorPenChannel(new FluorPenSerialDetector());
+            if (string.IsNullOrEmpty(cfg.Fake))
+                channel = new SOLRENEX.Hardware.Pen.FluorPen.FluorPenChannel(new FluorPenSerialDetector());
+            else
+                channel = new SOLRENEX.Hardware.Pen.FluorPen.FluorPenChannel(new FluorPenFakeDetector(path));
 
             ft_timer = new System.Timers.Timer();
             qy_timer = new System.Timers.Timer();
@@ -185,7 +189,7 @@ namespace SOLRENEX.Welravik.Server.Services.Pen
         {
             switch (state)
             {
-                case ModuleState.Initialized:
+                case ModuleState.Running:
                     hwState.SetModel(STATE.Ready);
                     hwpresent.SetModel(true);
                     fail.SetModel(false);
@@ -198,7 +202,7 @@ namespace SOLRENEX.Welravik.Server.Services.Pen
 
                     break;
 
-                case ModuleState.Error:
+                case ModuleState.Failed:
                     hwState.SetModel(STATE.Disconnected);
                     hwpresent.SetModel(false);
                     fail.SetModel(true);
@@ -240,17 +244,17 @@ namespace SOLRENEX.Welravik.Server.Services.Pen
             this.channel.Send(cmd);
         }
         #endregion 测量参数更改
+    }
 
-        /// <summary>
-        /// 设备状态
-        /// </summary>
-        private static class STATE
-        {
-            public const int Ready = 0;
-            public const int Fail = 1;
-            public const int Disconnected = 2;
-            public const int Ft = 3;
-            public const int Qy = 4;
-        }
+    /// <summary>
+    /// 设备状态
+    /// </summary>
+    static class STATE
+    {
+        public const int Ready = 0;
+        public const int Fail = 1;
+        public const int Disconnected = 2;
+        public const int Ft = 3;
+        public const int Qy = 4;
     }
 }

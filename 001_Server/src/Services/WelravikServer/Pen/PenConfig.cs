@@ -38,6 +38,12 @@ namespace SOLRENEX.Welravik.Server.Services.Pen
             set { local.SaturationIntensity = value; }
         }
 
+        // the FluorPen fake instead of the pen on a serial port
+        public string Fake
+        {
+            get { return ReadAttributeDef<string>("fake", string.Empty); }
+        }
+
         private XLocal local;
 
         public PenConfig(XElement root)

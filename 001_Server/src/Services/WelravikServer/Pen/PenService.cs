@@ -245,4 +245,13 @@ namespace SOLRENEX.Welravik.Server.Services.Pen
         }
         #endregion 保存配置
     }
+
+    /// <summary>
+    /// Commands written to plc.Pen_Cmd: the measurement the PLC makes the pen take (the STATE it shows meanwhile)
+    /// </summary>
+    static class COMMAND
+    {
+        public const int FT = STATE.Ft;
+        public const int QY = STATE.Qy;
+    }
 }

@@ -10,5 +10,10 @@ namespace SOLRENEX.ServiceModel.MsgBus
 			if (index < 0 || index >= message.Payload.Length) throw new IndexOutOfRangeException("Param: index out of range");
 			return (T)message.Payload[index];
 		}
+
+		public static Message Create(this Message message, int error, params object[] args)
+		{
+			return MessageBuilder.Create(message, error, args);
+		}
 	}
 }

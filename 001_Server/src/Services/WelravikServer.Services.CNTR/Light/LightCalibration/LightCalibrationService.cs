@@ -36,6 +36,8 @@ namespace SOLRENEX.Welravik.Server.Services.LightCalibration
                 .Where(e => e.variable is ICalibratedLight)
                 .Select(e => e.variable as ICalibratedLight)
                 .ToList();
+
+            Ready.SetModel(true);
         }
     }
 }

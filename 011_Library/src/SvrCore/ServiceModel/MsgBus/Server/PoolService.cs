@@ -61,6 +61,11 @@ namespace SOLRENEX.ServiceModel.MsgBus.Server
             all.Insert(prop, prop.Name, visible);
         }
 
+        public void Insert(Property prop)
+        {
+            Insert(prop, true);
+        }
+
         public virtual Property GetProperty(string name)
         {
             return all.Get(name);

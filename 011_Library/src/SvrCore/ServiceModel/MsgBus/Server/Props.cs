@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 namespace SOLRENEX.ServiceModel.MsgBus.Server
 {
@@ -110,6 +111,26 @@ namespace SOLRENEX.ServiceModel.MsgBus.Server
     {
         public TextProp(string name, string init) : base(name, init)
         {
+        }
+    }
+
+    /// <summary>
+    /// Value with the time it was last set, published as its sub-property "date"
+    /// </summary>
+    public class DateProp<T> : Prop<T>
+    {
+        public TextProp Date { get; private set; }
+
+        public DateProp(string name, T init) : base(name, init)
+        {
+            Date = new TextProp("date", string.Empty);
+            Date.Parent = this;
+        }
+
+        public override void SetModel(T value)
+        {
+            Date.SetModel(DateTime.Now.ToString(CultureInfo.InvariantCulture));
+            base.SetModel(value);
         }
     }
 }

@@ -1,7 +1,7 @@
-using SOLRENEX.Welravik.Server.Services.MSBus;
 
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 using SOLRENEX.ServiceModel.MsgBus.Server;
 using SOLRENEX.Hardware.Byte7;
@@ -210,7 +210,11 @@ namespace SOLRENEX.Welravik.Server.Services.Byte7
             var baud = cfg.Baudrate;
             var port = cfg.Port;
 
-            var det = new SOLRENEX.Hardware.Byte7.Byte7SerialDetector(port, baud);
+            SOLRENEX.Hardware.Common.IDetector<Command> det;
+            if (string.IsNullOrEmpty(cfg.FakeType))
+                det = new SOLRENEX.Hardware.Byte7.Byte7SerialDetector(port, baud);
+            else
+                det = new Byte7FakeDetector(cfg.Variables.Where(v => v.Type == "light").Select(v => v.Address).ToArray());
 
             channel = new Byte7Device(det);
 
@@ -274,6 +278,7 @@ namespace SOLRENEX.Welravik.Server.Services.Byte7
                             }
                         }
                     }
+                    System.Threading.Thread.Sleep(100);
                 }
             }, TaskCreationOptions.LongRunning);
         }

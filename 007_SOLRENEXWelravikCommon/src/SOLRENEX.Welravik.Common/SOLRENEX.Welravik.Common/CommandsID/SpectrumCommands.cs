@@ -1,0 +1,7 @@
+namespace SOLRENEX.Welravik.Common
+{
+    public static class SpectrumCommands
+    {
+        public const int GET_VALUE = 700;
+    }
+}

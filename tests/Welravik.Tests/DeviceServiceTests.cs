@@ -1,0 +1,231 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Xml.Linq;
+using Newtonsoft.Json.Linq;
+using SOLRENEX.Hardware.PLC.Fake;
+using SOLRENEX.ServiceModel;
+using SOLRENEX.ServiceModel.IO;
+using SOLRENEX.ServiceModel.MsgBus;
+using SOLRENEX.ServiceModel.MsgBus.Server;
+using SOLRENEX.Utils;
+using SOLRENEX.Welravik.Server.Services.Gsm;
+using SOLRENEX.Welravik.Server.Services.PLC;
+using Xunit;
+using Byte7Command = SOLRENEX.Hardware.Byte7.Command;
+
+namespace Welravik.Tests
+{
+	public class DeviceServiceTests
+	{
+		/// <summary>The bus of a pool: hands it the queries and keeps what it sends (replies and property changes)</summary>
+		class Bus : SOLRENEX.ServiceModel.Module, IChannel<Message>
+		{
+			readonly List<Message> sent = new List<Message>();
+			public event MessageHandler<Message> OnMessage;
+			public ITransport Transport { get { return null; } }
+
+			public void Send(Message message) { lock (sent) sent.Add(message); }
+			public Message Query(Message message) { return Query(message, TimeSpan.Zero); }
+
+			public Message Query(Message message, TimeSpan timeout)
+			{
+				OnMessage(message);
+				lock (sent) return sent.Last(m => m.SeqID == message.SeqID);
+			}
+
+			public Message Set(IService service, string name, object value)
+			{
+				return Query(MessageBuilder.CreateQuery(service.ID, 0, 3, name, value));
+			}
+
+			/// <summary>The last value the service published for the property</summary>
+			public object Published(string name)
+			{
+				lock (sent)
+					return sent.LastOrDefault(m => m.Command == 7 && m.Payload.Length == 2 && (string)m.Payload[0] == name)?.Payload[1];
+			}
+		}
+
+		static void Until(Func<bool> condition)
+		{
+			for (int i = 0; i < 200 && !condition(); i++)
+				Thread.Sleep(50);
+			Assert.True(condition());
+		}
+
+		/// <summary>The service of a config section, made as WelravikServer makes it: by classid or TypeID, with the config type of its [XConfig] or constructor</summary>
+		static Service Create(PoolService pool, string section, string path)
+		{
+			var xservice = XElement.Parse("<device name='test'>" + section + "</device>").Elements().First();
+			var id = new ServiceConfig(xservice).TypeName;
+			var assembly = typeof(PlcService).Assembly;
+			var type = assembly.GetType(id) ?? assembly.GetTypes().First(t =>
+				(t.GetField("TypeID", BindingFlags.Public | BindingFlags.Static | BindingFlags.DeclaredOnly)?.GetValue(null) as string) == id);
+			var ctor = type.GetConstructors().First(c => c.GetParameters().Length == 3);
+			var attr = type.GetCustomAttribute<XConfigAttribute>();
+			var cfg = Activator.CreateInstance(attr != null ? attr.ConfigType : ctor.GetParameters()[1].ParameterType, xservice);
+			return (Service)ctor.Invoke(new object[] { pool, cfg, path });
+		}
+
+		const string PlcSection = @"
+			<service name='plc' classid='SOLRENEX.Welravik.Server.Services.PLC.PlcCreator' fake='SOLRENEX.Welravik.Server.Services.PLC.Fake.FakePLC'>
+				<plc address='127.0.0.1' port='9600'/>
+				<pc address='127.0.0.1'/>
+				<variables>
+					<plcint name='t_set' addr='11' mode='rw'/>
+					<plcint name='rh_actual' addr='12' mode='r'/>
+					<plcdouble name='rh' var='rh_actual' divide='10'/>
+					<plcbool name='standby' addr='30.0' mode='rw'/>
+					<plcbool name='door' addr='30.1' mode='r'/>
+					<light name='light1' addr='20' min='0' max='1000' mode='rw'/>
+					<cal-light name='light2' addr='21' min='0' max='1000' mode='rw'/>
+				</variables>
+			</service>";
+
+		/// <summary>The PLC service of the section (PlcCreator's one PLC is shared by every server, so each test makes its own)</summary>
+		static PlcService NewPlc(PoolService pool)
+		{
+			var xservice = XElement.Parse("<device name='test'>" + PlcSection + "</device>").Elements().First();
+			return new PlcService(pool, new PlcConfig(xservice), AuthTests.NewFolder());
+		}
+
+		[Fact]
+		public void PlcVariablesSetOverTheBusReachTheFakeAndItsValuesArePublished()
+		{
+			var bus = new Bus();
+			var pool = new PoolService(bus);
+			var plc = NewPlc(pool);
+			var fake = (FakeIO)plc.plc;
+			pool.Start();
+
+			Assert.Equal(ErrorCode.OK, bus.Set(plc, "t_set", 250).Error);
+			Assert.Equal(250, fake[11]);
+			Assert.Equal(ErrorCode.OK, bus.Set(plc, "standby", true).Error);
+			Assert.True(fake[30, 0]);
+			Assert.Equal(ErrorCode.OK, bus.Set(plc, "light1", 50.0).Error);
+			Assert.Equal(500, fake[20]);
+
+			fake[12] = 555;
+			Until(() => 55.5.Equals(bus.Published("rh")));
+			Assert.Equal(555, bus.Published("rh_actual"));
+			fake[20] = 250;
+			Until(() => 25.0.Equals(bus.Published("light1percent")));
+			pool.Stop();
+		}
+
+		[Fact]
+		public void PlcRefusesToWriteReadOnlyVariables()
+		{
+			var bus = new Bus();
+			var pool = new PoolService(bus);
+			var plc = NewPlc(pool);
+			pool.Start();
+
+			Assert.Equal(ErrorCode.INVALID_PROPERTY_NAME, bus.Set(plc, "door", true).Error);
+			Assert.Equal(ErrorCode.INVALID_PROPERTY_NAME, bus.Set(plc, "rh", 1.0).Error);
+			Assert.False(((FakeIO)plc.plc)[30, 1]);
+			Assert.Equal(0, ((FakeIO)plc.plc)[12]);
+			pool.Stop();
+		}
+
+		[Fact]
+		public void SmsGoesToTheFakeModemAndThePhoneListIsKept()
+		{
+			const string section = "<service name='gsm' classid='SOLRENEX.Welravik.Server.Services.Gsm.GsmService' port='COM1' fake='SOLRENEX.Hardware.Gsm.Fake.GsmFakeTransport'/>";
+			var path = AuthTests.NewFolder();
+			var bus = new Bus();
+			var pool = new PoolService(bus);
+			var gsm = (GsmService)Create(pool, section, path);
+			int changes = 0;
+			gsm.OnPhonesChange += (sender, e) => changes++;
+			pool.Start();
+
+			Assert.Equal(ErrorCode.OK, bus.Query(MessageBuilder.CreateQuery(gsm.ID, 0, 407)).Error);
+			Assert.Equal(ErrorCode.OK, bus.Query(MessageBuilder.CreateQuery(gsm.ID, 0, 402, "123456789", "alarm", "door open")).Error);
+			// the fake modem takes 9 digits only: its refusal comes back
+			Assert.Equal(ErrorCode.UNKNOWN, bus.Query(MessageBuilder.CreateQuery(gsm.ID, 0, 402, "+420 123 456 789", "alarm", "door open")).Error);
+
+			Assert.Equal(ErrorCode.OK, bus.Query(MessageBuilder.CreateQuery(gsm.ID, 0, 403, "123456789", "alice")).Error);
+			Assert.Equal(ErrorCode.OK, bus.Query(MessageBuilder.CreateQuery(gsm.ID, 0, 403, "987654321", "bob")).Error);
+			Assert.Equal(ErrorCode.OK, bus.Query(MessageBuilder.CreateQuery(gsm.ID, 0, 404, "987654321")).Error);
+			Assert.Equal(3, changes);
+			Assert.Equal(new object[] { "123456789" }, bus.Query(MessageBuilder.CreateQuery(gsm.ID, 0, 405)).Payload);
+			Assert.Equal(ErrorCode.OK, bus.Query(MessageBuilder.CreateQuery(gsm.ID, 0, 406, "alarm", "to all")).Error);
+			pool.Stop();
+
+			Assert.Equal(new[] { "123456789" }, ((GsmService)Create(new PoolService(new Bus()), section, path)).GetNumbers());
+		}
+
+		[Fact]
+		public void SpectrumIsTakenEveryPeriodAndOnDemand()
+		{
+			var bus = new Bus();
+			var pool = new PoolService(bus);
+			var spectrum = Create(pool, @"
+				<service name='spectrum' classid='SOLRENEX.Welravik.Server.Services.Spectrometer.SpectrumService' fake='SOLRENEX.Hardware.Pen.SpectraPen.Fake.SpectraPenFakeDetector'>
+					<port>ANY</port><period>00:00:00.2</period><take>RC2</take><setitime>RC4</setitime><getitime>RC3</getitime><getconst>RC5</getconst>
+				</service>", AuthTests.NewFolder());
+			pool.Start();
+
+			Until(() => bus.Published("data") != null);
+			Assert.Equal(true, bus.Published("hwpresent"));
+			Assert.Equal(256, JObject.Parse((string)bus.Published("data"))["Data"].Count());
+
+			var reply = bus.Query(MessageBuilder.CreateQuery(spectrum.ID, 0, 700, "data"));
+			Assert.Equal(ErrorCode.OK, reply.Error);
+			Assert.Equal(256, JObject.Parse((string)reply.Payload[1])["Data"].Count());
+			pool.Stop();
+			Assert.Equal(ModuleState.STOPPED, spectrum.State);
+		}
+
+		[Fact]
+		public void FluorPenFtIsMeasuredOnItsPeriod()
+		{
+			var bus = new Bus();
+			var pool = new PoolService(bus);
+			Create(pool, @"
+				<service name='fluorpen' type='fluorpen2' fake='SOLRENEX.Hardware.Pen.FluorPen.Fake.FluorPenFakeDetector'>
+					<Auto_Run>true</Auto_Run><Ft_Period>1</Ft_Period><Measuring_Intensity>10</Measuring_Intensity>
+					<Qy_Period>3600</Qy_Period><Saturation_Intensity>50</Saturation_Intensity>
+				</service>", AuthTests.NewFolder());
+			pool.Start();
+
+			Until(() => bus.Published("Ft") != null);
+			Assert.InRange((int)bus.Published("Ft"), 0, 2000);
+			Assert.NotNull(bus.Published("Ftdate"));
+			Assert.Equal(true, bus.Published("ready"));
+			pool.Stop();
+		}
+
+		[Fact]
+		public void Byte7LightAndSetterSetOverTheBusReachTheFakeBoards()
+		{
+			var bus = new Bus();
+			var pool = new PoolService(bus);
+			var byte7 = Create(pool, @"
+				<service name='byte7' type='byte7' fake='SOLRENEX.Hardware.Byte7.Byte7FakeTransport'>
+					<port>COM2</port><address>1</address><baudrate>28800</baudrate>
+					<variables>
+						<var type='light' name='led1' address='1' channel='0' caption='LED 1'/>
+						<var type='probe' name='temperature' address='2' opcode='0A' period='00:00:05' divide='10' caption='T'/>
+						<var type='setter' name='fan' address='2' opcode='0A' period='00:00:05' divide='10' caption='Fan'/>
+					</variables>
+				</service>", AuthTests.NewFolder());
+			pool.Start();
+
+			Until(() => bus.Set(byte7, "fan", 23).Error == ErrorCode.OK);
+			Until(() => 23.0.Equals(bus.Published("temperature")));
+
+			Assert.Equal(ErrorCode.OK, bus.Set(byte7, "led1", 50.0).Error);
+			var device = (IChannel<Byte7Command>)byte7.GetType().GetField("channel", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(byte7);
+			var readBack = new SOLRENEX.Hardware.Byte7.Light(device, 1, 0, "led1", "LED 1", 0, 1022, 10.0);
+			readBack.ReadValue();
+			Assert.True(readBack.State.Value);
+			Assert.Equal(50.0, readBack.Percent.Value, 0);
+			pool.Stop();
+		}
+	}
+}
