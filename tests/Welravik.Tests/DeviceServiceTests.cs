@@ -201,6 +201,34 @@ namespace Welravik.Tests
 		}
 
 		[Fact]
+		public void FluorPenOfThePlcPublishesFtWhenThePlcFlagsANewOne()
+		{
+			var bus = new Bus();
+			var pool = new PoolService(bus);
+			var xplc = XElement.Parse(@"<device name='test'><service name='plc' fake='SOLRENEX.Welravik.Server.Services.PLC.Fake.FakePLC'><variables>
+				<plcint name='Pen_State' addr='60' mode='r'/><plcint name='Pen_Cmd' addr='61' mode='rw'/>
+				<plcint name='Set_Measuring_Intensity' addr='62' mode='rw'/><plcint name='Set_Saturation_Intensity' addr='63' mode='rw'/>
+				<plcint name='Ft_Actual' addr='64' mode='r'/><plcint name='Qy_Actual' addr='65' mode='r'/>
+				<plcbool name='Ft_New' addr='66.0' mode='rw'/><plcbool name='Qy_New' addr='66.1' mode='rw'/>
+			</variables></service></device>").Elements().First();
+			var fake = (FakeIO)new PlcService(pool, new PlcConfig(xplc), AuthTests.NewFolder()).plc;
+			Create(pool, @"
+				<service name='pen' classid='SOLRENEX.Welravik.Server.Services.Pen.PenService'>
+					<Auto_Run>false</Auto_Run><Ft_Period>600</Ft_Period><Measuring_Intensity>20</Measuring_Intensity>
+					<Qy_Period>3600</Qy_Period><Saturation_Intensity>60</Saturation_Intensity>
+				</service>", AuthTests.NewFolder());
+			pool.Start();
+			Assert.Equal(20, fake[62]);
+
+			fake[60] = 3;
+			fake[64] = 1234;
+			fake[66, 0] = true;
+			Until(() => 1234.Equals(bus.Published("Ft")));
+			Assert.False(fake[66, 0]);
+			Assert.Equal(true, bus.Published("busy"));
+		}
+
+		[Fact]
 		public void Byte7LightAndSetterSetOverTheBusReachTheFakeBoards()
 		{
 			var bus = new Bus();

@@ -7,6 +7,7 @@ using System.Timers;
 
 namespace SOLRENEX.Welravik.Server.Services.Pen
 {
+    [XConfig(typeof(PenConfig))]
     public class PenService : Service
     {
         private BoolProp Ready = new BoolProp("ready", false);
