@@ -5,6 +5,7 @@ using System.Reflection;
 using System.Threading;
 using System.Xml.Linq;
 using Newtonsoft.Json.Linq;
+using SOLRENEX.Hardware.Common;
 using SOLRENEX.Hardware.PLC.Fake;
 using SOLRENEX.ServiceModel;
 using SOLRENEX.ServiceModel.IO;
@@ -12,6 +13,7 @@ using SOLRENEX.ServiceModel.MsgBus;
 using SOLRENEX.ServiceModel.MsgBus.Server;
 using SOLRENEX.Utils;
 using SOLRENEX.Welravik.Server.Services.Gsm;
+using SOLRENEX.Welravik.Server.Services.LightCalibration;
 using SOLRENEX.Welravik.Server.Services.PLC;
 using Xunit;
 using Byte7Command = SOLRENEX.Hardware.Byte7.Command;
@@ -128,6 +130,32 @@ namespace Welravik.Tests
 			Assert.Equal(ErrorCode.INVALID_PROPERTY_NAME, bus.Set(plc, "rh", 1.0).Error);
 			Assert.False(((FakeIO)plc.plc)[30, 1]);
 			Assert.Equal(0, ((FakeIO)plc.plc)[12]);
+			pool.Stop();
+		}
+
+		[Fact]
+		public void CalibratedLightOfTheChamberIsListedAndItsCalibrationApplied()
+		{
+			var bus = new Bus();
+			var pool = new PoolService(bus);
+			var plc = NewPlc(pool);
+			var path = AuthTests.NewFolder();
+			Create(pool, "<service name='welravik' type='welravik'><settings><run>false</run></settings><variables><from source='plc'>" +
+				"<var name='light1'/><var name='light2'/></from></variables></service>", path);
+			var service = (LightCalibrationService)Create(pool, "<service name='lightcalibration' classid='SOLRENEX.Welravik.Server.Services.LightCalibration.LightCalibrationService'/>", path);
+			pool.Start();
+
+			Assert.True(service.Ready.Value);
+			var light = Assert.Single(service.Lights);
+			Assert.Equal("light2", ((Property)light).Name);
+			var calibration = new LightCalibration(1000, 0);
+			calibration.SetData(new CalibrationData(new List<double> { 0, 25, 50, 75, 100 }, new List<double> { 0, 10, 30, 60, 100 }));
+			var file = System.IO.Path.Combine(path, "light2.cal");
+			calibration.Save(file);
+			light.SetCalibration(new LightCalibration(file));
+
+			Assert.Equal(ErrorCode.OK, bus.Set(plc, "light2", 50.0).Error);
+			Assert.Equal(675, ((FakeIO)plc.plc)[21]);
 			pool.Stop();
 		}
 
