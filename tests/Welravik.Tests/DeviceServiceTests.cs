@@ -72,25 +72,20 @@ namespace Welravik.Tests
 			return (Service)ctor.Invoke(new object[] { pool, cfg, path });
 		}
 
-		const string PlcSection = @"
-			<service name='plc' classid='SOLRENEX.Welravik.Server.Services.PLC.PlcCreator' fake='SOLRENEX.Welravik.Server.Services.PLC.Fake.FakePLC'>
-				<plc address='127.0.0.1' port='9600'/>
-				<pc address='127.0.0.1'/>
-				<variables>
-					<plcint name='t_set' addr='11' mode='rw'/>
-					<plcint name='rh_actual' addr='12' mode='r'/>
-					<plcdouble name='rh' var='rh_actual' divide='10'/>
-					<plcbool name='standby' addr='30.0' mode='rw'/>
-					<plcbool name='door' addr='30.1' mode='r'/>
-					<light name='light1' addr='20' min='0' max='1000' mode='rw'/>
-					<cal-light name='light2' addr='21' min='0' max='1000' mode='rw'/>
-				</variables>
-			</service>";
+		const string PlcVariables = @"
+			<plcint name='t_set' addr='11' mode='rw'/>
+			<plcint name='rh_actual' addr='12' mode='r'/>
+			<plcdouble name='rh' var='rh_actual' divide='10'/>
+			<plcbool name='standby' addr='30.0' mode='rw'/>
+			<plcbool name='door' addr='30.1' mode='r'/>
+			<light name='light1' addr='20' min='0' max='1000' mode='rw'/>
+			<cal-light name='light2' addr='21' min='0' max='1000' mode='rw'/>";
 
-		/// <summary>The PLC service of the section (PlcCreator's one PLC is shared by every server, so each test makes its own)</summary>
-		static PlcService NewPlc(PoolService pool)
+		/// <summary>The PLC service of a plc section on the fake PLC (PlcCreator's one PLC is shared by every server, so each test makes its own)</summary>
+		static PlcService NewPlc(PoolService pool, string variables = PlcVariables)
 		{
-			var xservice = XElement.Parse("<device name='test'>" + PlcSection + "</device>").Elements().First();
+			var xservice = XElement.Parse("<device name='test'><service name='plc' classid='SOLRENEX.Welravik.Server.Services.PLC.PlcCreator' " +
+				"fake='SOLRENEX.Welravik.Server.Services.PLC.Fake.FakePLC'><variables>" + variables + "</variables></service></device>").Elements().First();
 			return new PlcService(pool, new PlcConfig(xservice), AuthTests.NewFolder());
 		}
 
@@ -233,13 +228,11 @@ namespace Welravik.Tests
 		{
 			var bus = new Bus();
 			var pool = new PoolService(bus);
-			var xplc = XElement.Parse(@"<device name='test'><service name='plc' fake='SOLRENEX.Welravik.Server.Services.PLC.Fake.FakePLC'><variables>
+			var fake = (FakeIO)NewPlc(pool, @"
 				<plcint name='Pen_State' addr='60' mode='r'/><plcint name='Pen_Cmd' addr='61' mode='rw'/>
 				<plcint name='Set_Measuring_Intensity' addr='62' mode='rw'/><plcint name='Set_Saturation_Intensity' addr='63' mode='rw'/>
 				<plcint name='Ft_Actual' addr='64' mode='r'/><plcint name='Qy_Actual' addr='65' mode='r'/>
-				<plcbool name='Ft_New' addr='66.0' mode='rw'/><plcbool name='Qy_New' addr='66.1' mode='rw'/>
-			</variables></service></device>").Elements().First();
-			var fake = (FakeIO)new PlcService(pool, new PlcConfig(xplc), AuthTests.NewFolder()).plc;
+				<plcbool name='Ft_New' addr='66.0' mode='rw'/><plcbool name='Qy_New' addr='66.1' mode='rw'/>").plc;
 			Create(pool, @"
 				<service name='pen' classid='SOLRENEX.Welravik.Server.Services.Pen.PenService'>
 					<Auto_Run>false</Auto_Run><Ft_Period>600</Ft_Period><Measuring_Intensity>20</Measuring_Intensity>
@@ -254,6 +247,7 @@ namespace Welravik.Tests
 			Until(() => 1234.Equals(bus.Published("Ft")));
 			Assert.False(fake[66, 0]);
 			Assert.Equal(true, bus.Published("busy"));
+			// not stopped: PenService.Stop saves its settings to App.DataPath/fluorpen.config, which every pen service reads
 		}
 
 		[Fact]
