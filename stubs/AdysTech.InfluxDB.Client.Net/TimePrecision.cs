@@ -1,0 +1,14 @@
+// Stand-in for the AdysTech InfluxDB client (AdysTech.InfluxDB.Client.Net), written from its callers in 001_Server.
+namespace AdysTech.InfluxDB.Client.Net
+{
+	/// <summary>Precision of a point's timestamp, as sent in the write's precision parameter</summary>
+	public enum TimePrecision
+	{
+		Hours = 1,
+		Minutes = 2,
+		Seconds = 3,
+		MilliSeconds = 4,
+		MicroSeconds = 5,
+		NanoSeconds = 6
+	}
+}
