@@ -28,7 +28,7 @@ namespace PlantScreen.Services.Influx
 
 		public void WriteLine(LogMessage msg)
 		{
-			if (LogLevel.Debug == msg.Level)
+			if (LogLevel.DEBUG == msg.Level)
 				return;
 			if (InfluxWrapper.logger.Name == msg.Logger)
 				Trace.WriteLine(msg.Text);

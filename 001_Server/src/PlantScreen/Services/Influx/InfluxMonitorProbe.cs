@@ -50,7 +50,7 @@ namespace PlantScreen.Services.Influx
 
 		private void probeChanged(Detector detector)
 		{
-			var point = influx.CreatePoint<double>("plant_probes", detector.Date.ToUniversalTime());
+			var point = influx.CreatePoint<double>("plant_probes", 0 == detector.Date.Ticks ? System.DateTime.UtcNow : detector.Date.ToUniversalTime());
 			point.Tags.Add("device", deviceName);
 			point.Tags.Add("probe", detector.Name);
 			point.Tags.Add("caption", detector.Caption);

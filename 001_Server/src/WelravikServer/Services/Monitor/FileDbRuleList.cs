@@ -22,7 +22,7 @@ namespace SOLRENEX.Welravik.Server.Services.Monitor
         public FileDbRuleList(string path)
         {
             s = new XmlSerializer(rules.GetType());
-            this.path = String.Format("{0}\\rule.xml", path);
+            this.path = Path.Combine(path, "rule.xml");
             LoadRules();
         }
 

@@ -24,7 +24,6 @@ namespace SOLRENEX.Welravik.Server.Services.Monitor
             this.typ = typ;
             timer.Interval = span.TotalMilliseconds;
             timer.AutoReset = false;
-            timer.Enabled = true;
     
 
             prop.OnChange += prop_OnChange;
@@ -59,7 +58,9 @@ namespace SOLRENEX.Welravik.Server.Services.Monitor
             else
             {
                 timer.Stop();
+                bool tripped = State == TranslateToTxt(typ);
                 State = DetectorState.ok;
+                if (tripped) InvokeSignal(this);
             }
 
 

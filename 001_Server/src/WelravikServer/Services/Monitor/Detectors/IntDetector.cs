@@ -9,7 +9,8 @@ namespace SOLRENEX.Welravik.Server.Services.Monitor
     {
 
         private IntProp prop;
-        private int level;
+        private int level = int.MaxValue;
+        private int levelMin = int.MinValue;
         private string message;
         private string typ;
 
@@ -23,13 +24,12 @@ namespace SOLRENEX.Welravik.Server.Services.Monitor
             if (!string.IsNullOrEmpty(max))
             {
                 level = int.Parse(max);
-                prop.OnChange += TestMax;
             }
             if (!string.IsNullOrEmpty(min))
             {
-                level = int.Parse(min);
-                prop.OnChange += TestMin;
+                levelMin = int.Parse(min);
             }
+            prop.OnChange += TestMax;
 
             prop.OnValueSet += Prop_OnValueSet;
         }
@@ -37,26 +37,16 @@ namespace SOLRENEX.Welravik.Server.Services.Monitor
         private void Prop_OnValueSet(Property prop)
         {
             prop.OnValueSet -= Prop_OnValueSet;
-            State = DetectorState.ok;
+            TestMax(prop);
         }
 
         private void TestMax(Property prop)
         {
-            bool test = this.prop.Value >= level;
+            bool test = this.prop.Value >= level || this.prop.Value <= levelMin;
             if (test && State == TranslateToTxt(typ))
                 return;
 
             State =  test ? TranslateToTxt(typ): DetectorState.ok;
-            if (test) Date = DateTime.Now;
-            InvokeSignal(this);
-        }
-        private void TestMin(Property prop)
-        {
-            bool test = this.prop.Value <= level;
-            if (test && State == TranslateToTxt(typ))
-                return;
-
-            State = test ? TranslateToTxt(typ) : DetectorState.ok;
             if (test) Date = DateTime.Now;
             InvokeSignal(this);
         }
