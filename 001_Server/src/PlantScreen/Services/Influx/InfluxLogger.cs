@@ -32,7 +32,7 @@ namespace PlantScreen.Services.Influx
 				return;
 			if (InfluxWrapper.logger.Name == msg.Logger)
 				Trace.WriteLine(msg.Text);
-			var line = influxWrap.CreatePoint<InfluxValueField>("plant_log", msg.Time.ToUniversalTime());
+			var line = influxWrap.CreatePoint<InfluxValueField>("plant_log", msg.Time.ToUniversalTime(), TimePrecision.MilliSeconds);
 			line.Tags.Add("start", startStr);
 			line.Tags.Add("component", msg.Logger);
 			line.Tags.Add("level", msg.Level.ToString());

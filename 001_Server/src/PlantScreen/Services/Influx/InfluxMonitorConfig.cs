@@ -22,7 +22,7 @@ namespace PlantScreen.Services.Influx
 		public void Init(IPoolService pool)
 		{
 			var time = DateTime.Now.ToUniversalTime();
-			var assy = Assembly.GetEntryAssembly();
+			var assy = Assembly.GetEntryAssembly() ?? Assembly.GetExecutingAssembly();
 			var ver = FileVersionInfo.GetVersionInfo(assy.Location);
 			var version = ver.FileVersion;
 			recordVersion(time, "server", version);

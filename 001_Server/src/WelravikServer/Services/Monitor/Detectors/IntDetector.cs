@@ -37,7 +37,7 @@ namespace SOLRENEX.Welravik.Server.Services.Monitor
         private void Prop_OnValueSet(Property prop)
         {
             prop.OnValueSet -= Prop_OnValueSet;
-            TestMax(prop);
+            if (State == DetectorState.init) TestMax(prop);
         }
 
         private void TestMax(Property prop)
