@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using SOLRENEX.ServiceModel;
 using SOLRENEX.ServiceModel.MsgBus;
 using SOLRENEX.ServiceModel.MsgBus.Client;
+using SOLRENEX.Welravik.Common;
 
 namespace SOLRENEX.Welravik.ClientServices
 {
@@ -18,7 +19,7 @@ namespace SOLRENEX.Welravik.ClientServices
 
         public Stream GetFile(DateTime time)
         {
-            var req = MessageBuilder.CreateQuery(ServiceID, ChannelID, MessageTypes.READ, time);
+            var req = MessageBuilder.CreateQuery(ServiceID, ChannelID, DFStoreCommand.GetFile, time);
             var rsp = Query(req);
             return GetStream(rsp);
         }
