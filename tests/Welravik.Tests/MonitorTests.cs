@@ -2,12 +2,18 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Xml.Linq;
 using SOLRENEX.ServiceModel;
 using SOLRENEX.ServiceModel.MsgBus;
 using SOLRENEX.ServiceModel.MsgBus.Server;
+using SOLRENEX.Hardware.Gsm;
+using SOLRENEX.Hardware.Gsm.Fake;
+using SOLRENEX.Smtp;
+using SOLRENEX.Welravik.Server.Services.Gsm;
 using SOLRENEX.Welravik.Server.Services.Monitor;
+using SOLRENEX.Welravik.Server.Services.Smtp;
 using Xunit;
 using State = SOLRENEX.Welravik.Server.Services.Monitor.Detector.DetectorState;
 
@@ -41,6 +47,58 @@ namespace Welravik.Tests
 			var cfg = XElement.Parse("<device name='chamber' port='0'><service name='monitor'><info>Chamber 1</info>"
 				+ "<rules><from source='plc'>" + rules + "</from></rules></service></device>").Element("service");
 			return new MonitorService(pool, new MonitorConfig(cfg), dir);
+		}
+
+		static string MailLog()
+		{
+			return File.ReadAllText(Path.Combine(Environment.GetEnvironmentVariable("WELRAVIK_DATA") ?? ".", "smtp.log"));
+		}
+
+		/// <summary>The SMS count of the fake modem behind the GSM service</summary>
+		static int SentSms(GsmService gsm)
+		{
+			var channel = (GsmChannel)typeof(GsmService).GetField("gsm", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(gsm);
+			var modem = (FakeModem)typeof(GsmFakeTransport).GetField("fakeModem", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(channel.Transport);
+			return modem.SentSMS;
+		}
+
+		[Fact]
+		public void TrippedRuleSendsSmsAndMailAsItsFlagsAsk()
+		{
+			var dir = NewDir();
+			var device = "chamber-" + Guid.NewGuid().ToString("N");
+			var temp = new IntProp("temp", 20);
+			var door = new BoolProp("door", false);
+			var pool = NewPool();
+			Source(pool, temp, door);
+			var cfg = XElement.Parse("<device name='" + device + "' port='0'>"
+				+ "<service name='mail' classid='SOLRENEX.Welravik.Server.Services.Smtp.SmtpService'/>"
+				+ "<service name='gsm' classid='SOLRENEX.Welravik.Server.Services.Gsm.GsmService' port='COM1' fake='true'/>"
+				+ "<service name='monitor'><info>Chamber 1</info><rules><from source='plc'>"
+				+ "<rule name='temp' type='error' max='30' message='Too hot " + device + "'/>"
+				+ "<rule name='door' type='error' level='true' message='Door open " + device + "'/>"
+				+ "</from></rules></service></device>").Elements().ToArray();
+			var mail = new SmtpService(pool, new ServiceConfig(cfg[0]), dir);
+			var gsm = new GsmService(pool, new GsmConfig(cfg[1]), dir);
+			typeof(GsmService).GetField("gsm", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(gsm, new GsmChannel(new GsmFakeTransport())); // TEMP
+			var monitor = new MonitorService(pool, new MonitorConfig(cfg[2]), dir);
+			pool.Start();
+			mail.Settings = new SmtpSettings("127.0.0.1", int.Parse(Environment.GetEnvironmentVariable("WELRAVIK_SMTP_PORT") ?? "12525"), "welravik@test.example", false, "", "");
+			mail.AddEmail("alerts@test.example");
+			gsm.AddPhone("123456789", "operator");
+			monitor.detectors[0].Email = true;
+			monitor.detectors[0].Sms = true;
+
+			door.Set(true);
+			temp.Set(31);
+			pool.Stop();
+
+			Assert.Equal(1, SentSms(gsm));
+			var log = MailLog();
+			Assert.Contains("Subject: " + device + ":error", log);
+			Assert.Contains("Chamber 1", log);
+			Assert.Contains("Too hot " + device, log);
+			Assert.DoesNotContain("Door open " + device, log);
 		}
 
 		[Fact]
