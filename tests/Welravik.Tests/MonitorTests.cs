@@ -73,7 +73,7 @@ namespace Welravik.Tests
 			Source(pool, temp, door);
 			var cfg = XElement.Parse("<device name='" + device + "' port='0'>"
 				+ "<service name='mail' classid='SOLRENEX.Welravik.Server.Services.Smtp.SmtpService'/>"
-				+ "<service name='gsm' classid='SOLRENEX.Welravik.Server.Services.Gsm.GsmService' port='COM1' fake='true'/>"
+				+ "<service name='gsm' classid='SOLRENEX.Welravik.Server.Services.Gsm.GsmService' port='COM1' fake='SOLRENEX.Hardware.Gsm.Fake.GsmFakeTransport'/>"
 				+ "<service name='monitor'><info>Chamber 1</info><rules><from source='plc'>"
 				+ "<rule name='temp' type='error' max='30' message='Too hot " + device + "'/>"
 				+ "<rule name='door' type='error' level='true' message='Door open " + device + "'/>"
