@@ -7,6 +7,7 @@ using System.Timers;
 
 namespace SOLRENEX.Welravik.Server.Services.Pen
 {
+    [XConfig(typeof(PenConfig))]
     public class PenService : Service
     {
         private BoolProp Ready = new BoolProp("ready", false);
@@ -244,5 +245,14 @@ namespace SOLRENEX.Welravik.Server.Services.Pen
             cfg.MeasuringIntensity = M_Intesity.Value;
         }
         #endregion 保存配置
+    }
+
+    /// <summary>
+    /// Commands written to plc.Pen_Cmd: the measurement the PLC makes the pen take (the STATE it shows meanwhile)
+    /// </summary>
+    static class COMMAND
+    {
+        public const int FT = STATE.Ft;
+        public const int QY = STATE.Qy;
     }
 }
