@@ -80,7 +80,6 @@ namespace Welravik.Tests
 				+ "</from></rules></service></device>").Elements().ToArray();
 			var mail = new SmtpService(pool, new ServiceConfig(cfg[0]), dir);
 			var gsm = new GsmService(pool, new GsmConfig(cfg[1]), dir);
-			typeof(GsmService).GetField("gsm", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(gsm, new GsmChannel(new GsmFakeTransport())); // TEMP
 			var monitor = new MonitorService(pool, new MonitorConfig(cfg[2]), dir);
 			pool.Start();
 			mail.Settings = new SmtpSettings("127.0.0.1", int.Parse(Environment.GetEnvironmentVariable("WELRAVIK_SMTP_PORT") ?? "12525"), "welravik@test.example", false, "", "");
