@@ -20,6 +20,8 @@ namespace SOLRENEX.Welravik.Server.Services.DbStorage
 
 		private BoolProp Fail = new BoolProp("Fail", false);
 
+		private DbLogger dbLogger;
+
 		public DbStorageService(IPoolService pool, DbStorageServiceConfig cfg, string path) : base(pool, cfg.Name)
 		{
 			this.cfg = cfg;
@@ -39,7 +41,8 @@ namespace SOLRENEX.Welravik.Server.Services.DbStorage
 			{
 				string table = loggercfg.Table;
 				LogLevel level = loggercfg.Level;
-				Logger.Add(new DbLogger(prov, table, level));
+				dbLogger = new DbLogger(prov, table, level);
+				Logger.Add(dbLogger);
 			}
 		}
 
@@ -59,6 +62,8 @@ namespace SOLRENEX.Welravik.Server.Services.DbStorage
 			{
 				sorer.Stop();
 			}
+			if (dbLogger != null)
+				Logger.Remove(dbLogger);
 			base.Stop();
 		}
 
