@@ -147,7 +147,7 @@ namespace SOLRENEX.Welravik.Server.Services.PLC.Fake
                 if ( state.TryGet( result.Name ) == null  )
                     state.Set( result.Name, default(T).ToString() );
                 result.InitFrom( state[result.Name] );
-                result.OnWrite += (varName, value) => state[name] = value.ToString();
+                result.OnWrite += (varName, value) => { lock (state) state[name] = value.ToString(); };
                 cache[name] = result;
                 return result;
             }
@@ -158,8 +158,8 @@ namespace SOLRENEX.Welravik.Server.Services.PLC.Fake
         /// </summary>
         public override void Terminate()
         {
-            state.Write();
             stopped.Set();
+            lock (state) state.Write();
         }
 
         /// <summary>
