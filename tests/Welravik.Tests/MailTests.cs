@@ -48,7 +48,7 @@ namespace Welravik.Tests
 			return mail;
 		}
 
-		static string WaitForMail(string subject)
+		internal static string WaitForMail(string subject)
 		{
 			for (int i = 0; i < 50; i++)
 			{

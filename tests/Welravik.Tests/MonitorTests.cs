@@ -55,7 +55,7 @@ namespace Welravik.Tests
 		}
 
 		/// <summary>The SMS count of the fake modem behind the GSM service</summary>
-		static int SentSms(GsmService gsm)
+		internal static int SentSms(GsmService gsm)
 		{
 			var channel = (GsmChannel)typeof(GsmService).GetField("gsm", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(gsm);
 			var modem = (FakeModem)typeof(GsmFakeTransport).GetField("fakeModem", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(channel.Transport);

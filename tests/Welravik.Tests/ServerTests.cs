@@ -17,7 +17,7 @@ namespace Welravik.Tests
 	public class ServerTests
 	{
 		/// <summary>config/configure.xml (copied next to the exe by the build) with the test's ports, in a new data folder</summary>
-		static string SampleConfig(string dir, int busPort)
+		internal static string SampleConfig(string dir, int busPort)
 		{
 			var text = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "configure.xml"))
 				.Replace("13306", Environment.GetEnvironmentVariable("WELRAVIK_MYSQL_PORT") ?? "13306")
@@ -28,14 +28,14 @@ namespace Welravik.Tests
 			return file;
 		}
 
-		static string NewDir()
+		internal static string NewDir()
 		{
 			var dir = Path.Combine(Path.GetTempPath(), "welravik-server-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(dir);
 			return dir;
 		}
 
-		static WelravikServer Create(string dir, string file)
+		internal static WelravikServer Create(string dir, string file)
 		{
 			return new WelravikServer(dir, file, XConfig.ParseFile(file).GetSection<DeviceConfig>("device"));
 		}
