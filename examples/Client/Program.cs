@@ -65,7 +65,7 @@ namespace Welravik.Examples
 			Call("protocols.ReadSlots", () => storage.ReadSlots().Length + " slots");
 			Call("dfstore.GetFile(today)", () => { var s = dfstore.GetFile(DateTime.Today); return s == null ? "no file" : new StreamReader(s).ReadLine(); });
 			Call("spectrum.RefreshSpectrum", () => { spectrum.RefreshSpectrum(); Thread.Sleep(500); return spectrum.LastSpectrum == null ? "none yet" : spectrum.LastSpectrum.Data.Length + " points"; });
-			Call("plc.TempActual", () => plc.TempActual.Value);
+			Call("plc.White2 percent", () => { plc.Light2.Percent.Set(40.0); Thread.Sleep(300); return plc.Light2.Percent.Value; });
 			Call("gsm.TestPresent", () => gsm.TestPresent());
 			Call("gsm.AddPhone", () => { gsm.AddPhone(phone, "example"); return string.Join(",", gsm.GetNumbers()); });
 			Call("gsm.SendSMS", () => { gsm.SendSMS(phone, "Welravik", "SMS from the example client"); return "sent"; });
