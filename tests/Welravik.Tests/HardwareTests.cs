@@ -58,7 +58,7 @@ namespace Welravik.Tests
 			Assert.Equal(4000, (int)qy[3]);
 			Assert.Equal(1000, (int)qy[4]);
 			Assert.True(channel.MC() < channel.MS());
-			Assert.Equal("2.2.1.1", channel.Version);
+			Bus.WaitUntil(() => channel.Version == "2.2.1.1");
 			Stop(channel);
 		}
 
