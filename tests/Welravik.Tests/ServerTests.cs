@@ -37,6 +37,8 @@ namespace Welravik.Tests
 
 		internal static WelravikServer Create(string dir, string file)
 		{
+			// PlcCreator keeps one PLC for all the servers of a process: each test server gets its own
+			typeof(SOLRENEX.Welravik.Server.Services.PLC.PlcCreator).GetField("plc", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
 			return new WelravikServer(dir, file, XConfig.ParseFile(file).GetSection<DeviceConfig>("device"));
 		}
 
