@@ -26,14 +26,6 @@ namespace Welravik.Tests
 			public UsersClient(IChannel<Message> channel) : base(channel) { }
 		}
 
-		internal static string NewFolder()
-		{
-			var root = Environment.GetEnvironmentVariable("WELRAVIK_DATA") ?? Path.GetTempPath();
-			var path = Path.Combine(root, "tests", Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(path);
-			return path;
-		}
-
 		static FytoPermision[] Check(Users users, string name, string password)
 		{
 			FytoPermision[] permissions;
@@ -43,7 +35,7 @@ namespace Welravik.Tests
 		[Fact]
 		public void AddedUserReplacesSysrootAndPassesCheckUserWithItsPermissionsAlsoInANewServiceInstance()
 		{
-			var path = NewFolder();
+			var path = Bus.NewDir();
 			var users = new Users(path);
 			Assert.Equal(new[] { FytoPermision.System }, Check(users, "sysroot", ""));
 			users.AddUser("anna", "secret", new[] { FytoPermision.Control, FytoPermision.Security });
@@ -57,7 +49,7 @@ namespace Welravik.Tests
 		[Fact]
 		public void PermissionEditReachesCheckUserAndRemovedUserFails()
 		{
-			var users = new Users(NewFolder());
+			var users = new Users(Bus.NewDir());
 			users.AddUser("anna", "secret", new[] { FytoPermision.View });
 			users.AddUser("boris", "pw", new[] { FytoPermision.View });
 
@@ -78,7 +70,7 @@ namespace Welravik.Tests
 			var port = Bus.FreePort();
 			var server = new MessageServer(new TcpServer(port));
 			var pool = new PoolService(server);
-			new Users(pool, NewFolder()).AddUser("anna", "secret", new[] { FytoPermision.View, FytoPermision.System });
+			new Users(pool, Bus.NewDir()).AddUser("anna", "secret", new[] { FytoPermision.View, FytoPermision.System });
 			server.Start();
 			pool.Start();
 			var channel = new MessageChannel("127.0.0.1", port, 5);
@@ -112,7 +104,7 @@ namespace Welravik.Tests
 				"<service name='login' classid='SOLRENEX.Welravik.Server.Services.Kerberos.LoginService'/></device></configuration>",
 				Port("WELRAVIK_MYSQL_PORT", 13306)));
 			var cfg = new KerberosConfig(doc.Descendants("service").Single());
-			return new LoginService(new PoolService(null), cfg, NewFolder());
+			return new LoginService(new PoolService(null), cfg, Bus.NewDir());
 		}
 
 		/// <summary>A user made through 004's MySqlUserManagement: saved, given a password and a role</summary>

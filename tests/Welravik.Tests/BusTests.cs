@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -20,6 +21,13 @@ namespace Welravik.Tests
 			var port = ((IPEndPoint)l.LocalEndpoint).Port;
 			l.Stop();
 			return port;
+		}
+
+		/// <summary>A new folder for a test's files, under the data folder test.sh gives</summary>
+		public static string NewDir()
+		{
+			var root = Environment.GetEnvironmentVariable("WELRAVIK_DATA") ?? Path.GetTempPath();
+			return Directory.CreateDirectory(Path.Combine(root, "tests", Guid.NewGuid().ToString("N"))).FullName;
 		}
 
 		public static void WaitUntil(Func<bool> condition, int seconds = 10)

@@ -21,7 +21,7 @@ namespace Welravik.Tests
 		[Fact]
 		public void LightsMonitorCountsHoursFromLightStateAndKeepsSetValues()
 		{
-			var path = AuthTests.NewFolder();
+			var path = Bus.NewDir();
 			var port = Bus.FreePort();
 			var server = new MessageServer(new TcpServer(port));
 			var pool = new PoolService(server);
@@ -61,9 +61,8 @@ namespace Welravik.Tests
 		[Fact]
 		public void EveryProxyAnswersAsTheServerFromTheSampleConfigHoldsIt()
 		{
-			var smtpPort = int.Parse(Environment.GetEnvironmentVariable("WELRAVIK_SMTP_PORT") ?? "12525");
-			new SmtpSettings("127.0.0.1", smtpPort, "welravik@test.example", false, "", "").Write(SmtpConst.REGISTRY_KEY);
-			var dir = ServerTests.NewDir();
+			MailTests.SinkSettings().Write(SmtpConst.REGISTRY_KEY);
+			var dir = Bus.NewDir();
 			var port = Bus.FreePort();
 			var file = ServerTests.SampleConfig(dir, port);
 			File.WriteAllText(file, File.ReadAllText(file).Replace("<period>00:01:00</period>", "<period>00:00:01</period>"));

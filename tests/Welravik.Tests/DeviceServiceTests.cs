@@ -12,6 +12,7 @@ using SOLRENEX.ServiceModel.IO;
 using SOLRENEX.ServiceModel.MsgBus;
 using SOLRENEX.ServiceModel.MsgBus.Server;
 using SOLRENEX.Utils;
+using SOLRENEX.Welravik.Server;
 using SOLRENEX.Welravik.Server.Services.Gsm;
 using SOLRENEX.Welravik.Server.Services.LightCalibration;
 using SOLRENEX.Welravik.Server.Services.PLC;
@@ -22,54 +23,11 @@ namespace Welravik.Tests
 {
 	public class DeviceServiceTests
 	{
-		/// <summary>The bus of a pool: hands it the queries and keeps what it sends (replies and property changes)</summary>
-		class Bus : SOLRENEX.ServiceModel.Module, IChannel<Message>
-		{
-			readonly List<Message> sent = new List<Message>();
-			public event MessageHandler<Message> OnMessage;
-			public ITransport Transport { get { return null; } }
-
-			public void Send(Message message) { lock (sent) sent.Add(message); }
-			public Message Query(Message message) { return Query(message, TimeSpan.Zero); }
-
-			public Message Query(Message message, TimeSpan timeout)
-			{
-				OnMessage(message);
-				lock (sent) return sent.Last(m => m.SeqID == message.SeqID);
-			}
-
-			public Message Set(IService service, string name, object value)
-			{
-				return Query(MessageBuilder.CreateQuery(service.ID, 0, 3, name, value));
-			}
-
-			/// <summary>The last value the service published for the property</summary>
-			public object Published(string name)
-			{
-				lock (sent)
-					return sent.LastOrDefault(m => m.Command == 7 && m.Payload.Length == 2 && (string)m.Payload[0] == name)?.Payload[1];
-			}
-		}
-
-		static void Until(Func<bool> condition)
-		{
-			for (int i = 0; i < 200 && !condition(); i++)
-				Thread.Sleep(50);
-			Assert.True(condition());
-		}
-
-		/// <summary>The service of a config section, made as WelravikServer makes it: by classid or TypeID, with the config type of its [XConfig] or constructor</summary>
+		/// <summary>The service of a config section, made by WelravikServer's factory</summary>
 		static Service Create(PoolService pool, string section, string path)
 		{
 			var xservice = XElement.Parse("<device name='test'>" + section + "</device>").Elements().First();
-			var id = new ServiceConfig(xservice).TypeName;
-			var assembly = typeof(PlcService).Assembly;
-			var type = assembly.GetType(id) ?? assembly.GetTypes().First(t =>
-				(t.GetField("TypeID", BindingFlags.Public | BindingFlags.Static | BindingFlags.DeclaredOnly)?.GetValue(null) as string) == id);
-			var ctor = type.GetConstructors().First(c => c.GetParameters().Length == 3);
-			var attr = type.GetCustomAttribute<XConfigAttribute>();
-			var cfg = Activator.CreateInstance(attr != null ? attr.ConfigType : ctor.GetParameters()[1].ParameterType, xservice);
-			return (Service)ctor.Invoke(new object[] { pool, cfg, path });
+			return (Service)WelravikServer.CreateService(pool, xservice, path);
 		}
 
 		const string PlcVariables = @"
@@ -86,14 +44,14 @@ namespace Welravik.Tests
 		{
 			var xservice = XElement.Parse("<device name='test'><service name='plc' classid='SOLRENEX.Welravik.Server.Services.PLC.PlcCreator' " +
 				"fake='SOLRENEX.Welravik.Server.Services.PLC.Fake.FakePLC'><variables>" + variables + "</variables></service></device>").Elements().First();
-			return new PlcService(pool, new PlcConfig(xservice), AuthTests.NewFolder());
+			return new PlcService(pool, new PlcConfig(xservice), Bus.NewDir());
 		}
 
 		[Fact]
 		public void PlcVariablesSetOverTheBusReachTheFakeAndItsValuesArePublished()
 		{
-			var bus = new Bus();
-			var pool = new PoolService(bus);
+			var bus = new ProtoBus();
+			var pool = bus.Pool;
 			var plc = NewPlc(pool);
 			var fake = (FakeIO)plc.plc;
 			pool.Start();
@@ -106,18 +64,18 @@ namespace Welravik.Tests
 			Assert.Equal(500, fake[20]);
 
 			fake[12] = 555;
-			Until(() => 55.5.Equals(bus.Published("rh")));
+			Bus.WaitUntil(() => 55.5.Equals(bus.Published("rh")));
 			Assert.Equal(555, bus.Published("rh_actual"));
 			fake[20] = 250;
-			Until(() => 25.0.Equals(bus.Published("light1percent")));
+			Bus.WaitUntil(() => 25.0.Equals(bus.Published("light1percent")));
 			pool.Stop();
 		}
 
 		[Fact]
 		public void PlcRefusesToWriteReadOnlyVariables()
 		{
-			var bus = new Bus();
-			var pool = new PoolService(bus);
+			var bus = new ProtoBus();
+			var pool = bus.Pool;
 			var plc = NewPlc(pool);
 			pool.Start();
 
@@ -131,10 +89,10 @@ namespace Welravik.Tests
 		[Fact]
 		public void CalibratedLightOfTheChamberIsListedAndItsCalibrationApplied()
 		{
-			var bus = new Bus();
-			var pool = new PoolService(bus);
+			var bus = new ProtoBus();
+			var pool = bus.Pool;
 			var plc = NewPlc(pool);
-			var path = AuthTests.NewFolder();
+			var path = Bus.NewDir();
 			Create(pool, "<service name='welravik' type='welravik'><settings><run>false</run></settings><variables><from source='plc'>" +
 				"<var name='light1'/><var name='light2'/></from></variables></service>", path);
 			var service = (LightCalibrationService)Create(pool, "<service name='lightcalibration' classid='SOLRENEX.Welravik.Server.Services.LightCalibration.LightCalibrationService'/>", path);
@@ -158,9 +116,9 @@ namespace Welravik.Tests
 		public void SmsGoesToTheFakeModemAndThePhoneListIsKept()
 		{
 			const string section = "<service name='gsm' classid='SOLRENEX.Welravik.Server.Services.Gsm.GsmService' port='COM1' fake='SOLRENEX.Hardware.Gsm.Fake.GsmFakeTransport'/>";
-			var path = AuthTests.NewFolder();
-			var bus = new Bus();
-			var pool = new PoolService(bus);
+			var path = Bus.NewDir();
+			var bus = new ProtoBus();
+			var pool = bus.Pool;
 			var gsm = (GsmService)Create(pool, section, path);
 			int changes = 0;
 			gsm.OnPhonesChange += (sender, e) => changes++;
@@ -179,21 +137,21 @@ namespace Welravik.Tests
 			Assert.Equal(ErrorCode.OK, bus.Query(MessageBuilder.CreateQuery(gsm.ID, 0, 406, "alarm", "to all")).Error);
 			pool.Stop();
 
-			Assert.Equal(new[] { "123456789" }, ((GsmService)Create(new PoolService(new Bus()), section, path)).GetNumbers());
+			Assert.Equal(new[] { "123456789" }, ((GsmService)Create(new ProtoBus().Pool, section, path)).GetNumbers());
 		}
 
 		[Fact]
 		public void SpectrumIsTakenEveryPeriodAndOnDemand()
 		{
-			var bus = new Bus();
-			var pool = new PoolService(bus);
+			var bus = new ProtoBus();
+			var pool = bus.Pool;
 			var spectrum = Create(pool, @"
 				<service name='spectrum' classid='SOLRENEX.Welravik.Server.Services.Spectrometer.SpectrumService' fake='SOLRENEX.Hardware.Pen.SpectraPen.Fake.SpectraPenFakeDetector'>
 					<port>ANY</port><period>00:00:00.2</period><take>RC2</take><setitime>RC4</setitime><getitime>RC3</getitime><getconst>RC5</getconst>
-				</service>", AuthTests.NewFolder());
+				</service>", Bus.NewDir());
 			pool.Start();
 
-			Until(() => bus.Published("data") != null);
+			Bus.WaitUntil(() => bus.Published("data") != null);
 			Assert.Equal(true, bus.Published("hwpresent"));
 			Assert.Equal(256, JObject.Parse((string)bus.Published("data"))["Data"].Count());
 
@@ -207,16 +165,16 @@ namespace Welravik.Tests
 		[Fact]
 		public void FluorPenFtIsMeasuredOnItsPeriod()
 		{
-			var bus = new Bus();
-			var pool = new PoolService(bus);
+			var bus = new ProtoBus();
+			var pool = bus.Pool;
 			Create(pool, @"
 				<service name='fluorpen' type='fluorpen2' fake='SOLRENEX.Hardware.Pen.FluorPen.Fake.FluorPenFakeDetector'>
 					<Auto_Run>true</Auto_Run><Ft_Period>1</Ft_Period><Measuring_Intensity>10</Measuring_Intensity>
 					<Qy_Period>3600</Qy_Period><Saturation_Intensity>50</Saturation_Intensity>
-				</service>", AuthTests.NewFolder());
+				</service>", Bus.NewDir());
 			pool.Start();
 
-			Until(() => bus.Published("Ft") != null);
+			Bus.WaitUntil(() => bus.Published("Ft") != null);
 			Assert.InRange((int)bus.Published("Ft"), 0, 2000);
 			Assert.NotNull(bus.Published("Ftdate"));
 			Assert.Equal(true, bus.Published("ready"));
@@ -226,8 +184,8 @@ namespace Welravik.Tests
 		[Fact]
 		public void FluorPenOfThePlcPublishesFtWhenThePlcFlagsANewOne()
 		{
-			var bus = new Bus();
-			var pool = new PoolService(bus);
+			var bus = new ProtoBus();
+			var pool = bus.Pool;
 			var fake = (FakeIO)NewPlc(pool, @"
 				<plcint name='Pen_State' addr='60' mode='r'/><plcint name='Pen_Cmd' addr='61' mode='rw'/>
 				<plcint name='Set_Measuring_Intensity' addr='62' mode='rw'/><plcint name='Set_Saturation_Intensity' addr='63' mode='rw'/>
@@ -237,14 +195,14 @@ namespace Welravik.Tests
 				<service name='pen' classid='SOLRENEX.Welravik.Server.Services.Pen.PenService'>
 					<Auto_Run>false</Auto_Run><Ft_Period>600</Ft_Period><Measuring_Intensity>20</Measuring_Intensity>
 					<Qy_Period>3600</Qy_Period><Saturation_Intensity>60</Saturation_Intensity>
-				</service>", AuthTests.NewFolder());
+				</service>", Bus.NewDir());
 			pool.Start();
 			Assert.Equal(20, fake[62]);
 
 			fake[60] = 3;
 			fake[64] = 1234;
 			fake[66, 0] = true;
-			Until(() => 1234.Equals(bus.Published("Ft")));
+			Bus.WaitUntil(() => 1234.Equals(bus.Published("Ft")));
 			Assert.False(fake[66, 0]);
 			Assert.Equal(true, bus.Published("busy"));
 			// not stopped: PenService.Stop saves its settings to App.DataPath/fluorpen.config, which every pen service reads
@@ -253,8 +211,8 @@ namespace Welravik.Tests
 		[Fact]
 		public void Byte7LightAndSetterSetOverTheBusReachTheFakeBoards()
 		{
-			var bus = new Bus();
-			var pool = new PoolService(bus);
+			var bus = new ProtoBus();
+			var pool = bus.Pool;
 			var byte7 = Create(pool, @"
 				<service name='byte7' type='byte7' fake='SOLRENEX.Hardware.Byte7.Byte7FakeTransport'>
 					<port>COM2</port><address>1</address><baudrate>28800</baudrate>
@@ -263,11 +221,11 @@ namespace Welravik.Tests
 						<var type='probe' name='temperature' address='2' opcode='0A' period='00:00:05' divide='10' caption='T'/>
 						<var type='setter' name='fan' address='2' opcode='0A' period='00:00:05' divide='10' caption='Fan'/>
 					</variables>
-				</service>", AuthTests.NewFolder());
+				</service>", Bus.NewDir());
 			pool.Start();
 
-			Until(() => bus.Set(byte7, "fan", 23).Error == ErrorCode.OK);
-			Until(() => 23.0.Equals(bus.Published("temperature")));
+			Bus.WaitUntil(() => bus.Set(byte7, "fan", 23).Error == ErrorCode.OK);
+			Bus.WaitUntil(() => 23.0.Equals(bus.Published("temperature")));
 
 			Assert.Equal(ErrorCode.OK, bus.Set(byte7, "led1", 50.0).Error);
 			var device = (IChannel<Byte7Command>)byte7.GetType().GetField("channel", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(byte7);

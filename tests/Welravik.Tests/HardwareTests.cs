@@ -29,13 +29,6 @@ namespace Welravik.Tests
 	{
 		static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
 
-		static string TempDir()
-		{
-			var dir = Path.Combine(Path.GetTempPath(), "hw-" + Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(dir);
-			return dir;
-		}
-
 		static void Stop(IModule channel)
 		{
 			channel.Stop();
@@ -45,7 +38,7 @@ namespace Welravik.Tests
 		[Fact]
 		public void FluorPenMeasuresFtAndQyThroughItsChannelOnTheFake()
 		{
-			var channel = new FluorPenChannel(new FluorPenFakeDetector(TempDir()));
+			var channel = new FluorPenChannel(new FluorPenFakeDetector(Bus.NewDir()));
 			channel.Start();
 			channel.WaitForState(ModuleState.Running, Wait);
 
@@ -65,7 +58,7 @@ namespace Welravik.Tests
 		[Fact]
 		public void SpectraPenTakesSpectrumAndConstantsThroughItsChannelOnTheFake()
 		{
-			var channel = new SpectraPenChannel(new SpectraPenFakeDetector(TempDir()));
+			var channel = new SpectraPenChannel(new SpectraPenFakeDetector(Bus.NewDir()));
 			channel.Start();
 			channel.WaitForState(ModuleState.Running, Wait);
 
@@ -143,7 +136,7 @@ namespace Welravik.Tests
 		[Fact]
 		public void FluorcamFakeServesAFrame()
 		{
-			var dir = TempDir();
+			var dir = Bus.NewDir();
 			var picture = new FrameData(4, 2, 12, 2);
 			for (int i = 0; i < 8; i++) picture.Pixels[i] = (ushort)(100 * i);
 			using (var file = File.Create(Path.Combine(dir, "picture.dumm"))) picture.SaveTo(file);
@@ -188,7 +181,7 @@ namespace Welravik.Tests
 
 			var calibration = new LightCalibration(1000, 0);
 			calibration.SetData(new CalibrationData(new List<double> { 0, 25, 50, 75, 100 }, new List<double> { 0, 10, 30, 60, 100 }));
-			var file = Path.Combine(TempDir(), "light.cal");
+			var file = Path.Combine(Bus.NewDir(), "light.cal");
 			calibration.Save(file);
 			light.SetCalibration(new LightCalibration(file));
 			light.Set(0.0);

@@ -32,7 +32,7 @@ namespace Welravik.Tests
 		public void InfluxServiceWritesDetectorStateAndProbeValue()
 		{
 			var device = "chamber-" + Guid.NewGuid().ToString("N");
-			var dir = MonitorTests.NewDir();
+			var dir = Bus.NewDir();
 			var pool = MonitorTests.NewPool();
 			var temp = new IntProp("temp", 20);
 			var door = new BoolProp("door", false);

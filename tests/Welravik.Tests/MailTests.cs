@@ -17,35 +17,25 @@ namespace Welravik.Tests
 	public class MailTests
 	{
 		/// <summary>A bus channel that hands messages to the pool and keeps its replies</summary>
-		class BusStub : Module, IChannel<Message>
-		{
-			public readonly List<Message> Sent = new List<Message>();
-			public event MessageHandler<Message> OnMessage;
-			public ITransport Transport { get { return null; } }
-
-			public void Send(Message message) { Sent.Add(message); }
-			public Message Query(Message message) { return Query(message, TimeSpan.Zero); }
-
-			public Message Query(Message message, TimeSpan timeout)
-			{
-				OnMessage(message);
-				return Sent.Last(m => m.SeqID == message.SeqID);
-			}
-		}
-
-		static readonly string Sink = Path.Combine(Environment.GetEnvironmentVariable("WELRAVIK_DATA") ?? ".", "smtp.log");
+		internal static readonly string Sink = Path.Combine(Environment.GetEnvironmentVariable("WELRAVIK_DATA") ?? ".", "smtp.log");
 
 		/// <summary>The "mail" service built from its config section in a started pool, then set (as SmtpControl stores them) to the test SMTP sink</summary>
-		static SmtpService NewMailService(BusStub bus, string path)
+		static SmtpService NewMailService(ProtoBus bus, string path)
 		{
 			new SmtpSettings("127.0.0.1", 1, "old@test.example", false, "", "").Write(SmtpConst.REGISTRY_KEY);
-			var pool = new PoolService(bus);
+			var pool = bus.Pool;
 			var cfg = new ServiceConfig(XElement.Parse("<service name='mail' classid='SOLRENEX.Welravik.Server.Services.Smtp.SmtpService'/>"));
 			var mail = new SmtpService(pool, cfg, path);
 			pool.Start();
-			var port = int.Parse(Environment.GetEnvironmentVariable("WELRAVIK_SMTP_PORT") ?? "12525");
-			mail.Settings = new SmtpSettings("127.0.0.1", port, "welravik@test.example", false, "", "");
+			mail.Settings = SinkSettings();
 			return mail;
+		}
+
+		/// <summary>SMTP settings of the test SMTP sink</summary>
+		internal static SmtpSettings SinkSettings()
+		{
+			var port = int.Parse(Environment.GetEnvironmentVariable("WELRAVIK_SMTP_PORT") ?? "12525");
+			return new SmtpSettings("127.0.0.1", port, "welravik@test.example", false, "", "");
 		}
 
 		internal static string WaitForMail(string subject)
@@ -64,8 +54,8 @@ namespace Welravik.Tests
 		[Fact]
 		public void SendCommandDeliversMailToTheSmtpServerOfTheStoredSettings()
 		{
-			var bus = new BusStub();
-			var mail = NewMailService(bus, AuthTests.NewFolder());
+			var bus = new ProtoBus();
+			var mail = NewMailService(bus, Bus.NewDir());
 			var subject = "bus-" + Guid.NewGuid().ToString("N");
 
 			var reply = bus.Query(MessageBuilder.CreateQuery(mail.ID, 0, 400, "alice@test.example", subject, "body of the mail"));
@@ -80,8 +70,8 @@ namespace Welravik.Tests
 		[Fact]
 		public void AddedAddressIsKeptInEmailXmlAndGetsTheMailToTheList()
 		{
-			var path = AuthTests.NewFolder();
-			var bus = new BusStub();
+			var path = Bus.NewDir();
+			var bus = new ProtoBus();
 			var mail = NewMailService(bus, path);
 
 			Assert.Equal(ErrorCode.OK, bus.Query(MessageBuilder.CreateQuery(mail.ID, 0, 401, "bob@test.example")).Error);
@@ -89,7 +79,7 @@ namespace Welravik.Tests
 
 			Assert.Equal(new[] { "bob@test.example" }, new FileDbEmailList(Path.Combine(path, "email.xml")).GetAddresses());
 			var subject = "list-" + Guid.NewGuid().ToString("N");
-			NewMailService(new BusStub(), path).SendEmail(subject, "alarm");
+			NewMailService(new ProtoBus(), path).SendEmail(subject, "alarm");
 			Assert.Contains("To: bob@test.example", WaitForMail(subject));
 		}
 	}

@@ -21,12 +21,6 @@ namespace Welravik.Tests
 {
 	public class MonitorTests
 	{
-		public static string NewDir()
-		{
-			var root = Environment.GetEnvironmentVariable("WELRAVIK_DATA") ?? Path.GetTempPath();
-			return Directory.CreateDirectory(Path.Combine(root, "monitor-" + Guid.NewGuid().ToString("N"))).FullName;
-		}
-
 		public static PoolService NewPool()
 		{
 			return new PoolService(new Channel<Message, MessageProcessor>(new MemoryTransport(), 16));
@@ -51,7 +45,7 @@ namespace Welravik.Tests
 
 		static string MailLog()
 		{
-			return File.ReadAllText(Path.Combine(Environment.GetEnvironmentVariable("WELRAVIK_DATA") ?? ".", "smtp.log"));
+			return File.ReadAllText(MailTests.Sink);
 		}
 
 		/// <summary>The SMS count of the fake modem behind the GSM service</summary>
@@ -65,7 +59,7 @@ namespace Welravik.Tests
 		[Fact]
 		public void TrippedRuleSendsSmsAndMailAsItsFlagsAsk()
 		{
-			var dir = NewDir();
+			var dir = Bus.NewDir();
 			var device = "chamber-" + Guid.NewGuid().ToString("N");
 			var temp = new IntProp("temp", 20);
 			var door = new BoolProp("door", false);
@@ -82,7 +76,7 @@ namespace Welravik.Tests
 			var gsm = new GsmService(pool, new GsmConfig(cfg[1]), dir);
 			var monitor = new MonitorService(pool, new MonitorConfig(cfg[2]), dir);
 			pool.Start();
-			mail.Settings = new SmtpSettings("127.0.0.1", int.Parse(Environment.GetEnvironmentVariable("WELRAVIK_SMTP_PORT") ?? "12525"), "welravik@test.example", false, "", "");
+			mail.Settings = MailTests.SinkSettings();
 			mail.AddEmail("alerts@test.example");
 			gsm.AddPhone("123456789", "operator");
 			monitor.detectors[0].Email = true;
@@ -103,7 +97,7 @@ namespace Welravik.Tests
 		[Fact]
 		public void RuleFlagsSurviveRestartThroughRuleXml()
 		{
-			var dir = NewDir();
+			var dir = Bus.NewDir();
 			const string rule = "<rule name='temp' type='error' max='30' message='Too hot'/>";
 			var pool = NewPool();
 			Source(pool, new IntProp("temp", 20));
@@ -123,7 +117,7 @@ namespace Welravik.Tests
 			var temp = new IntProp("temp", 20);
 			var pool = NewPool();
 			Source(pool, temp);
-			var det = Monitor(pool, NewDir(), "<rule name='temp' type='warn' min='10' max='30' message='Temperature out of range'/>").detectors.Single();
+			var det = Monitor(pool, Bus.NewDir(), "<rule name='temp' type='warn' min='10' max='30' message='Temperature out of range'/>").detectors.Single();
 			var signals = new List<State>();
 			det.OnSignal += d => signals.Add(d.GetState());
 
@@ -142,7 +136,7 @@ namespace Welravik.Tests
 			var fire = new BoolProp("fire", false);
 			var pool = NewPool();
 			Source(pool, door, hot, fire);
-			var dets = Monitor(pool, NewDir(), "<rule name='door' type='error' level='true' message='Door open'/>"
+			var dets = Monitor(pool, Bus.NewDir(), "<rule name='door' type='error' level='true' message='Door open'/>"
 				+ "<rule type='state' wname='hot' ename='fire' wmessage='Hot' emessage='Fire'/>").detectors.ToArray();
 
 			door.Set(true);
@@ -164,7 +158,7 @@ namespace Welravik.Tests
 			var pump = new BoolProp("pump", false);
 			var pool = NewPool();
 			Source(pool, pump);
-			var det = Monitor(pool, NewDir(), "<rule name='pump' type='error' level='true' time='00:00:00.2' message='Pump runs too long'/>").detectors.Single();
+			var det = Monitor(pool, Bus.NewDir(), "<rule name='pump' type='error' level='true' time='00:00:00.2' message='Pump runs too long'/>").detectors.Single();
 			var signals = new List<State>();
 			det.OnSignal += d => signals.Add(d.GetState());
 

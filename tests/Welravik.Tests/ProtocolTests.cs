@@ -45,17 +45,23 @@ namespace Welravik.Tests
 			return Query(MessageBuilder.CreateQuery(service.ID, 0, command, args));
 		}
 
+		/// <summary>Sets a property of a service of the pool, as a client does</summary>
+		public Message Set(IService service, string name, object value)
+		{
+			return Query(MessageBuilder.CreateQuery(service.ID, 0, 3, name, value));
+		}
+
+		/// <summary>The last value the pool published for the property</summary>
+		public object Published(string name)
+		{
+			lock (Sent)
+				return Sent.LastOrDefault(m => m.Command == 7 && m.Payload.Length == 2 && (string)m.Payload[0] == name)?.Payload[1];
+		}
+
 		/// <summary>The config element of the first service in a configure.xml text</summary>
 		public static XElement ServiceXml(string device)
 		{
 			return XDocument.Parse("<configuration>" + device + "</configuration>").Root.Element("device").Element("service");
-		}
-
-		public static string NewDir()
-		{
-			var dir = Path.Combine(Path.GetTempPath(), "welravik-tests", Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(dir);
-			return dir;
 		}
 	}
 
@@ -90,7 +96,7 @@ namespace Welravik.Tests
 			Assert.Equal(new object[] { 0, 5, 10, 7, 7 }, recorder.Values);
 			Assert.Equal(TimeSpan.FromSeconds(15), program.GetDuration());
 
-			var file = Path.Combine(ProtoBus.NewDir(), "p.fyt");
+			var file = Path.Combine(Bus.NewDir(), "p.fyt");
 			new WelravikFile { Protocol = program.ToJSONString(), Description = "tomato" }.Save(file);
 			var loaded = new WelravikFile();
 			Assert.True(loaded.Load(file));
@@ -136,7 +142,7 @@ namespace Welravik.Tests
 		[Fact]
 		public void FytoRunsRampAndConstOnPoolPropertyStartsAgainAndStopsOn201()
 		{
-			var chamber = new Chamber(ProtoBus.NewDir());
+			var chamber = new Chamber(Bus.NewDir());
 			var protocol = TempProtocol(@"{ ""type"": ""ramp"", ""start"": 10, ""end"": 20, ""duration"": ""00:00:02"", ""step"": ""00:00:01"" },
 				{ ""type"": ""const"", ""value"": 25, ""duration"": ""00:00:01"" }");
 
@@ -160,7 +166,7 @@ namespace Welravik.Tests
 		[Fact]
 		public void FytoRestartedResumesTheRunningProtocolFromItsSavedState()
 		{
-			var dir = ProtoBus.NewDir();
+			var dir = Bus.NewDir();
 			var first = new Chamber(dir);
 			var protocol = TempProtocol(@"{ ""type"": ""const"", ""value"": 33, ""duration"": ""01:00:00"" }");
 			first.Start(protocol);

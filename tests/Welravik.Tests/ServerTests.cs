@@ -28,13 +28,6 @@ namespace Welravik.Tests
 			return file;
 		}
 
-		internal static string NewDir()
-		{
-			var dir = Path.Combine(Path.GetTempPath(), "welravik-server-" + Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(dir);
-			return dir;
-		}
-
 		internal static WelravikServer Create(string dir, string file)
 		{
 			// PlcCreator keeps one PLC for all the servers of a process: each test server gets its own
@@ -45,7 +38,7 @@ namespace Welravik.Tests
 		[Fact]
 		public void SampleConfigServerStartsEveryServiceOpensEachByNameOverTcpAndStopsThem()
 		{
-			var dir = NewDir();
+			var dir = Bus.NewDir();
 			var port = Bus.FreePort();
 			var file = SampleConfig(dir, port);
 			var names = XDocument.Load(file).Root.Element("device").Elements("service").Select(e => (string)e.Attribute("name")).ToArray();
@@ -75,7 +68,7 @@ namespace Welravik.Tests
 		[Fact]
 		public void UnknownClassidOrTypeIsRefusedByName()
 		{
-			var dir = NewDir();
+			var dir = Bus.NewDir();
 			foreach (var attr in new[] { "classid=\"No.Such.Service\"", "type=\"no-such-type\"" })
 			{
 				var file = Path.Combine(dir, "configure.xml");

@@ -26,7 +26,7 @@ namespace Welravik.Tests
 		[Fact]
 		public void ProtocolSlotsStoreReadAndSurviveRestart()
 		{
-			var dir = ProtoBus.NewDir();
+			var dir = Bus.NewDir();
 			var xml = ProtoBus.ServiceXml("<device name='t' port='1'><service type='protocol-storage' name='protocols'/></device>");
 			var bus = new ProtoBus();
 			var storage = new ProtocolStorage(bus.Pool, new ProtocolStorageConfig(xml), dir);
@@ -98,7 +98,7 @@ namespace Welravik.Tests
 			plc.Insert(new IntProp("Temp", 215), true);
 			plc.Insert(new BoolProp("Lights", true), true);
 			plc.Insert(rh, true);
-			var db = new DbStorageService(bus.Pool, new DbStorageServiceConfig(xml), ProtoBus.NewDir());
+			var db = new DbStorageService(bus.Pool, new DbStorageServiceConfig(xml), Bus.NewDir());
 			bus.Pool.Start();
 
 			rh.Set(55.5);
@@ -123,7 +123,7 @@ namespace Welravik.Tests
 		[Fact]
 		public void DFStoreWritesTheDayFileUntilStopAndAnswers350WithItsBytes()
 		{
-			var dir = ProtoBus.NewDir();
+			var dir = Bus.NewDir();
 			var xml = ProtoBus.ServiceXml("<device name='t' port='1'><service type='df-store' name='dfstore'><variables>" +
 				"<from source='plc'><var name='Temp' column='T'/><var name='Rh'/></from></variables></service></device>");
 			var bus = new ProtoBus();

@@ -51,7 +51,10 @@ namespace SOLRENEX.Welravik.Server
 
       var xdevice = XDocument.Parse(File.ReadAllText(configFile)).Root.Element("device");
       foreach (var xservice in xdevice.Elements("service"))
-        CreateService(xservice, path);
+      {
+        if (CreateService(pool, xservice, path) is InfluxService)
+          influxConfig = new InfluxConfig(xservice);
+      }
 
       kerberos = pool.TryGetService<WelravikKerberos>();
       login = pool.TryGetService<LoginService>();
@@ -86,7 +89,8 @@ namespace SOLRENEX.Welravik.Server
         Logger.Remove(influxLogger);
     }
 
-    void CreateService(XElement xservice, string path)
+    /// <summary>The service of a &lt;service&gt; element, made with its (pool, config, path) constructor</summary>
+    public static object CreateService(PoolService pool, XElement xservice, string path)
     {
       var id = new ServiceConfig(xservice).TypeName;
       var type = FindType(id);
@@ -97,17 +101,16 @@ namespace SOLRENEX.Welravik.Server
       var attr = type.GetCustomAttribute<XConfigAttribute>();
       var cfgType = attr != null ? attr.ConfigType : ctor.GetParameters()[1].ParameterType;
       var cfg = Activator.CreateInstance(cfgType, xservice);
-      if (cfg is InfluxConfig)
-        influxConfig = (InfluxConfig)cfg;
 
       logger.Info("Create service {0}: {1}", (string)xservice.Attribute("name"), type.FullName);
       try
       {
-        ctor.Invoke(new object[] { pool, cfg, path });
+        return ctor.Invoke(new object[] { pool, cfg, path });
       }
       catch (TargetInvocationException e)
       {
         ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+        throw;
       }
     }
 
