@@ -11,6 +11,7 @@ using SOLRENEX.Welravik.Server.Services;
 using SOLRENEX.Welravik.Server.Services.SmtpReport;
 using Xunit;
 using Client = SOLRENEX.ServiceModel.MsgBus.Client;
+using Clients = SOLRENEX.Welravik.ClientServices;
 
 namespace Welravik.Tests
 {
@@ -63,6 +64,38 @@ namespace Welravik.Tests
 				server.Stop();
 			}
 			Assert.All(services, s => Assert.Equal(ModuleState.STOPPED, s.State));
+		}
+
+		[Fact]
+		public void SampleChamberRegulatorsMoveTheHeaterAndTheLedLightWhileAProtocolRuns()
+		{
+			var dir = Bus.NewDir();
+			var port = Bus.FreePort();
+			var server = Create(dir, SampleConfig(dir, port));
+			var pool = server.pool;
+			server.Start();
+			var channel = new MessageChannel("127.0.0.1", port, 5);
+			try
+			{
+				var welravik = new Clients.WelravikService(channel, "welravik");
+				channel.Start();
+				Bus.WaitUntil(() => welravik.Openned, 20);
+				welravik.Protocol.Set(@"{ ""repeat"": 1, ""logic"": """", ""sections"": [ { ""parts"": [ { ""group-name"": ""RH"", ""type"": ""rh"", ""union-tag"": ""rh"",
+					""unit"": ""%"", ""vars"": [ ""humidity"" ], ""phases"": [ { ""type"": ""const"", ""value"": 500, ""duration"": ""01:00:00"" } ] } ] } ] }");
+				Assert.True(welravik.StartProtocol(DateTime.Now.ToString(System.Globalization.CultureInfo.InvariantCulture)));
+				Bus.WaitUntil(() => welravik.Busy.Value);
+
+				pool.GetProperty("plc.White1").Set(20.0);
+				pool.GetProperty("welravik.heating").Set(pool.GetProperty("plc.t_actual").Get<int>() + 100.0);
+				pool.GetProperty("welravik.led").Set(pool.GetProperty("plc.par").Get<int>() + 100.0);
+				Bus.WaitUntil(() => (int)pool.GetProperty("plc.heater").Get() > 0 && (double)pool.GetProperty("plc.White1").Get() > 20);
+				Assert.All(new[] { "heating", "led" }, name => Assert.False(((Prop<bool>)pool.GetProperty("welravik." + name).Resolve("Fail")).Value));
+			}
+			finally
+			{
+				channel.Stop();
+				server.Stop();
+			}
 		}
 
 		[Fact]
