@@ -178,6 +178,8 @@ namespace Welravik.Tests
 			Assert.Equal(protocol, second.Fyto.GetProperty("protocol").Get());
 			second.Bus.Ask(second.Fyto, 201);
 			Bus.WaitUntil(() => !second.Busy);
+			// the program thread writes the saved state after it clears busy
+			Bus.WaitUntil(() => File.ReadAllText(Path.Combine(dir, "welravik", "current-runnnig.txt")) == "False");
 			second.Bus.Pool.Stop();
 
 			var third = new Chamber(dir);
