@@ -94,7 +94,7 @@ namespace Welravik.Tests
 			var plc = NewPlc(pool);
 			var path = Bus.NewDir();
 			Create(pool, "<service name='welravik' type='welravik'><settings><run>false</run></settings><variables><from source='plc'>" +
-				"<var name='light1'/><var name='light2'/></from></variables></service>", path);
+				"<var name='light1'/><var name='light2' alias='lamp2'/></from></variables></service>", path);
 			var service = (LightCalibrationService)Create(pool, "<service name='lightcalibration' classid='SOLRENEX.Welravik.Server.Services.LightCalibration.LightCalibrationService'/>", path);
 			pool.Start();
 

@@ -35,6 +35,7 @@ namespace SOLRENEX.Welravik.Server.Services.LightCalibration
                 (ser, variable) => new { ser, variable })
                 .Where(e => e.variable is ICalibratedLight)
                 .Select(e => e.variable as ICalibratedLight)
+                .Distinct()
                 .ToList();
 
             Ready.SetModel(true);
