@@ -44,6 +44,11 @@ namespace Welravik.Tests
 			Assert.Null(Check(users, "anna", "Secret"));
 			Assert.Null(Check(users, "sysroot", ""));
 			Assert.Equal(new[] { FytoPermision.Control, FytoPermision.Security }, Check(new Users(path), "anna", "secret"));
+
+			// a users file that can't be read is no empty table: sysroot stays out
+			var broken = Bus.NewDir();
+			File.WriteAllText(Path.Combine(broken, "passwords.sdf"), "not a database");
+			Assert.Null(Check(new Users(broken), "sysroot", ""));
 		}
 
 		[Fact]
@@ -107,11 +112,12 @@ namespace Welravik.Tests
 			return new LoginService(new PoolService(null), cfg, Bus.NewDir());
 		}
 
+		static readonly string MySql = MySqlAuthenticator.GetMySqlConnectionString("127.0.0.1", uint.Parse(Port("WELRAVIK_MYSQL_PORT", 13306)), "welravik", "welravik", "welravik");
+
 		/// <summary>A user made through 004's MySqlUserManagement: saved, given a password and a role</summary>
 		static string NewMySqlUser(string password, string role)
 		{
-			var cs = MySqlAuthenticator.GetMySqlConnectionString("127.0.0.1", uint.Parse(Port("WELRAVIK_MYSQL_PORT", 13306)), "welravik", "welravik", "welravik");
-			var users = new MySqlUserManagement(cs);
+			var users = new MySqlUserManagement(MySql);
 			var login = "u" + Guid.NewGuid().ToString("N").Substring(0, 12);
 			users.SaveUser(new User { UserLogin = login, FirstName = "Test", LastName = login, CreateDate = DateTime.Now }, "first");
 			var user = users.LoadUsers(true).Single(u => u.UserLogin == login);
@@ -132,6 +138,10 @@ namespace Welravik.Tests
 			Assert.True(result.UserTicket.VerifyPermission("server", "login"));
 			Assert.False(result.UserTicket.VerifyPermission("server", "shutdown"));
 			Assert.True(result.UserTicket.IsInRole("operator"));
+
+			var renewed = new MySqlAuthenticator(MySql).RefreshTicket(result.UserTicket);
+			Assert.Equal(login, renewed.User.UserLogin);
+			Assert.True(renewed.VerifyPermission("server", "login"));
 		}
 
 		[Fact]

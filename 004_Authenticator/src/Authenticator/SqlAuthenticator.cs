@@ -44,8 +44,9 @@ namespace SOLRENEX.Authentication
                     if (imgBytes != null && imgBytes.Length > 0)
                     {
                         using (MemoryStream stream = new MemoryStream(imgBytes))
+                        using (Bitmap loaded = new Bitmap(stream))
                         {
-                            img = new Bitmap(stream);
+                            img = new Bitmap(loaded);
                         }
                     }
                 }

@@ -55,6 +55,7 @@ namespace Kerberos.Server
             {
                 logger.Error(ex.ToString());
                 Users = new List<User>();
+                return;
             }
 
             if (Users.Count==0)

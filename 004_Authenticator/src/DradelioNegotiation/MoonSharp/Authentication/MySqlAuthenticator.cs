@@ -182,10 +182,14 @@ namespace SOLRENEX.Authentication
 
         public override UserTicket RefreshTicket(UserTicket actualTicket)
         {
-            string passHash = "";
-            // repet autentization and take new ticket
-            var rest = this.GetAuthentization(actualTicket.User.UserLogin, passHash);
-            return rest.UserTicket;
+            // the password is not kept: reload the user's permissions into a new ticket
+            UserTicket ticket = new UserTicket(this);
+            ticket.ValidEndTime = DateTime.Now + TimeSpan.FromSeconds(300);
+            ticket.User = actualTicket.User;
+            ticket.Permissions = LoadUserPermissions(actualTicket.User);
+            ticket.Groups = actualTicket.Groups;
+            ticket.Roles = actualTicket.Roles;
+            return ticket;
         }
 
         protected override DbConnection BuildConnection()
