@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
+using MySql.Data.JP;
+using MySql.Data.JP.QueryBuilding;
 using SOLRENEX.Authentication;
 using SOLRENEX.ServiceModel;
 using SOLRENEX.ServiceModel.IO.Tcp;
@@ -155,6 +157,18 @@ namespace Welravik.Tests
 			var admin = service.Login(login, "pass");
 			Assert.Equal(0, admin.FailedAttemps);
 			Assert.True(admin.UserTicket.VerifyPermission("server", "shutdown"));
+		}
+
+		[Fact]
+		public void QueryBuilderSelectsUserByLikeFilterBesideAnEmptyInClause()
+		{
+			var login = NewMySqlUser("pass", "operator");
+			var builder = new MySqlSelectQueryBuilder("SELECT COUNT(*) FROM auth_user");
+			builder.Filtering = new SqlFilterCollection(LogicOperator.And) { new FilterItem("user_login", Comparsion.Like, login + "%"), new FilterInClause("user_id") };
+			var query = new MySqlScalarQuery(MySqlAuthenticator.GetMySqlConnectionString("127.0.0.1", uint.Parse(Port("WELRAVIK_MYSQL_PORT", 13306)), "welravik", "welravik", "welravik"));
+			query.Query = builder.BuildQuery();
+			query.AddParameters(builder.QueryParams);
+			Assert.Equal(1L, Convert.ToInt64(query.ExecuteScalar()));
 		}
 	}
 }

@@ -167,7 +167,7 @@ namespace MySql.Data.JP.QueryBuilding
             string paramName = string.Format(
                 "@f_{0}_{1}", this.ColumnName, counter);
 
-            string filter = string.Format("{0}{1}{2}",
+            string filter = string.Format("{0} {1} {2}",
                 this.ColumnName, GetComparsionString(Comparison), paramName);
 
             this.SqlDataParameters.Add(new MySqlParameter

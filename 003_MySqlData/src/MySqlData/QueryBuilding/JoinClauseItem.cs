@@ -18,7 +18,7 @@ namespace MySql.Data.JP.QueryBuilding
                     typeString = "RIGHT JOIN";
                     break;
                 case JoinType.OuterJoin:
-                    typeString = "JOIN";
+                    typeString = "FULL OUTER JOIN";
                     break;
                 default:
                     typeString = string.Empty;

@@ -30,6 +30,7 @@ namespace MySql.Data.JP.QueryBuilding
             // DELETE文
             string deleteCmd =
                 String.Format("DELETE FROM {0}", TableName);
+            this.QueryParams.Clear();
 
             // フィルタ句
             if (this.Filtering != null)

@@ -35,6 +35,7 @@ namespace MySql.Data.JP.QueryBuilding
         protected string GetParamClause()
         {
             List<string> temp = new List<string>();
+            this.QueryParams.Clear();
             foreach (var entityData in this.ParamPairs)
             {
                 // 自動生成されたパラメータ名

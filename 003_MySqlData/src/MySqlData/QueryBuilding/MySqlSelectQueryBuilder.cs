@@ -70,6 +70,7 @@ namespace MySql.Data.JP.QueryBuilding
         public override string BuildQuery()
         {
             string query = this.BaseQuery;
+            this.QueryParams.Clear();
 
             // フィルタ句
             if (this.Filtering != null)

@@ -48,6 +48,7 @@ namespace MySql.Data.JP.QueryBuilding
                 ? " AND "
                 : " OR ";
 
+            this.SqlDataParameters.Clear();
             if (this.Count > 0)
             {
                 List<string> filterStrings = new List<string>();
@@ -74,9 +75,9 @@ namespace MySql.Data.JP.QueryBuilding
                         }
                     }
                 }
-                filter = string.Join(interMark, filterStrings);
+                filter = string.Join(interMark, filterStrings.Where(s => !string.IsNullOrEmpty(s)));
 
-                if (this.LogicOperator == LogicOperator.Or)
+                if (this.LogicOperator == LogicOperator.Or && filter.Length > 0)
                 {
                     filter = string.Format("( {0} )", filter);
                 }
@@ -144,6 +145,7 @@ namespace MySql.Data.JP.QueryBuilding
         public string BuildFilterClause()
         {
             string applied = string.Empty;
+            this.SqlDataParameters.Clear();
             if (this.Count > 0)
             {
                 List<string> paramClause = new List<string>();
