@@ -65,18 +65,19 @@ namespace Welravik.Tests
 			var dir = Bus.NewDir();
 			var port = Bus.FreePort();
 			var file = ServerTests.SampleConfig(dir, port);
-			File.WriteAllText(file, File.ReadAllText(file).Replace("<period>00:01:00</period>", "<period>00:00:01</period>"));
+			File.WriteAllText(file, File.ReadAllText(file).Replace("<period>00:01:00</period>", "<period>00:00:01</period>")
+				.Replace("<plcbool name=\"standby\"", "<plcint name=\"ConsumAll\" addr=\"18\" mode=\"r\"/><light name=\"UV4\" addr=\"22\" min=\"0\" max=\"1000\" mode=\"rw\"/><plcbool name=\"standby\""));
 			var server = ServerTests.Create(dir, file);
 			server.Start();
 			var channel = new MessageChannel("127.0.0.1", port, 5);
 			try
 			{
 				var kerberos = new Clients.WelravikKerberos(channel);
-				var welravik = new Clients.WelravikService(channel, "welravik");
+				var plc = new Clients.PlcService(channel);
+				var welravik = new Clients.WelravikService3(channel, "<config/>", plc);
 				var storage = new Clients.ProtocolStorageService(channel, "protocols");
 				var dfstore = new Clients.DFStoreService(channel, "dfstore");
 				var spectrum = new Clients.SpectrumService(channel, "spectrum");
-				var plc = new Clients.PlcService(channel);
 				var gsm = new Clients.GsmService(channel);
 				var mail = new Clients.MailService(channel);
 				var lights = new Clients.LightsMonitorService(channel, "lights");
@@ -107,6 +108,11 @@ namespace Welravik.Tests
 
 				plc.Light2.Percent.Set(40.0);
 				Bus.WaitUntil(() => 40.0.Equals(server.pool.GetProperty("plc.White2percent").Get()) && plc.Light2.Percent.Value == 40.0);
+				welravik.UV[3].Percent.Set(30.0);
+				Bus.WaitUntil(() => 30.0.Equals(server.pool.GetProperty("plc.UV4percent").Get()));
+				((SOLRENEX.Hardware.PLC.Fake.FakeIO)server.TryGetService<SOLRENEX.Welravik.Server.Services.PLC.PlcService>().plc)[18] = 77;
+				Bus.WaitUntil(() => welravik.ConsumAll.Value == 77);
+				Assert.Equal(0, welravik.Code.Value + new Clients.WelravikService4(channel, "<config/>", plc).Code.Value);
 
 				var sent = MonitorTests.SentSms((GsmService)server.gsm);
 				Assert.True(gsm.TestPresent());

@@ -123,7 +123,7 @@ namespace SOLRENEX.Welravik.ClientServices
             CoolerFail = new EBoolProp(this, "CoolerFail");
             CoolerManual = new EBoolProp(this, "CoolerManual");
             ConsumPeriod = new  IntProp(this, "ConsumPeriod");
-            ConsumAll = new IntProp(this, "ConsusmAll");
+            ConsumAll = new IntProp(this, "ConsumAll");
             ConsumReset = new BoolProp(this, "ConsumReset");
 
         }

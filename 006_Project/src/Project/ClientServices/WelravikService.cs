@@ -215,11 +215,13 @@ namespace SOLRENEX.Welravik.ClientServices
             TempTarget = plc.TempTarget;
             RhActual = plc.RhActual;
             RhTarget = plc.RhTarget;
+            Code = new IntProp(this, "Code");
+            CodeTxt = new TextProp(this, "CodeTxt");
 			var xcfg = new XmlConfig();
             xcfg.ReadFrom(text);
             White = new Light[] { plc.Light1, plc.Light2, plc.Light3, plc.Light4, plc.Light5, plc.Light6, plc.Light7, plc.Light8, plc.Light9, plc.Light10, plc.Light11, plc.Light12 };
             Infra = new Light[] { plc.Infra1, plc.Infra2, plc.Infra3, plc.Infra4, plc.Infra5, plc.Infra6, plc.Infra7, plc.Infra8, plc.Infra9, plc.Infra10, plc.Infra11, plc.Infra12 };
-            UV = new Light[] { plc.UV1, plc.UV2, plc.UV3, plc.UV3};
+            UV = new Light[] { plc.UV1, plc.UV2, plc.UV3, plc.UV4};
             ConsumPeriod = plc.ConsumPeriod;
             ConsumAll = plc.ConsumAll;
             ConsumReset = plc.ConsumReset;
@@ -256,6 +258,8 @@ namespace SOLRENEX.Welravik.ClientServices
 			TempActual2 = plc.TempActual2;
 			TempTarget2 = plc.TempTarget2;
 			StanbyMode = plc.StanbyMode;
+			Code = new IntProp(this, "Code");
+			CodeTxt = new TextProp(this, "CodeTxt");
 			var xcfg = new XmlConfig();
 			xcfg.ReadFrom(text);
 			ConsumPeriod = plc.ConsumPeriod;
