@@ -158,6 +158,7 @@ namespace Welravik.Tests
 			var reply = bus.Query(MessageBuilder.CreateQuery(spectrum.ID, 0, 700, "data"));
 			Assert.Equal(ErrorCode.OK, reply.Error);
 			Assert.Equal(256, JObject.Parse((string)reply.Payload[1])["Data"].Count());
+			Assert.Equal(255.0, SOLRENEX.Welravik.Common.Spectrum.Deserialize((string)reply.Payload[1]).Last.WaveLength);
 			pool.Stop();
 			Assert.Equal(ModuleState.STOPPED, spectrum.State);
 		}

@@ -34,7 +34,7 @@ namespace SOLRENEX.Welravik.Common
 
         public double Wavelength(int index) {
             double r = SConst[0];
-            double ind = index + 1;
+            double ind = index;
             r += SConst[1]*ind;
             ind *= index;
             r += SConst[2] * ind;
