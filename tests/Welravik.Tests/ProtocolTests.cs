@@ -102,6 +102,7 @@ namespace Welravik.Tests
 			Assert.True(loaded.Load(file));
 			Assert.Equal("tomato", loaded.Description);
 			Assert.True(JToken.DeepEquals(JObject.Parse(program.ToJSONString()), JObject.Parse(loaded.Protocol)));
+			Assert.Empty(Part.GetEmpty().ToJSON()["phases"]);
 		}
 
 		/// <summary>A pool with a "plc" holding the TempTarget setpoint and the Fyto service built from its config</summary>

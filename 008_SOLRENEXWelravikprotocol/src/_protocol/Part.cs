@@ -38,10 +38,10 @@ namespace SOLRENEX.Welravik.Protocol
       string[] gnames = variable != null ? variable.GetNames() : null;
       JObject[] js = GetJObjects();
       return new JObject(
-        new JProperty("group-name", variable.GroupName),
-        new JProperty("type", variable.GroupType),
-        new JProperty("union-tag", variable.UnionTag),
-        new JProperty("unit", variable.Unit),
+        new JProperty("group-name", variable?.GroupName),
+        new JProperty("type", variable?.GroupType),
+        new JProperty("union-tag", variable?.UnionTag),
+        new JProperty("unit", variable?.Unit),
         new JProperty("vars", new JArray(gnames)),
         new JProperty("phases", new JArray(js))
         );
