@@ -160,6 +160,10 @@ namespace Welravik.Tests
 			copy.LoadFrom(stream);
 			Assert.Equal(new[] { 3, 2, 12, 2 }, new[] { copy.Width, copy.Height, copy.Bits, copy.Bytes });
 			Assert.Equal(frame.Pixels, copy.Pixels);
+			var hist = new int[1 << 12];
+			ushort min, max;
+			copy.GetMinMax(out min, out max, hist);
+			Assert.Equal(new[] { 0, 4000, 5, 1 }, new[] { min, max, hist[0], hist[4000] });
 		}
 	}
 }

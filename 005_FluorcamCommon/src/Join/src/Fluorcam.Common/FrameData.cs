@@ -133,7 +133,7 @@ namespace SOLRENEX.Fluorcam.Common
                 }
                 return;
             }
-            hist = new int[1 << Bits];
+            Array.Clear(hist, 0, hist.Length);
             for(var i = 0; i < Width * Height; i++)
             {
                 if (Pixels[i] < min)
@@ -165,8 +165,7 @@ namespace SOLRENEX.Fluorcam.Common
                 bits = r.ReadInt32();
                 bytes = r.ReadInt32();
                 SetSize(width, height, bits, bytes);
-                byte[] data = new byte[Width * Height * Bytes];
-                r.Read(data, 0, Width * Height * Bytes);
+                byte[] data = r.ReadBytes(Width * Height * Bytes);
                 System.Buffer.BlockCopy(data, 0, Pixels, 0, data.Length);
             }
         }
