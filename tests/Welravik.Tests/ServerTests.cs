@@ -110,5 +110,16 @@ namespace Welravik.Tests
 				Assert.Contains(attr.Split('"')[1], e.Message);
 			}
 		}
+
+		[Fact]
+		public void EachDeviceOfAFileGetsItsOwnServices()
+		{
+			var dir = Bus.NewDir();
+			var file = Path.Combine(dir, "configure.xml");
+			File.WriteAllText(file, "<configuration><device name=\"a\" port=\"" + Bus.FreePort() + "\"><service name=\"x\" type=\"no-such-type\"/></device>"
+				+ "<device name=\"b\" port=\"" + Bus.FreePort() + "\"/></configuration>");
+			var server = new WelravikServer(dir, file, XConfig.ParseFile(file).GetSection<DeviceConfig>("device[2]"));
+			Assert.Single(server.pool.TryGetServices<IService>());
+		}
 	}
 }

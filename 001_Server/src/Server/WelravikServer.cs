@@ -49,7 +49,7 @@ namespace SOLRENEX.Welravik.Server
       server = new MessageServer(new TcpServer(port));
       pool = new PoolService(server);
 
-      var xdevice = XDocument.Parse(File.ReadAllText(configFile)).Root.Element("device");
+      var xdevice = XDocument.Parse(File.ReadAllText(configFile)).Root.Elements("device").First(x => (int)x.Attribute("port") == port);
       foreach (var xservice in xdevice.Elements("service"))
       {
         if (CreateService(pool, xservice, path) is InfluxService)
