@@ -38,7 +38,7 @@ namespace SOLRENEX.Welravik.Server
 
     const string GSM_REGEX = @"^[+]?[()/0-9. -]{6,}$";
 
-    enum State { StartError, UserControl, Closing };
+    enum State { Starting, StartError, UserControl, Closing };
 
     WelravikServer[] servers = null;
     WelravikPage[] pages = null;
@@ -180,8 +180,8 @@ namespace SOLRENEX.Welravik.Server
       catch (Exception e)
       {
         logger.Error(e.ToString());
-        MessageBox.Show(e.Message, "Critical error - ControlsAttach", MessageBoxButtons.OK, MessageBoxIcon.Error);
-        this.Shown += (object sender, EventArgs arg) => Close();
+        serverState.Caption = string.Format("Critical error - ControlsAttach\n{0}", e.Message);
+        ServerStartError();
       }
     }
 
@@ -338,7 +338,7 @@ namespace SOLRENEX.Welravik.Server
 
       logger.Info("ShutDown...");
 
-      if (serverState.State == State.UserControl)
+      if (serverState.State == State.Starting || serverState.State == State.UserControl)
       {
         var dlgResult = MessageBox.Show("Do you really turn off the server?", "Shutdown?",  MessageBoxButtons.YesNo, MessageBoxIcon.Warning);
         if (dlgResult != DialogResult.Yes) return;
