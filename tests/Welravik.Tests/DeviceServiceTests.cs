@@ -76,9 +76,12 @@ namespace Welravik.Tests
 		{
 			var bus = new ProtoBus();
 			var pool = bus.Pool;
-			var plc = NewPlc(pool);
+			var plc = NewPlc(pool, PlcVariables + "<plcarray name='block' addr='40:2' mode='rw'/>");
 			pool.Start();
 
+			// an index past the block writes no register after it
+			Assert.ThrowsAny<Exception>(() => ((SOLRENEX.Welravik.Server.Services.PLC.Properties.PlcArray)pool.GetProperty("plc.block")).Set(2, 7));
+			Assert.Equal(0, ((FakeIO)plc.plc)[42]);
 			Assert.Equal(ErrorCode.INVALID_PROPERTY_NAME, bus.Set(plc, "door", true).Error);
 			Assert.Equal(ErrorCode.INVALID_PROPERTY_NAME, bus.Set(plc, "rh", 1.0).Error);
 			Assert.False(((FakeIO)plc.plc)[30, 1]);
@@ -132,6 +135,8 @@ namespace Welravik.Tests
 			Assert.Equal(ErrorCode.OK, bus.Query(MessageBuilder.CreateQuery(gsm.ID, 0, 403, "123456789", "alice")).Error);
 			Assert.Equal(ErrorCode.OK, bus.Query(MessageBuilder.CreateQuery(gsm.ID, 0, 403, "987654321", "bob")).Error);
 			Assert.Equal(ErrorCode.OK, bus.Query(MessageBuilder.CreateQuery(gsm.ID, 0, 404, "987654321")).Error);
+			// a number already in the list is refused
+			Assert.Equal(ErrorCode.UNKNOWN, bus.Query(MessageBuilder.CreateQuery(gsm.ID, 0, 403, "123456789", "carol")).Error);
 			Assert.Equal(3, changes);
 			Assert.Equal(new object[] { "123456789" }, bus.Query(MessageBuilder.CreateQuery(gsm.ID, 0, 405)).Payload);
 			Assert.Equal(ErrorCode.OK, bus.Query(MessageBuilder.CreateQuery(gsm.ID, 0, 406, "alarm", "to all")).Error);

@@ -32,6 +32,7 @@ namespace SOLRENEX.Welravik.Server
       buttonAdd.Click += buttonAdd_Click;
       buttonRemove.Click += buttonRemove_Click;
       timer.Tick += (sender, e) => UpdateState();
+      Disposed += (sender, e) => timer.Dispose();
     }
 
     public void Attach(IGsm gsm, IPhoneList phones, string phoneRegex)
@@ -63,7 +64,15 @@ namespace SOLRENEX.Welravik.Server
         MessageBox.Show(string.Format("Invalid phone number: {0}", phone), "GSM", MessageBoxButtons.OK, MessageBoxIcon.Error);
         return;
       }
-      phones.AddPhone(phone, textDescription.Text);
+      try
+      {
+        phones.AddPhone(phone, textDescription.Text);
+      }
+      catch (Exception ex)
+      {
+        MessageBox.Show(ex.Message, "GSM", MessageBoxButtons.OK, MessageBoxIcon.Error);
+        return;
+      }
       textPhone.Text = textDescription.Text = string.Empty;
       UpdateList();
     }
@@ -72,7 +81,14 @@ namespace SOLRENEX.Welravik.Server
     {
       if (listPhones.SelectedItem == null)
         return;
-      phones.RemovePhone((string)listPhones.SelectedItem);
+      try
+      {
+        phones.RemovePhone((string)listPhones.SelectedItem);
+      }
+      catch (Exception ex)
+      {
+        MessageBox.Show(ex.Message, "GSM", MessageBoxButtons.OK, MessageBoxIcon.Error);
+      }
       UpdateList();
     }
   }

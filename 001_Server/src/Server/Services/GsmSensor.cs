@@ -65,6 +65,7 @@ namespace SOLRENEX.Welravik.Server.Services.Gsm
             catch (Exception ex)
             {
                 logger.Error(ex.Message);
+                throw;
             }
         }
         /// <summary>
@@ -89,6 +90,7 @@ namespace SOLRENEX.Welravik.Server.Services.Gsm
             catch (Exception ex)
             {
                 logger.Error(ex.Message);
+                throw;
             }
         }
         /// <summary>
@@ -150,10 +152,11 @@ namespace SOLRENEX.Welravik.Server.Services.Gsm
         /// <param name="description">Popis telefonniho cisla</param>
         public void AddPhone(string phone, string description)
         {
+            Phone m = null;
             try
             {
                 PhoneNumber.Verify(phone);
-                Phone m = new Phone(phone, description);
+                m = new Phone(phone, description);
                 this.dbNumbers.InsertOnSubmit(m);
                 this.SubmitChanges();
                 this.LoadNumbers();
@@ -161,6 +164,8 @@ namespace SOLRENEX.Welravik.Server.Services.Gsm
             catch (Exception ex)
             {
                 logger.Error(ex.ToString());
+                if (m != null) this.dbNumbers.DeleteOnSubmit(m);
+                throw;
             }
             
         }
@@ -188,6 +193,7 @@ namespace SOLRENEX.Welravik.Server.Services.Gsm
             catch (Exception ex)
             {
                 logger.Error(ex.ToString());
+                throw;
             }
         }
         /// <summary>
@@ -489,12 +495,13 @@ namespace SOLRENEX.Welravik.Server.Services.Gsm
             try
             {
                 this.gsm.Stop();
-                base.Stop();
             }
             catch (Exception ex)
             {
                 logger.Error(ex.Message);
             }
+
+            base.Stop();
         }
         /// <summary>
         /// Prijem paketu SendSMS
@@ -524,8 +531,17 @@ namespace SOLRENEX.Welravik.Server.Services.Gsm
         /// <param name="msg">GSM protokol</param>
         void CmdAddPhone(Message msg)
         {
-            this.AddPhone(msg.GetArgument<string>(0), msg.GetArgument<string>(1));
-            this.Send(msg.Create(1));
+            Message ack;
+            try
+            {
+                this.AddPhone(msg.GetArgument<string>(0), msg.GetArgument<string>(1));
+                ack = msg.Create(1);
+            }
+            catch (Exception ex)
+            {
+                ack = msg.Create(0, ex.Message);
+            }
+            this.Send(ack);
         }
         /// <summary>
         /// Prijem paketu RemovePhone
@@ -533,8 +549,17 @@ namespace SOLRENEX.Welravik.Server.Services.Gsm
         /// <param name="msg">GSM protokol</param>
         void CmdRemovePhone(Message msg)
         {
-            this.RemovePhone(msg.GetArgument<string>(0));
-            this.Send(msg.Create(1));
+            Message ack;
+            try
+            {
+                this.RemovePhone(msg.GetArgument<string>(0));
+                ack = msg.Create(1);
+            }
+            catch (Exception ex)
+            {
+                ack = msg.Create(0, ex.Message);
+            }
+            this.Send(ack);
         }
         /// <summary>
         /// Prijem paketu GetNumbers: cisla jsou parametry odpovedi
