@@ -59,6 +59,28 @@ namespace Welravik.Tests
 		}
 
 		[Fact]
+		public void InfluxServiceStartsAndStopsWhileTheDatabaseIsDown()
+		{
+			// the client of the database is made once per process: this one goes to a port where nothing listens
+			var instance = typeof(InfluxWrapper).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+			instance.SetValue(null, null);
+			try
+			{
+				var pool = MonitorTests.NewPool();
+				var cfg = XElement.Parse("<device name='down' port='0'><service name='influxdb' type='influxdb'><url>http://127.0.0.1:" + Bus.FreePort() + "</url><user>welravik</user><pswd>welravik</pswd></service></device>").Elements().First();
+				var influx = new InfluxService(pool, new InfluxConfig(cfg), Bus.NewDir());
+				pool.Start();
+				Assert.Equal(SOLRENEX.ServiceModel.ModuleState.READY, influx.State);
+				pool.Stop();
+				Assert.Equal(SOLRENEX.ServiceModel.ModuleState.STOPPED, influx.State);
+			}
+			finally
+			{
+				instance.SetValue(null, null);
+			}
+		}
+
+		[Fact]
 		public void InfluxLoggerWritesEveryLineButDebug()
 		{
 			var component = "InfluxTests" + Guid.NewGuid().ToString("N");

@@ -1,5 +1,6 @@
 using SOLRENEX.Welravik.Server.Services.Influx;
 using SOLRENEX.ServiceModel.MsgBus.Server;
+using SOLRENEX.Utils.Loggers;
 using System;
 using System.Collections.Generic;
 
@@ -9,6 +10,7 @@ namespace PlantScreen.Services.Influx
 	public class InfluxService : Service
 	{
 		public const String NAME = "influxdb";
+		static readonly ILogger logger = Logger.GetLogger(typeof(InfluxService));
 
 		private readonly List<IInfluxMonitor> monitors;
 
@@ -27,13 +29,27 @@ namespace PlantScreen.Services.Influx
 
 		public override void Start()
 		{
-			monitors.ForEach(m => m.Init(pool));
+			try
+			{
+				monitors.ForEach(m => m.Init(pool));
+			}
+			catch (Exception e)
+			{
+				logger.Error("InfluxDB init error " + e.Message);
+			}
 			base.Start();
 		}
 
 		public override void Stop()
 		{
-			monitors.ForEach(m => m.Done(pool));
+			try
+			{
+				monitors.ForEach(m => m.Done(pool));
+			}
+			catch (Exception e)
+			{
+				logger.Error("InfluxDB done error " + e.Message);
+			}
 			base.Stop();
 		}
 	}
