@@ -221,8 +221,8 @@ namespace SOLRENEX.Welravik.Server.Services.PLC.Properties
             PlcVar.CheckWrite(cfg);
             lock (this)
             {
-                io.WriteWord(addr + index, PlcVar.WORD, (ushort)value);
                 base.Set(index, value);
+                io.WriteWord(addr + index, PlcVar.WORD, (ushort)value);
             }
             InvokeChange();
         }
