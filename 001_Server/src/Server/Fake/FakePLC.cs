@@ -144,9 +144,12 @@ namespace SOLRENEX.Welravik.Server.Services.PLC.Fake
                 if (temp == null) throw new Exception( "Unknown type in cfg");
                 var result = (Prop<T>)temp;
                 if (result == null) throw new Exception("Wrong result type");
-                if ( state.TryGet( result.Name ) == null  )
-                    state.Set( result.Name, default(T).ToString() );
-                result.InitFrom( state[result.Name] );
+                lock (state)
+                {
+                    if ( state.TryGet( result.Name ) == null  )
+                        state.Set( result.Name, default(T).ToString() );
+                    result.InitFrom( state[result.Name] );
+                }
                 result.OnWrite += (varName, value) => { lock (state) state[name] = value.ToString(); };
                 cache[name] = result;
                 return result;

@@ -130,7 +130,7 @@ namespace SOLRENEX.Welravik.Server.Services.PLC.Fake {
 
     public override void InitFrom( string value ) {
       short x = min;
-      short.TryParse( value, out x );
+      if ( !short.TryParse( value, out x ) ) x = min;
       Set( x );
     }
   }

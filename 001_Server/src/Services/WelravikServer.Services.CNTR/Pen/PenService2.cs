@@ -29,10 +29,10 @@ namespace SOLRENEX.Welravik.Server.Services.Pen
 
         private Timer ft_timer;
 
-        private IntProp ft_period = new IntProp("ft_period", 30);
+        private IntProp ft_period = new IntProp("ft_period", 30, 1, int.MaxValue);
         private Timer qy_timer;
 
-        private IntProp qy_period = new IntProp("qy_period", 600);
+        private IntProp qy_period = new IntProp("qy_period", 600, 1, int.MaxValue);
         private PenConfig cfg;
 
         private BoolProp autoRun = new BoolProp("auto-run", false);
@@ -136,6 +136,8 @@ namespace SOLRENEX.Welravik.Server.Services.Pen
             catch (System.Exception ex)
             {
                 logger.Error(ex.Message);
+                busy.SetModel(false);
+                hwState.SetModel(STATE.Fail);
             }
         }
 
@@ -159,6 +161,8 @@ namespace SOLRENEX.Welravik.Server.Services.Pen
             catch (System.Exception ex)
             {
                 logger.Error(ex.Message);
+                busy.SetModel(false);
+                hwState.SetModel(STATE.Fail);
             }
         }
 

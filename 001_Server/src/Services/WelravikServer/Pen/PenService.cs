@@ -20,8 +20,8 @@ namespace SOLRENEX.Welravik.Server.Services.Pen
         private IntProp M_Intesity;
         private IntProp S_Intesity;
 
-        private IntProp Ft_Period = new IntProp("ft_period", 30);
-        private IntProp Qy_Period = new IntProp("qy_period", 600);
+        private IntProp Ft_Period = new IntProp("ft_period", 30, 1, int.MaxValue);
+        private IntProp Qy_Period = new IntProp("qy_period", 600, 1, int.MaxValue);
 
         /// <summary>
         /// 自动测量

@@ -197,7 +197,10 @@ namespace SOLRENEX.Welravik.Server.Services.Monitor
                     {
                         mail.SendEmail(subject, sb.ToString());
                     }
-                    catch { }
+                    catch (Exception ex)
+                    {
+                        logger.Error(ex.Message);
+                    }
                 }
 
 

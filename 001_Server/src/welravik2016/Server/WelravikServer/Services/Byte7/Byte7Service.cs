@@ -247,17 +247,17 @@ namespace SOLRENEX.Welravik.Server.Services.Byte7
                 {
                     if (channel.State == ModuleState.Ready)
                     {
-                        try
+                        foreach (var var in initVars)
                         {
-                            foreach (var var in initVars)
+                            try
                             {
                                 var.ReadSettings();
                             }
-                        }
-                        catch (TimeoutException){ }
-                        catch (Exception e)
-                        {
-                            logger.Warn(e.Message);
+                            catch (TimeoutException){ }
+                            catch (Exception e)
+                            {
+                                logger.Warn(e.Message);
+                            }
                         }
                         while (channel.State == ModuleState.Ready)
                         {
