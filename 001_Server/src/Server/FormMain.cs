@@ -180,8 +180,10 @@ namespace SOLRENEX.Welravik.Server
       catch (Exception e)
       {
         logger.Error(e.ToString());
-        serverState.Caption = string.Format("Critical error - ControlsAttach\n{0}", e.Message);
-        ServerStartError();
+        MessageBox.Show(e.Message, "Critical error - ControlsAttach", MessageBoxButtons.OK, MessageBoxIcon.Error);
+        permit.shutdown = true;
+        serverState.State = State.Closing;
+        this.Shown += (object sender, EventArgs arg) => Close();
       }
     }
 
