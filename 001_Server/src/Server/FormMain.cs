@@ -38,7 +38,7 @@ namespace SOLRENEX.Welravik.Server
 
     const string GSM_REGEX = @"^[+]?[()/0-9. -]{6,}$";
 
-    enum State { StartError, UserControl, Closing };
+    enum State { Starting, StartError, UserControl, Closing };
 
     WelravikServer[] servers = null;
     WelravikPage[] pages = null;
@@ -181,6 +181,8 @@ namespace SOLRENEX.Welravik.Server
       {
         logger.Error(e.ToString());
         MessageBox.Show(e.Message, "Critical error - ControlsAttach", MessageBoxButtons.OK, MessageBoxIcon.Error);
+        permit.shutdown = true;
+        serverState.State = State.Closing;
         this.Shown += (object sender, EventArgs arg) => Close();
       }
     }
@@ -338,7 +340,7 @@ namespace SOLRENEX.Welravik.Server
 
       logger.Info("ShutDown...");
 
-      if (serverState.State == State.UserControl)
+      if (serverState.State == State.Starting || serverState.State == State.UserControl)
       {
         var dlgResult = MessageBox.Show("Do you really turn off the server?", "Shutdown?",  MessageBoxButtons.YesNo, MessageBoxIcon.Warning);
         if (dlgResult != DialogResult.Yes) return;
