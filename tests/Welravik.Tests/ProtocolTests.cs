@@ -172,6 +172,8 @@ namespace Welravik.Tests
 			first.Start(protocol);
 			Bus.WaitUntil(() => first.Busy && first.Target.Value == 33);
 			first.Bus.Pool.Stop();
+			// a stopped service ends its run (busy clears) but keeps the saved state running
+			Bus.WaitUntil(() => !first.Busy);
 
 			var second = new Chamber(dir);
 			Bus.WaitUntil(() => second.Busy && second.Target.Value == 33);

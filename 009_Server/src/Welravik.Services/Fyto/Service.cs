@@ -276,8 +276,9 @@ namespace SOLRENEX.Welravik.Server.Services.Fyto
                     GetState().Save();
                 }                
             }
-            catch (Exception)
+            catch (Exception exc)
             {
+                logger.Error(exc.Message);
             }
             logger.Info("Welravik program end");
         }
@@ -387,13 +388,16 @@ namespace SOLRENEX.Welravik.Server.Services.Fyto
         {   
             if (Busy.Value)
             {
-                program.OnProgress -= program_OnProgress;
-                program.OnStart -= program_OnStart;
-                program.OnEnd -= program_OnEnd;
                 StopProtocol(false);
             }
             base.Stop();
             logger.Info("Welravik stoped");
+        }
+        public override void Dispose()
+        {
+            program.OnProgress -= program_OnProgress;
+            program.OnStart -= program_OnStart;
+            program.OnEnd -= program_OnEnd;
         }
         private FytoState GetState()
         {
