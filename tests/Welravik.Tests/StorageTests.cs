@@ -46,7 +46,17 @@ namespace Welravik.Tests
 			Assert.Equal(new[] { "tomato", "{}", "d" }, new[] { slots[2].Name, slots[2].Protocol, slots[2].Description });
 			Assert.True(slots[3].IsEmpty);
 			Assert.NotEqual(ErrorCode.OK, bus2.Ask(storage2, 501, 101).Error);
+			// a store whose slots file can't be written is answered with an error, not OK
+			Directory.Move(dir, dir + ".moved");
+			var reply = bus2.Ask(storage2, 500, JsonConvert.SerializeObject(slot));
+			Assert.NotEqual(ErrorCode.OK, bus2.Sent.First(m => m.SeqID == reply.SeqID).Error);
+			Directory.Move(dir + ".moved", dir);
 			bus2.Pool.Stop();
+
+			// a slots file that can't be read stops the service instead of being overwritten later
+			var file = Path.Combine(dir, "slots.txt");
+			File.WriteAllText(file, File.ReadAllText(file).Substring(0, 100));
+			Assert.ThrowsAny<Exception>(() => new ProtocolStorage(new ProtoBus().Pool, new ProtocolStorageConfig(xml), dir));
 		}
 
 		static MySqlConnection Db()

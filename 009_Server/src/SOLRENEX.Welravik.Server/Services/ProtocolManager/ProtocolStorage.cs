@@ -125,9 +125,9 @@ namespace SOLRENEX.Welravik.Server.Services.ProtocolManager
             }
             CheckOrder(slot.Order);
 
+            Store(slot);
             Message re = MessageBuilder.Create(msg, (int)ErrorCode.OK);
             Send(re);
-            Store(slot);
             TextData.SetModel(JsonConvert.SerializeObject(Data));
             SlotChange.SetModel(JsonConvert.SerializeObject(slot));
         }
@@ -150,6 +150,7 @@ namespace SOLRENEX.Welravik.Server.Services.ProtocolManager
             }
             catch(Exception e) {
                 logger.Error("LoadFromFile: {0}", e.Message);
+                throw;
             }
         }
     }
