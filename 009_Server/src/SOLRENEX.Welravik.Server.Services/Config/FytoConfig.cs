@@ -65,7 +65,9 @@ namespace SOLRENEX.Welravik.Server.Services.Fyto
         {
             List<Variable> list = new List<Variable>();
             var sections = Root.Element("variables");
-            EnumerateVars(sections, "", list);
+            if (sections != null) {
+                EnumerateVars(sections, "", list);
+            }
             return list.ToArray();
         }
 

@@ -1,3 +1,4 @@
+using SOLRENEX.ServiceModel;
 using SOLRENEX.ServiceModel.MsgBus.Server;
 using SOLRENEX.Utils;
 using SOLRENEX.Utils.Loggers;
@@ -64,7 +65,7 @@ namespace SOLRENEX.Welravik.Server.Services.DbStorage
 			{
 				foreach (var item in values)
 				{
-					item.Prop.OnChange += p => { StoreRow(); };
+					item.Prop.OnChange += Prop_OnChange;
 				}
 			}
 			else
@@ -83,6 +84,15 @@ namespace SOLRENEX.Welravik.Server.Services.DbStorage
 		public void Stop()
 		{
 			signal.Set();
+			foreach (var item in values)
+			{
+				item.Prop.OnChange -= Prop_OnChange;
+			}
+		}
+
+		private void Prop_OnChange(Property p)
+		{
+			StoreRow();
 		}
 
 		protected void StoreRow()
