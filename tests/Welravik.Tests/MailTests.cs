@@ -9,6 +9,7 @@ using SOLRENEX.ServiceModel.IO;
 using SOLRENEX.ServiceModel.MsgBus;
 using SOLRENEX.ServiceModel.MsgBus.Server;
 using SOLRENEX.Smtp;
+using SOLRENEX.Smtp.SqlCe;
 using SOLRENEX.Welravik.Server.Services.Smtp;
 using Xunit;
 
@@ -81,6 +82,17 @@ namespace Welravik.Tests
 			var subject = "list-" + Guid.NewGuid().ToString("N");
 			NewMailService(new ProtoBus(), path).SendEmail(subject, "alarm");
 			Assert.Contains("To: bob@test.example", WaitForMail(subject));
+		}
+
+		[Fact]
+		public void LocalDbListKeepsAddingAndRemovingAfterAnAddressIsAddedTwice()
+		{
+			var list = LocalDbEmailList.Create(Bus.NewDir());
+			list.AddEmail("bob@test.example");
+			list.AddEmail("bob@test.example");
+			list.AddEmail("eve@test.example");
+			list.RemoveEmail("bob@test.example");
+			Assert.Equal(new[] { "eve@test.example" }, list.GetAddresses());
 		}
 	}
 }

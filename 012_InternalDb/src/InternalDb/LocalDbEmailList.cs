@@ -50,6 +50,7 @@ namespace SOLRENEX.Smtp.SqlCe
             catch (Exception e)
             {
                 logger.Error(e.ToString());
+                dbEmails.DeleteAllOnSubmit(GetChangeSet().Inserts.OfType<Email>());
             }
         }
 
