@@ -53,10 +53,16 @@ namespace Welravik.Tests
 			Directory.Move(dir + ".moved", dir);
 			bus2.Pool.Stop();
 
-			// a slots file that can't be read stops the service instead of being overwritten later
+			// a slots file that can't be read is not overwritten: a store is answered with an error
 			var file = Path.Combine(dir, "slots.txt");
-			File.WriteAllText(file, File.ReadAllText(file).Substring(0, 100));
-			Assert.ThrowsAny<Exception>(() => new ProtocolStorage(new ProtoBus().Pool, new ProtocolStorageConfig(xml), dir));
+			var broken = File.ReadAllText(file).Substring(0, 100);
+			File.WriteAllText(file, broken);
+			var bus3 = new ProtoBus();
+			var storage3 = new ProtocolStorage(bus3.Pool, new ProtocolStorageConfig(xml), dir);
+			bus3.Pool.Start();
+			Assert.NotEqual(ErrorCode.OK, bus3.Ask(storage3, 500, JsonConvert.SerializeObject(slot)).Error);
+			Assert.Equal(broken, File.ReadAllText(file));
+			bus3.Pool.Stop();
 		}
 
 		static MySqlConnection Db()

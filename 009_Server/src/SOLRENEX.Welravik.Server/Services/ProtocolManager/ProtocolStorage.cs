@@ -150,7 +150,7 @@ namespace SOLRENEX.Welravik.Server.Services.ProtocolManager
             }
             catch(Exception e) {
                 logger.Error("LoadFromFile: {0}", e.Message);
-                throw;
+                path = null; // a file that can't be read is not overwritten: storing fails
             }
         }
     }
