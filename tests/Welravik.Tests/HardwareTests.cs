@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using SOLRENEX.Fluorcam.Common;
 using SOLRENEX.Fmtp;
@@ -35,10 +36,35 @@ namespace Welravik.Tests
 			channel.WaitForState(ModuleState.Stopped, Wait);
 		}
 
+		/// <summary>A pen that stops answering just as it is stopped</summary>
+		class UnpluggedPen : FluorPenChannel
+		{
+			public UnpluggedPen(SOLRENEX.Hardware.Pen.PenDetector detector) : base(detector) { }
+			protected override void PingDevice() { Stop(); throw new TimeoutException("no answer"); }
+		}
+
+		/// <summary>Holds each Find until the gate opens, and keeps the channels it gave</summary>
+		class GatedDetector : IDetector<Byte7Command>
+		{
+			public readonly ManualResetEvent Gate = new ManualResetEvent(false);
+			public readonly Semaphore Entered = new Semaphore(0, 2);
+			public readonly List<IChannel<Byte7Command>> Found = new List<IChannel<Byte7Command>>();
+
+			public IChannel<Byte7Command> Find()
+			{
+				Entered.Release();
+				Gate.WaitOne();
+				var channel = new Byte7FakeDetector(1).Find();
+				lock (Found) Found.Add(channel);
+				return channel;
+			}
+		}
+
 		[Fact]
 		public void FluorPenMeasuresFtAndQyThroughItsChannelOnTheFake()
 		{
 			var channel = new FluorPenChannel(new FluorPenFakeDetector(Bus.NewDir()));
+			Stop(channel);
 			channel.Start();
 			channel.WaitForState(ModuleState.Running, Wait);
 
@@ -53,6 +79,10 @@ namespace Welravik.Tests
 			Assert.True(channel.MC() < channel.MS());
 			Bus.WaitUntil(() => channel.Version == "2.2.1.1");
 			Stop(channel);
+
+			var unplugged = new UnpluggedPen(new FluorPenFakeDetector(Bus.NewDir()));
+			unplugged.Start();
+			unplugged.WaitForState(ModuleState.Stopped, Wait);
 		}
 
 		[Fact]
@@ -93,6 +123,14 @@ namespace Welravik.Tests
 			Assert.True(readBack.State.Value);
 			Assert.Equal(50.0, readBack.Percent.Value);
 
+			// the board answers 0x3FF once, then the light is set again
+			device.Send(new Byte7Command(AddressType.ONE, 1, ChannelNumber.Light(0), 0, 0x3FF, false));
+			readBack.ReadValue();
+			Assert.True(readBack.Fail.Value);
+			light.Set(40.0);
+			readBack.ReadValue();
+			Assert.False(readBack.Fail.Value);
+
 			// a setter writes the register as Byte7Setter does, a probe reads it
 			device.Send(new Byte7Command(AddressType.Plc, 2, 0x21, 235, false));
 			var probe = new Sensor10b(device, 2, 0x21, 10f, 1, "t", "T");
@@ -103,6 +141,18 @@ namespace Welravik.Tests
 			light.StartSafeMode();
 			readBack.ReadValue();
 			Assert.Equal(10.0, readBack.Percent.Value, 1);
+			device.Stop();
+
+			// stopped and started again while the first detection is still in Find: only one channel stays open
+			var gated = new GatedDetector();
+			device = new Byte7Device(gated);
+			device.Start();
+			Assert.True(gated.Entered.WaitOne(Wait));
+			device.Stop();
+			device.Start();
+			gated.Gate.Set();
+			device.WaitForState(ModuleState.Ready, Wait);
+			Bus.WaitUntil(() => { lock (gated.Found) return gated.Found.Count == 2 && gated.Found.Count(c => c.State == ModuleState.Stopped) == 1; });
 			device.Stop();
 		}
 
@@ -123,6 +173,13 @@ namespace Welravik.Tests
 			Assert.Equal(new object[] { (sbyte)0, true, 10f, 1f, 10f }, all);
 			Assert.Equal((short)PPumpCommandSet.ERR_BAD_PARAM, channel.Query(new FmtpCommand((short)PPumpCommandSet.SET_SPEED, 2f)).CommandID);
 			Stop(channel);
+
+			var cultivator = new FmtpChannel(new FmtpFakeDetector("MultiCultivator"));
+			cultivator.Start();
+			cultivator.WaitForState(ModuleState.Running, Wait);
+			cultivator.Query(new FmtpCommand((short)MCCommandSet.SET_SECONDFROM2012, 400000000u));
+			Assert.Equal(400000000u, (uint)cultivator.Query(new FmtpCommand((short)MCCommandSet.GET_SECONDFROM2012)).Data[0]);
+			Stop(cultivator);
 		}
 
 		[Fact]
@@ -192,6 +249,11 @@ namespace Welravik.Tests
 			Assert.False(light.State.Value);
 			register.Set(675);
 			Assert.Equal(50.0, light.Percent.Value, 0);
+
+			// points that give no fit read as a calibration that could not be loaded
+			var flat = Path.Combine(Bus.NewDir(), "flat.cal");
+			File.WriteAllText(flat, "Calibration data\n0\n1000\n{\"X\":[50,50],\"Y\":[20,20]}");
+			Assert.Null(new LightCalibration(flat).GetData());
 		}
 	}
 }

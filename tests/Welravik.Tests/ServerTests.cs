@@ -67,6 +67,20 @@ namespace Welravik.Tests
 		}
 
 		[Fact]
+		public void PidRegulatorDerivativeDampsARisingMeasurement()
+		{
+			var input = new Prop<double>("t", 20.0);
+			var output = new Prop<double>("power", 50.0);
+			var pid = new SOLRENEX.Hardware.Common.PidRegulator("pid", input, output, 0, 100, 0, 0, 1);
+			pid.Set(30.0);
+			pid.Regulate();
+			var before = output.Value;
+			input.Set(25.0);
+			pid.Regulate();
+			Assert.True(output.Value < before);
+		}
+
+		[Fact]
 		public void SampleChamberRegulatorsMoveTheHeaterAndTheLedLightWhileAProtocolRuns()
 		{
 			var dir = Bus.NewDir();

@@ -54,6 +54,12 @@ namespace SOLRENEX.Hardware.Common
             {
                 if (State == ModuleState.Stopping || State == ModuleState.Stopped)
                     return;
+                // Цикл не запущен - останавливать нечего
+                if (State == ModuleState.Created)
+                {
+                    SetState(ModuleState.Stopped);
+                    return;
+                }
                 SetState(ModuleState.Stopping);
                 // Проснемся
                 signal.Set();
@@ -185,7 +191,10 @@ namespace SOLRENEX.Hardware.Common
                     }
                     catch (Exception)
                     {
-                        Failure();
+                        // Остановка уже запрошена - ее завершит цикл
+                        lock (StateLock)
+                            if (State != ModuleState.Stopping)
+                                Failure();
                     }
                 }
                 // Запрошена остановка

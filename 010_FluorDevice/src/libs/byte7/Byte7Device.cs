@@ -19,6 +19,7 @@ namespace SOLRENEX.Hardware.Byte7
         private IDetector<Command> detector;
         private IChannel<Command> channel;
         private ManualResetEvent signal = new ManualResetEvent(false);
+        private int run;
 
         public event MessageHandler<Command> OnMessage;
 
@@ -40,7 +41,8 @@ namespace SOLRENEX.Hardware.Byte7
                     throw new ModuleException("{0} : Start from {1}", Name, State);
                 signal.Reset();
                 SetState(ModuleState.Starting);
-                Task.Factory.StartNew(Detect, TaskCreationOptions.LongRunning);
+                int current = ++run;
+                Task.Factory.StartNew(() => Detect(current), TaskCreationOptions.LongRunning);
             }
         }
 
@@ -81,9 +83,9 @@ namespace SOLRENEX.Hardware.Byte7
             return current;
         }
 
-        private void Detect()
+        private void Detect(int current)
         {
-            while (State != ModuleState.Stopped)
+            while (State != ModuleState.Stopped && current == run)
             {
                 IChannel<Command> found = null;
                 try
@@ -96,7 +98,7 @@ namespace SOLRENEX.Hardware.Byte7
                 }
                 lock (StateLock)
                 {
-                    if (State == ModuleState.Stopped)
+                    if (State == ModuleState.Stopped || current != run)
                     {
                         if (found != null)
                             found.Stop();
