@@ -124,6 +124,7 @@ namespace SOLRENEX.Hardware.Common
             catch (Exception ex)
             {
                 logger.Error(ex.Message);
+                calData = null;
             }
         }
 

@@ -122,6 +122,8 @@ namespace SOLRENEX.Hardware.Common
                 return (int)prop;
             if (prop is double)
                 return (double)prop;
+            if (prop is float)
+                return (float)prop;
             throw new Exception(string.Format("Unkown input:{0}", prop.GetType()));
         }
 
@@ -139,7 +141,7 @@ namespace SOLRENEX.Hardware.Common
             double error = target - current;
             P = Kp * error;
             I += Ki * error;
-            D = Kd * (current - last);
+            D = Kd * (last - current);
             last = current;
             return P + I + D;
         }

@@ -165,6 +165,7 @@ namespace SOLRENEX.Hardware.Byte7
 
             this.State.SetModel(state);
             this.Percent.SetModel(percent);
+            Fail.SetModel(false);
         }
 
         public void ReadSettings()

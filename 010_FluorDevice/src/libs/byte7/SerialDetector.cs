@@ -43,8 +43,12 @@ namespace SOLRENEX.Hardware.Byte7
                     channel.WaitForState(ModuleState.READY, TimeSpan.FromSeconds(0.5));
                     logger.Debug(channel.Transport.Name);
                     channel.Send(new Command(AddressType.ALL, 1, 39, 96, false));
+                    (channel.Transport as SerialTransport).Reset(9600);
                     if (speed != 96)
+                    {
                         channel.Send(new Command(AddressType.ALL, 1, 39, speed, false));
+                        (channel.Transport as SerialTransport).Reset(speed * 100);
+                    }
 
                     return channel;
                 }

@@ -19,11 +19,11 @@ namespace SOLRENEX.Hardware.Fmtp.Fake.Parts.MultiCultivator
             switch (message.CommandID)
             {
                 case ((short)SOLRENEX.Fmtp.MCCommandSet.GET_SECONDFROM2012):
-                    uint secs = (uint)(SetTime.Ticks / 1000);
+                    uint secs = (uint)(SetTime - new DateTime(2012, 1, 1)).TotalSeconds;
                     return new Command((short)SOLRENEX.Fmtp.MCCommandSet.PC_SECONDFROM2012, message.SeqID, secs);
                 case ((short)SOLRENEX.Fmtp.MCCommandSet.SET_SECONDFROM2012):
                     var seconds = (uint)message.Data[0];
-                    SetTime = new DateTime(seconds*1000); // представим что дата задана в мс
+                    SetTime = new DateTime(2012, 1, 1).AddSeconds(seconds);
                     return new Command((short)SOLRENEX.Fmtp.MCCommandSet.RET_OK, message.SeqID);
                 default:
                     return null;
