@@ -36,7 +36,7 @@ namespace SOLRENEX.Hardware.Pen.SpectraPen
             timer = new System.Threading.Timer((x) =>
                 {
                     DateTime = DateTime.AddSeconds(1);
-                }, null, TimeSpan.FromSeconds(0), TimeSpan.FromSeconds(1));
+                }, null, TimeSpan.FromSeconds(1), TimeSpan.FromSeconds(1));
         }
 
         public static UInt16[] DateTimeToUshort(DateTime dateTime)

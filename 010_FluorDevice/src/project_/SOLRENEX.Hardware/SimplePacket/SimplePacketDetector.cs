@@ -63,6 +63,7 @@ namespace SOLRENEX.Hardware.SimplePacket
                     IPEndPoint serverEP = new IPEndPoint(IPAddress.Broadcast, 4000);
                 }
 
+                client.Close();
                 return null;
             }
         }

@@ -114,7 +114,7 @@ namespace SOLRENEX.Hardware.Pen.FluorPen
         }
         private void setYear(uint value)
         {
-            if (value > 2000) value -= 2000;
+            if (value >= 2000) value -= 2000;
             uint newVal = (uint)(Value & 0x000000003FFFFFF);
             newVal |= (uint)((value & 0x3F) << 26);
             Value = newVal;

@@ -69,7 +69,7 @@ namespace SOLRENEX.Hardware.Fmtp.Fake.Parts.MultiCultivator
             public float OD { get; private set; }
             public ushort Flash { get; private set; }
             public ushort Background { get; private set; }
-            Random rand = new Random();          // ignore Sonar, fake
+            static Random rand = new Random();   // ignore Sonar, fake
 
             public ODMeasure() {
                 OD = (float)(rand.Next() / 0.9f);

@@ -28,6 +28,7 @@ namespace SOLRENEX.Hardware.SimplePacket.Fluorcam.Fake
         PacketState state;
         int len;
         int offset;
+        byte[] body;
 
 
 
@@ -46,19 +47,19 @@ namespace SOLRENEX.Hardware.SimplePacket.Fluorcam.Fake
                             if (inputBuffer.Remaining >= 4)
                             {
                                 len = inputBuffer.ReadInt();
-                                data = new byte[len];
+                                body = new byte[len];
                                 offset = 0;
                                 state = PacketState.DATA;
                             }
                             break;
                         case PacketState.DATA:
                             int count = Math.Min(len, inputBuffer.Remaining);
-                            inputBuffer.ReadArray(data, offset, count);
+                            inputBuffer.ReadArray(body, offset, count);
                             len -= count;
                             offset += count;
                             if (len == 0)
                             {
-                                Command cmd = new Command(data);
+                                Command cmd = new Command(body);
                                 state = PacketState.HEADER;
                                 ProcessRequest(cmd);
                             }

@@ -288,7 +288,7 @@ namespace SOLRENEX.Hardware.Pen.SpectraPen.Fake
                         to = ReadTo(inputBuffer);
                         if((length = to - from) <= 0)
                             throw new SimException(string.Format("Wrong MR interval (<{0};{1}>)", from, to));
-                        if (length > memory.MemorySize)
+                        if (from < 0 || to > memory.MemorySize)
                             throw new SimException("Wrong MR interval (Out of range)");
                         state = State.DATA;
                         break;
