@@ -43,23 +43,39 @@ namespace Welravik.Tests
 
 	public class BusTests
 	{
+		public interface IThermo
+		{
+			[FuncID(ID = 50)]
+			string Unit(out int temp);
+		}
+
 		class Thermo : Service
 		{
 			public readonly IntProp Temp = new IntProp("temp", 21);
+			public readonly Prop<double> Level = new Prop<double>("level", 0);
 
 			public Thermo(IPoolService pool) : base(pool, "thermo")
 			{
 				Insert(Temp, true);
+				Insert(Level, true);
+			}
+
+			public override void Execute(Message message)
+			{
+				if (message.Command == 50) Send(MessageBuilder.Create(message, ErrorCode.OK, "C", Temp.Value));
+				else base.Execute(message);
 			}
 		}
 
 		class ThermoClient : Client.Service
 		{
 			public readonly Client.IntProp Temp;
+			public readonly Client.DoubleProp Level;
 
 			public ThermoClient(IChannel<Message> channel) : base(channel, "thermo", "thermo")
 			{
 				Temp = new Client.IntProp(this, "temp");
+				Level = new Client.DoubleProp(this, "level");
 			}
 		}
 
@@ -86,6 +102,15 @@ namespace Welravik.Tests
 				thermo.Temp.Set(25);
 				Bus.WaitUntil(() => client.Temp.Value == 25);
 
+				// the client's value is converted before it is sent: 40 reaches a double property as 40.0
+				client.Level.Set(40);
+				Bus.WaitUntil(() => thermo.Level.Value == 40.0);
+
+				// a proxied call returns a string and fills its out parameter
+				int temp;
+				Assert.Equal("C", channel.GetProxy<IThermo>(client.ServiceID, client.ChannelID).Unit(out temp));
+				Assert.Equal(25, temp);
+
 				var answer = channel.Query(MessageBuilder.CreateQuery(0, 1, ServiceCommand.OPEN, "nothing", "nothing"));
 				Assert.Equal(ErrorCode.INVALID_SERVICE_NAME, answer.Error);
 
@@ -98,6 +123,16 @@ namespace Welravik.Tests
 				server.Start();
 				pool.Start();
 				Bus.WaitUntil(() => client.Openned && client.ServiceID == thermo.ID, 20);
+
+				// a client stopped while it waits to reconnect connects no more
+				server.Stop();
+				Bus.WaitUntil(() => !client.Openned);
+				channel.Stop();
+				var listener = new TcpListener(IPAddress.Loopback, port);
+				listener.Start();
+				Thread.Sleep(2500);
+				Assert.False(listener.Pending());
+				listener.Stop();
 			}
 			finally
 			{

@@ -26,8 +26,14 @@ namespace Welravik.Tests
 		{
 			buffer.Put(data, off, count);
 			buffer.Flip();
-			OnReceive(this, buffer);
-			buffer.Compact();
+			try
+			{
+				OnReceive(this, buffer);
+			}
+			finally
+			{
+				buffer.Compact();
+			}
 		}
 	}
 
@@ -51,6 +57,23 @@ namespace Welravik.Tests
 			var msg = received.Single();
 			Assert.Equal(new[] { 11, 3, 4, 250, ErrorCode.OK }, new[] { msg.SeqID, msg.ServiceID, msg.ChannelID, msg.Command, msg.Error });
 			Assert.Equal(payload, msg.Payload);
+
+			// a packet whose string length is corrupt is refused; the next packet is read whole
+			var bad = new List<byte>(BitConverter.GetBytes(25));
+			bad.AddRange(new byte[20]);
+			bad.Add((byte)ParamType.STRING);
+			bad.AddRange(BitConverter.GetBytes(-1));
+			Assert.ThrowsAny<Exception>(() => transport.Receive(bad.ToArray(), 0, bad.Count));
+			transport.Receive(bytes, 0, bytes.Length);
+			Assert.Equal(2, received.Count);
+		}
+
+		[Fact]
+		public void PropertyWaitForSeesValueSetLaterFromNull()
+		{
+			var note = new Prop<string>("note", null);
+			System.Threading.Tasks.Task.Run(() => { System.Threading.Thread.Sleep(100); note.Set("done"); });
+			note.WaitFor("done", TimeSpan.FromSeconds(5));
 		}
 
 		[Fact]

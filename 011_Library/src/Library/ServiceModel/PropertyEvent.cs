@@ -9,7 +9,7 @@ namespace SOLRENEX.ServiceModel
 		Func<T, bool> test;
 
 		public PropertyEvent(Prop<T> prop, T value)
-			: this(prop, v => v.Equals(value))
+			: this(prop, v => object.Equals(v, value))
 		{
 		}
 		public PropertyEvent(Prop<T> prop, Func<T, bool> test)
@@ -17,8 +17,8 @@ namespace SOLRENEX.ServiceModel
 		{
 			this.prop = prop;
 			this.test = test;
+			prop.OnChange += new Property.ChangeEvent(Test);
 			if (test(this.prop.Value)) Set();
-			else prop.OnChange += new Property.ChangeEvent(Test);
 		}
 
 		private void Test(Property prop)

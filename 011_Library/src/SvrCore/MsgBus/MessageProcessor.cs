@@ -186,6 +186,13 @@ namespace SOLRENEX.ServiceModel.MsgBus
             paramLength = buffer.ReadInt();
             rest -= 4;
 
+            if (paramLength < 0 || paramLength > rest)
+            {
+                state = ProcessState.PACKET_LENGTH;
+                rest = 4;
+                throw new Exception("Invalid parameter length");
+            }
+
             array = new byte[paramLength];
             offset = 0;
 

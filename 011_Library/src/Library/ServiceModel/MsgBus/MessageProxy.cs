@@ -62,9 +62,11 @@ namespace SOLRENEX.ServiceModel.MsgBus
 		}
 		private object ReadObject(Type type, Queue<object> data)
 		{
-			if (type.IsPrimitive)
+			if (type.IsByRef) type = type.GetElementType();
+			if (type.IsEnum) return Enum.ToObject(type, data.Dequeue());
+			if (type.IsPrimitive || type == typeof(string) || type == typeof(decimal))
 			{
-				return data.Dequeue();
+				return Convert.ChangeType(data.Dequeue(), type);
 			}
 			var constructor = type.GetConstructor(new Type[] { typeof(Queue<object>) });
 			if (constructor == null) throw new Exception("Missing constructor for initialize from objet[] data, ref int index");

@@ -63,8 +63,14 @@ namespace SOLRENEX.ServiceModel.IO.Serial
 					port.Read(data, 0, data.Length);
 					buffer.Put(data);
 					buffer.Flip();
-					if (OnReceive != null) OnReceive(this, buffer);
-					buffer.Compact();
+					try
+					{
+						if (OnReceive != null) OnReceive(this, buffer);
+					}
+					finally
+					{
+						buffer.Compact();
+					}
 				}
 			}
 			catch (Exception ex)

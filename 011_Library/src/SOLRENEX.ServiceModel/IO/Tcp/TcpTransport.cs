@@ -66,13 +66,13 @@ namespace SOLRENEX.ServiceModel.IO.Tcp
 
 		private void Run()
 		{
-			while (true)
+			while (State != ModuleState.STOPPED)
 			{
 				try
 				{
 					if (address != null) client = new TcpClient(address, port);
 					lock (StateLock) if (State == ModuleState.CONNECTING) SetState(ModuleState.READY);
-					Receive(client.GetStream());
+					if (State == ModuleState.READY) Receive(client.GetStream());
 				}
 				catch (Exception e)
 				{
@@ -94,6 +94,7 @@ namespace SOLRENEX.ServiceModel.IO.Tcp
 		{
 			var data = new byte[4096];
 			int count;
+			buffer.Clear();
 			while ((count = stream.Read(data, 0, Math.Min(data.Length, buffer.Remaining))) > 0)
 			{
 				buffer.Put(data, 0, count);

@@ -19,7 +19,7 @@ namespace SOLRENEX.ServiceModel.MsgBus.Client
             var nv = Convert(value);
             nv = AdjustValue(nv);
 
-            var msg = MessageBuilder.CreateQuery(service.ServiceID, service.ChannelID, 9, Name, value);	// CMD 9
+            var msg = MessageBuilder.CreateQuery(service.ServiceID, service.ChannelID, 9, Name, nv);	// CMD 9
             var res = ((IChannel<Message>)service).Query(msg);
             if (res.Error != 1)
             {

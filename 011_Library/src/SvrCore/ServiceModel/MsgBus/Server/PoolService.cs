@@ -189,8 +189,8 @@ namespace SOLRENEX.ServiceModel.MsgBus.Server
             var prop = all.Get(n);
             var msg = MessageBuilder.Create(message, 1, "OK");
 
-            Send(msg);
             prop.Set(v);
+            Send(msg);
         }
 
         private void Ping(Message message)
