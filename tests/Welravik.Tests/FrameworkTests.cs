@@ -77,6 +77,19 @@ namespace Welravik.Tests
 		}
 
 		[Fact]
+		public void OldUtilsKeepWholeValuesAndNames()
+		{
+			var dir = Bus.NewDir();
+			File.WriteAllText(Path.Combine(dir, "debug.cfg"), "db=Server=127.0.0.1;Port=3306\n");
+			var cfg = new ValueConfig();
+			cfg.Read(Path.Combine(dir, "debug.cfg"));
+			Assert.Equal("Server=127.0.0.1;Port=3306", cfg["db"]);
+
+			Assert.Equal(new[] { "debug.cfg" }, new SOLRENEX.Utils.Files.FileSearch(dir + Path.DirectorySeparatorChar, "*.cfg").Seacrh());
+			Assert.Equal("", LinuxPath.GetDirectoryName("debug.cfg"));
+		}
+
+		[Fact]
 		public void ByteBufferCompactKeepsUnreadBytes()
 		{
 			var buffer = new ByteBuffer(16);

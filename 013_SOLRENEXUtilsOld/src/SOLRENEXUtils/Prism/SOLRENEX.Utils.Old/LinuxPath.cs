@@ -21,7 +21,7 @@ namespace SOLRENEX.Utils {
 		}
 
 		public static string GetDirectoryName(string filename) {
-			return filename.Substring(0, filename.LastIndexOf('/'));
+			return filename.Substring(0, Math.Max(0, filename.LastIndexOf('/')));
 		}
 	}
 }

@@ -55,7 +55,7 @@ namespace SOLRENEX.Utils {
 
                 while ((text = read.ReadLine()) != null) {
                     if (!string.IsNullOrEmpty(text) && char.IsLetter(text[0])) {
-                        string[] temp = text.Split('=');
+                        string[] temp = text.Split(new[] { '=' }, 2);
 
                         if (temp.Length == 1)
                             values[temp[0]] = string.Empty;

@@ -161,7 +161,7 @@ namespace SOLRENEX.Utils
 			try {
 				return ReadValue<T>(path);
 			}
-			catch {
+			catch (ArgumentException) {
 				return init;
 			}
 		}

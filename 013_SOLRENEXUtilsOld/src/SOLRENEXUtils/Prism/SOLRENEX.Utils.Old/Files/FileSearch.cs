@@ -16,7 +16,7 @@ namespace SOLRENEX.Utils.Files {
 			var files = Directory.EnumerateFiles(path, mask, SearchOption.AllDirectories);
 
 			foreach (var f in files) {
-				yield return f.Substring(path.Length + 1);
+				yield return f.Substring(path.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar).Length + 1);
 			}
 		}
 	}
