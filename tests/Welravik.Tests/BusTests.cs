@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -138,6 +139,43 @@ namespace Welravik.Tests
 			{
 				channel.Stop();
 				server.Stop();
+			}
+		}
+
+		[Fact]
+		public void ClientDropsACorruptPacketAndReadsTheNextConnection()
+		{
+			var port = Bus.FreePort();
+			var listener = new TcpListener(IPAddress.Loopback, port);
+			listener.Start();
+			var channel = new MessageChannel("127.0.0.1", port, 5);
+			var received = new ConcurrentQueue<Message>();
+			channel.OnMessage += received.Enqueue;
+			try
+			{
+				channel.Start();
+				using (var first = listener.AcceptTcpClient())
+				{
+					// a packet whose string length is corrupt: the client drops the connection
+					var bad = new byte[29];
+					BitConverter.GetBytes(25).CopyTo(bad, 0);
+					bad[24] = (byte)ParamType.STRING;
+					BitConverter.GetBytes(-1).CopyTo(bad, 25);
+					first.GetStream().Write(bad, 0, bad.Length);
+					first.ReceiveTimeout = 5000;
+					first.GetStream().Read(new byte[1], 0, 1);
+				}
+				using (var second = listener.AcceptTcpClient())
+				{
+					var good = MessageSerializer.Serialize(new Message(null, 0, 3, 4, 250, ErrorCode.OK, new object[] { "text" }));
+					second.GetStream().Write(good, 0, good.Length);
+					Bus.WaitUntil(() => received.Count == 1);
+				}
+			}
+			finally
+			{
+				channel.Stop();
+				listener.Stop();
 			}
 		}
 	}
