@@ -44,7 +44,14 @@ namespace SOLRENEX.Smtp.Controls
                 }
 
                 textBoxAddress.Text = string.Empty;
-                data.AddEmail(str);
+                try
+                {
+                    data.AddEmail(str);
+                }
+                catch (Exception ex)
+                {
+                    MessageBox.Show(ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                }
                 UpdateAddresses(data);
             };
 

@@ -76,7 +76,8 @@ namespace Welravik.Tests
 			var mail = NewMailService(bus, path);
 
 			Assert.Equal(ErrorCode.OK, bus.Query(MessageBuilder.CreateQuery(mail.ID, 0, 401, "bob@test.example")).Error);
-			mail.AddEmail("not an address");
+			Assert.NotEqual(ErrorCode.OK, bus.Query(MessageBuilder.CreateQuery(mail.ID, 0, 401, "bob@test.example")).Error);
+			Assert.ThrowsAny<Exception>(() => mail.AddEmail("not an address"));
 
 			Assert.Equal(new[] { "bob@test.example" }, new FileDbEmailList(Path.Combine(path, "email.xml")).GetAddresses());
 			var subject = "list-" + Guid.NewGuid().ToString("N");
@@ -89,7 +90,7 @@ namespace Welravik.Tests
 		{
 			var list = LocalDbEmailList.Create(Bus.NewDir());
 			list.AddEmail("bob@test.example");
-			list.AddEmail("bob@test.example");
+			Assert.ThrowsAny<Exception>(() => list.AddEmail("bob@test.example"));
 			list.AddEmail("eve@test.example");
 			list.RemoveEmail("bob@test.example");
 			Assert.Equal(new[] { "eve@test.example" }, list.GetAddresses());

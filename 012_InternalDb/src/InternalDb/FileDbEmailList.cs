@@ -49,6 +49,7 @@ namespace SOLRENEX.Smtp
             catch (Exception e)
             {
                 logger.Error(e.Message);
+                throw;
             }
         }
 

@@ -51,6 +51,7 @@ namespace SOLRENEX.Smtp.SqlCe
             {
                 logger.Error(e.ToString());
                 dbEmails.DeleteAllOnSubmit(GetChangeSet().Inserts.OfType<Email>());
+                throw;
             }
         }
 
