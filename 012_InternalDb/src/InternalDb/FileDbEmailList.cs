@@ -98,6 +98,7 @@ namespace SOLRENEX.Smtp
             {
                 logger.Error(e.Message);
                 emails.Add(new Email("support@vendor.example"));
+                filename = null; // a file that can't be read is not overwritten
             }
         }
     }
