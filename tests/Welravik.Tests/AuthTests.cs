@@ -175,7 +175,7 @@ namespace Welravik.Tests
 			var login = NewMySqlUser("pass", "operator");
 			var builder = new MySqlSelectQueryBuilder("SELECT COUNT(*) FROM auth_user");
 			builder.Filtering = new SqlFilterCollection(LogicOperator.And) { new FilterItem("user_login", Comparsion.Like, login + "%"), new FilterInClause("user_id") };
-			var query = new MySqlScalarQuery(MySqlAuthenticator.GetMySqlConnectionString("127.0.0.1", uint.Parse(Port("WELRAVIK_MYSQL_PORT", 13306)), "welravik", "welravik", "welravik"));
+			var query = new MySqlScalarQuery(MySql);
 			query.Query = builder.BuildQuery();
 			query.AddParameters(builder.QueryParams);
 			Assert.Equal(1L, Convert.ToInt64(query.ExecuteScalar()));
