@@ -27,6 +27,7 @@ namespace SOLRENEX.Smtp
 
         public void SendEmail(string addr, string subject, string body)
         {
+            var validation = ServicePointManager.ServerCertificateValidationCallback;
             try
             {
                 logger.Debug("!!! SEND EMAIL");
@@ -58,6 +59,11 @@ namespace SOLRENEX.Smtp
             {
                 logger.Error(e.Message);
                 throw e;
+            }
+            finally
+            {
+                // the server's certificate is taken for this mail only, not for the whole process
+                ServicePointManager.ServerCertificateValidationCallback = validation;
             }
         }
 

@@ -57,6 +57,9 @@ namespace Welravik.Tests
 		{
 			var bus = new ProtoBus();
 			var mail = NewMailService(bus, Bus.NewDir());
+			var settings = SinkSettings();
+			settings.ValidCertificate = true;
+			mail.Settings = settings;
 			var subject = "bus-" + Guid.NewGuid().ToString("N");
 
 			var reply = bus.Query(MessageBuilder.CreateQuery(mail.ID, 0, 400, "alice@test.example", subject, "body of the mail"));
@@ -66,6 +69,7 @@ namespace Welravik.Tests
 			Assert.Contains("To: alice@test.example", text);
 			Assert.Contains("From: welravik@test.example", text);
 			Assert.Contains("body of the mail", text);
+			Assert.Null(System.Net.ServicePointManager.ServerCertificateValidationCallback);
 		}
 
 		[Fact]
