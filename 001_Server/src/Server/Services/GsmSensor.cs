@@ -531,17 +531,8 @@ namespace SOLRENEX.Welravik.Server.Services.Gsm
         /// <param name="msg">GSM protokol</param>
         void CmdAddPhone(Message msg)
         {
-            Message ack;
-            try
-            {
-                this.AddPhone(msg.GetArgument<string>(0), msg.GetArgument<string>(1));
-                ack = msg.Create(1);
-            }
-            catch (Exception ex)
-            {
-                ack = msg.Create(0, ex.Message);
-            }
-            this.Send(ack);
+            this.AddPhone(msg.GetArgument<string>(0), msg.GetArgument<string>(1));
+            this.Send(msg.Create(1));
         }
         /// <summary>
         /// Prijem paketu RemovePhone
@@ -549,17 +540,8 @@ namespace SOLRENEX.Welravik.Server.Services.Gsm
         /// <param name="msg">GSM protokol</param>
         void CmdRemovePhone(Message msg)
         {
-            Message ack;
-            try
-            {
-                this.RemovePhone(msg.GetArgument<string>(0));
-                ack = msg.Create(1);
-            }
-            catch (Exception ex)
-            {
-                ack = msg.Create(0, ex.Message);
-            }
-            this.Send(ack);
+            this.RemovePhone(msg.GetArgument<string>(0));
+            this.Send(msg.Create(1));
         }
         /// <summary>
         /// Prijem paketu GetNumbers: cisla jsou parametry odpovedi
