@@ -128,8 +128,7 @@ namespace SOLRENEX.Authentication
                         if (tmp.Verified)
                         {
 
-                            var rkk = reader.NextResult();
-                            if (rkk && reader.Read())
+                            if (reader.NextResult() && reader.Read())
                             {
                                 UserTicket tikcet = new UserTicket(this);
                                 tikcet.ValidEndTime = DateTime.Now + TimeSpan.FromSeconds(300);
