@@ -172,9 +172,9 @@ namespace SOLRENEX.Authentication
                 {
                     comm.Parameters.AddWithValue("@userId", user.UniqueId);
                     comm.Connection.Open();
-                    var rmap1 = ParsePermissions(comm.ExecuteReader());
+                    var permissions = ParsePermissions(comm.ExecuteReader());
                     conn.Close();
-                    return rmap1;
+                    return permissions;
                 }
             }
         }
