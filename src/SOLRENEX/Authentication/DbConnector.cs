@@ -35,9 +35,9 @@ namespace SOLRENEX.Authentication
                     return true;
                 }
             }
-            catch (Exception edx)
+            catch (Exception ex)
             {
-                ResultMessage = "Server.CheckConnection -> Excp: " + edx.Message;
+                ResultMessage = "Server.CheckConnection -> Excp: " + ex.Message;
                 return false;
             }
         }
