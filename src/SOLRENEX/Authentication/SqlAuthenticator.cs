@@ -28,8 +28,7 @@ namespace SOLRENEX.Authentication
 
         protected static Image GetAvatar(DbDataReader reader, Gender gender)
         {
-            Image img = GetAvatarFromDbDataReader(reader) ?? GetAvatarByGender(gender);
-            return img;
+            return GetAvatarFromDbDataReader(reader) ?? GetAvatarByGender(gender);
         }
 
         protected static Image GetAvatarFromDbDataReader(DbDataReader reader)
