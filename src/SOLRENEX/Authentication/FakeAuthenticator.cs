@@ -15,7 +15,7 @@ namespace SOLRENEX.Authentication
         {
             return Server == "Korea";
         }
-        UserTicket t;
+        UserTicket ticket;
         public AuthenticationResult GetAuthentization(string loginName, string password)
         {
             AuthenticationResult result = new AuthenticationResult();
@@ -36,12 +36,12 @@ namespace SOLRENEX.Authentication
                 u.LastFailedDate = DateTime.MaxValue;
                 u.Gender = Gender.Male;
                 u.Avatar = null;
-                t = new UserTicket(this)
+                ticket = new UserTicket(this)
                 {
                     User = u,
                     ValidEndTime = DateTime.MaxValue
                 };
-                result.UserTicket = t;
+                result.UserTicket = ticket;
                 result.Verified = true;
                 result.VerifyMessage = "Successfully authenticated";
                 result.VerifyTag = "ok";
@@ -68,7 +68,7 @@ namespace SOLRENEX.Authentication
         }
         public UserTicket RefreshTicket(UserTicket actualTicket)
         {
-            return t;
+            return ticket;
         }
     }
 }
