@@ -128,8 +128,7 @@ namespace SOLRENEX.Authentication
                         if (tmp.Verified)
                         {
 
-                            var rkk = reader.NextResult();
-                            if (rkk && reader.Read())
+                            if (reader.NextResult() && reader.Read())
                             {
                                 UserTicket tikcet = new UserTicket(this);
                                 tikcet.ValidEndTime = DateTime.Now + TimeSpan.FromSeconds(300);
@@ -173,9 +172,9 @@ namespace SOLRENEX.Authentication
                 {
                     comm.Parameters.AddWithValue("@userId", user.UniqueId);
                     comm.Connection.Open();
-                    var rmap1 = ParsePermissions(comm.ExecuteReader());
+                    var permissions = ParsePermissions(comm.ExecuteReader());
                     conn.Close();
-                    return rmap1;
+                    return permissions;
                 }
             }
         }
