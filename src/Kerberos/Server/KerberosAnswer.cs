@@ -21,7 +21,7 @@ namespace Kerberos.Server
                 }
             }
 
-            return MessageBuilder.Create(msg, 1, pld.ToArray());
+            return MessageBuilder.Create(msg, ErrorCode.OK, pld.ToArray());
         }
     }
 }
