@@ -34,7 +34,7 @@ namespace Kerberos.GUI
             InitializeComponent();
         }
 
-        private void UpdateGrid<T>(KerberosService<T> service, T[] arr)
+        private void UpdateGrid<T>(KerberosService<T> service, T[] allPermissions)
         {
             stoped = true;
             var users = service.GetUsers();
@@ -42,9 +42,9 @@ namespace Kerberos.GUI
             for (int i = 0; i < users.Length; i++)
             {
                 dataGridUsers.Rows[i].Cells[0].Value = users[i].Name;
-                for (int j = 0; j < arr.Length; j++)
+                for (int j = 0; j < allPermissions.Length; j++)
                 {
-                    dataGridUsers.Rows[i].Cells[j + 1].Value = users[i].Permissions.Contains(arr[j]);
+                    dataGridUsers.Rows[i].Cells[j + 1].Value = users[i].Permissions.Contains(allPermissions[j]);
                 }
             }
             stoped = false;
@@ -52,9 +52,9 @@ namespace Kerberos.GUI
 
         public void Attach<T>(KerberosService<T> service)
         {
-            T[] arr = (T[])Enum.GetValues(typeof(T));
+            T[] allPermissions = (T[])Enum.GetValues(typeof(T));
 
-            foreach (var item in arr)
+            foreach (var item in allPermissions)
             {
                 var col = new DataGridViewCheckBoxColumn();
                 col.HeaderText = item.ToString();
@@ -62,7 +62,7 @@ namespace Kerberos.GUI
                 dataGridUsers.Columns.Add(col);
             }
 
-            UpdateGrid(service, arr);
+            UpdateGrid(service, allPermissions);
 
 
 
@@ -79,11 +79,11 @@ namespace Kerberos.GUI
 
                 List<T> permissions = new List<T>();
 
-                for (int i = 0; i < arr.Length; i++)
+                for (int i = 0; i < allPermissions.Length; i++)
                 {
                     if ((bool)dataGridUsers.Rows[row].Cells[i + 1].Value)
                     {
-                        permissions.Add(arr[i]);
+                        permissions.Add(allPermissions[i]);
                     }
                 }
 
@@ -93,7 +93,7 @@ namespace Kerberos.GUI
 
             this.OnAdd += (string name, string password) =>
             {
-                T[] permissions = new T[] { arr[0]};
+                T[] permissions = new T[] { allPermissions[0]};
 
                 try
                 {
@@ -104,13 +104,13 @@ namespace Kerberos.GUI
                     MessageBox.Show(ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
 
-                UpdateGrid(service, arr);
+                UpdateGrid(service, allPermissions);
             };
 
             this.OnRemove += (string name) =>
             {
                 service.RemoveUser(name);
-                UpdateGrid(service, arr);
+                UpdateGrid(service, allPermissions);
             };
         }
 
