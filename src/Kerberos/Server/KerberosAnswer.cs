@@ -10,18 +10,18 @@ namespace Kerberos.Server
 
         public static Message Create<T>(Message msg, bool exist, T[] permisions)
         {
-            List<object> pld = new List<object>();
-            pld.Add(exist ? 1 : 0);
+            List<object> payload = new List<object>();
+            payload.Add(exist ? 1 : 0);
 
             if (permisions != null)
             {
                 foreach (var item in permisions)
                 {
-                    pld.Add((int)(object)item);
+                    payload.Add((int)(object)item);
                 }
             }
 
-            return MessageBuilder.Create(msg, ErrorCode.OK, pld.ToArray());
+            return MessageBuilder.Create(msg, ErrorCode.OK, payload.ToArray());
         }
     }
 }
