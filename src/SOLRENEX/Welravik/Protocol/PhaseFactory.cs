@@ -6,11 +6,11 @@ namespace SOLRENEX.Welravik.Protocol
   {
     public static ITimeObject Create(string id)
     {
-      if (id == "const") return new ConstPhase();
-      if (id == "ramp") return new RampPhase();
-      if (id == "clouds") return new CloudPhase();
-      if (id == "sin") return new SinPhase();
-      if (id == "csv-import") return new CSVPhase();
+      if (id == ConstPhase.PhaseID) return new ConstPhase();
+      if (id == RampPhase.PhaseID) return new RampPhase();
+      if (id == CloudPhase.PhaseID) return new CloudPhase();
+      if (id == SinPhase.PhaseID) return new SinPhase();
+      if (id == CSVPhase.PhaseID) return new CSVPhase();
       return null;
     }
   }
