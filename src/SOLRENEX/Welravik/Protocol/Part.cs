@@ -68,11 +68,11 @@ namespace SOLRENEX.Welravik.Protocol
       int count = phases.Count;
       for (int i = 0; i < count; i++)
       {
-        ITimeObject o2 = PhaseFactory.Create((string)phases[i]["type"]);
-        if (o2 != null)
+        ITimeObject phase = PhaseFactory.Create((string)phases[i]["type"]);
+        if (phase != null)
         {
-          o2.ReadFrom(phases[i]);
-          Add(o2);
+          phase.ReadFrom(phases[i]);
+          Add(phase);
         }
       }
 
