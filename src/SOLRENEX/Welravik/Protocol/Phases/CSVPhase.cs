@@ -54,13 +54,13 @@ namespace SOLRENEX.Welravik.Protocol.Phases
 
         JArray BuildJsonPoints()
         {
-            var jArray = new List<JArray>();
+            var points = new List<JArray>();
             foreach (var item in this.ProtocolPoints)
             {
-                jArray.Add(new JArray(item.Time.ToString(), item.Value));
+                points.Add(new JArray(item.Time.ToString(), item.Value));
             }
 
-            return new JArray(jArray);
+            return new JArray(points);
         }
 
         public void ReadFrom(JToken o)
