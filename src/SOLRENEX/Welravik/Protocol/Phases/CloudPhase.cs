@@ -80,8 +80,8 @@ namespace SOLRENEX.Welravik.Protocol.Phases
             var U2 = GetRandomNr();
             if (U1 != 0)
             {
-                var ge0 = Math.Sqrt(-2f * Math.Log(U1)) * Math.Cos(2 * Math.PI * U2);
-                return ge0 * var + mean;
+                var standardNormal = Math.Sqrt(-2f * Math.Log(U1)) * Math.Cos(2 * Math.PI * U2);
+                return standardNormal * var + mean;
             }
             else return mean;
         }
