@@ -194,8 +194,8 @@ namespace SOLRENEX.Welravik.Protocol
           break;
         if (list[i] is SettingEvent)
         {
-          SettingEvent g = (SettingEvent)list[i];
-          dict[g.var] = g;
+          SettingEvent setting = (SettingEvent)list[i];
+          dict[setting.var] = setting;
           next = i + 1;
         }
       }
