@@ -38,8 +38,8 @@ namespace SOLRENEX.Welravik.Protocol
         {
           using (BinaryReader reader = new BinaryReader(fstream))
           {
-            var thead = reader.ReadString();
-            if (thead != WelravikFile.Header)
+            var header = reader.ReadString();
+            if (header != WelravikFile.Header)
               return false;
             int ver = reader.ReadInt32();
             this.Protocol = reader.ReadString();
