@@ -43,13 +43,11 @@ namespace SOLRENEX.Welravik.Protocol
 
             foreach (var n in names)
             {
-                IPhaseVar var = null;
                 if(!all.ContainsKey(n))
                 {
                     throw new Exception(string.Format("Varibale name:{0} is not in variable list.", n));
                 }
-                var = all[n];
-                this.Add(var);
+                this.Add(all[n]);
             }
         }
 
