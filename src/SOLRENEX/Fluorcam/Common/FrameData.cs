@@ -20,9 +20,9 @@ namespace SOLRENEX.Fluorcam.Common
             Pixels = null;
         }
 
-        public FrameData(int Width, int height, int bits, int bytes) : this()
+        public FrameData(int width, int height, int bits, int bytes) : this()
         {
-            SetSize(Width, height, bits, bytes);
+            SetSize(width, height, bits, bytes);
         }
 
         public FrameData(FrameData src)
