@@ -97,16 +97,16 @@ namespace SOLRENEX.Fluorcam.Common
                 throw new Exception("Unsuported data format");
             }
             UInt16 maxValue = (UInt16)((1 << Bits) - 1);
-            bool flag = false;
+            bool saturated = false;
             for (var i = 0; i < Width * Height; i++)
             {
-                flag = flag || (Pixels[i] == maxValue) ;
-                if (flag)
+                saturated = saturated || (Pixels[i] == maxValue) ;
+                if (saturated)
                 {
                     break;
                 }
             }
-            return (flag);
+            return (saturated);
         }
 
         public void GetMinMax(out UInt16 min, out UInt16 max, Int32[] hist)
