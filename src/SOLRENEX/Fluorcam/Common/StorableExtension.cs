@@ -68,11 +68,11 @@ namespace SOLRENEX.Fluorcam.Common
             {
                 using (BinaryReader r = new BinaryReader(s, Encoding.UTF8, true))
                 {
-                    var objname = r.ReadCString();
-                    var aclass = obj.GetType().GetCustomAttribute<NameIDAttribute>().ID;
-                    if (aclass != objname)
+                    var fileID = r.ReadCString();
+                    var classID = obj.GetType().GetCustomAttribute<NameIDAttribute>().ID;
+                    if (classID != fileID)
                     {
-                        throw new Exception(string.Format("Expect {0} got {1}", aclass, objname));
+                        throw new Exception(string.Format("Expect {0} got {1}", classID, fileID));
                     }
                     obj.LoadFrom(s);
                 }
