@@ -36,12 +36,12 @@ namespace SOLRENEX.Fluorcam.Common
             string text = string.Empty;
             while (true)
             {
-                var s = (char)r.ReadByte();
-                if (s == '\0')
+                var c = (char)r.ReadByte();
+                if (c == '\0')
                 {
                     break;
                 }
-                text += s.ToString();
+                text += c.ToString();
             }
             return text;
         }
