@@ -15,8 +15,7 @@ namespace SOLRENEX.Fluorcam.Common
         {
             foreach (var p in manager)
             {
-                var name = p.GetType().Name;
-                logger.Info(name);
+                logger.Info(p.GetType().Name);
                 p.Start();
             }
         }
@@ -70,8 +69,7 @@ namespace SOLRENEX.Fluorcam.Common
         {
             foreach(var p in list)
             {
-                var name = p.Type;
-                LoadPlugin(name, p);
+                LoadPlugin(p.Type, p);
             }
         }
     }
