@@ -62,8 +62,6 @@ namespace SOLRENEX.ServiceModel
 
 			Timeout = TimeSpan.FromSeconds(20);
 
-			this.capacity = capacity;
-			fifo = new Queue<T>();
 			processor = (P)Activator.CreateInstance(typeof(P), transport);
 			processor.OnMessage += ProcessMessage;
 
