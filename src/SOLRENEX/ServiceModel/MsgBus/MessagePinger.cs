@@ -30,7 +30,7 @@ namespace SOLRENEX.ServiceModel.MsgBus
 			try
 			{
 				if (channel.State != ModuleState.READY) return;
-				channel.Send(MessageBuilder.CreateQuery(0, 0, 1000));
+				channel.Send(MessageBuilder.CreateQuery(0, 0, ServiceCommand.PING));
 				createTimer();
 				timer.Start();
 			}

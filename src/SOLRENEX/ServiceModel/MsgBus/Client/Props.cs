@@ -19,7 +19,7 @@ namespace SOLRENEX.ServiceModel.MsgBus.Client
             var nv = Convert(value);
             nv = AdjustValue(nv);
 
-            var msg = MessageBuilder.CreateQuery(service.ServiceID, service.ChannelID, 9, Name, nv);	// CMD 9
+            var msg = MessageBuilder.CreateQuery(service.ServiceID, service.ChannelID, ServiceCommand.SET_VAR, Name, nv);
             var res = ((IChannel<Message>)service).Query(msg);
             if (res.Error != 1)
             {
@@ -35,7 +35,7 @@ namespace SOLRENEX.ServiceModel.MsgBus.Client
 
         public void Refersh()
         {
-            var msg = MessageBuilder.CreateQuery(service.ServiceID, service.ChannelID, 7, Name);
+            var msg = MessageBuilder.CreateQuery(service.ServiceID, service.ChannelID, ServiceCommand.REFRESH, Name);
             var res = ((IChannel<Message>)service).Query(msg);
             if (res.Error != 1)
             {
@@ -48,7 +48,7 @@ namespace SOLRENEX.ServiceModel.MsgBus.Client
             if (message.Error != 1)
                 return;
 
-            if (message.Command != 7)
+            if (message.Command != ServiceCommand.REFRESH)
                 return;
 
             if (!((string)message.Payload[0]).Equals(Name, StringComparison.OrdinalIgnoreCase))

@@ -93,28 +93,28 @@ namespace SOLRENEX.ServiceModel.MsgBus.Server
             switch (cmd)
             {
                 // open service
-                case 1:
+                case ServiceCommand.OPEN:
                     OpenService(message);
                     break;
                 // close service
-                case 2:
+                case ServiceCommand.CLOSE:
                     CloseService(message);
                     break;
                 // set prop
-                case 3:
-                case 4:
-                case 5:
-                case 6:
-                case 9:
+                case ServiceCommand.SET_BOOL:
+                case ServiceCommand.SET_INT:
+                case ServiceCommand.SET_LONG:
+                case ServiceCommand.SET_TEXT:
+                case ServiceCommand.SET_VAR:
                     SetProperty(message);
                     break;
-                case 7:
+                case ServiceCommand.REFRESH:
                     Refresh(message);
                     break;
-                case 8:
+                case ServiceCommand.REFRESH_ALL:
                     RefreshAll(message);
                     break;
-                case 1000:
+                case ServiceCommand.PING:
                     Ping(message);
                     break;
                 // error
@@ -167,11 +167,11 @@ namespace SOLRENEX.ServiceModel.MsgBus.Server
                     var name = item.Name;
                     var value = item.Prop.Get();
 
-                    Send(MessageBuilder.Create(message.Sender, ID, message.ChannelID, 7, 1, name, value));
+                    Send(MessageBuilder.Create(message.Sender, ID, message.ChannelID, ServiceCommand.REFRESH, 1, name, value));
                 }
             }
 
-            Send(MessageBuilder.Create(message.Sender, ID, message.ChannelID, 7, 1, "sync-all", true));
+            Send(MessageBuilder.Create(message.Sender, ID, message.ChannelID, ServiceCommand.REFRESH, 1, "sync-all", true));
         }
 
         private void Refresh(Message message)
@@ -204,7 +204,7 @@ namespace SOLRENEX.ServiceModel.MsgBus.Server
         {
             if (visible)
             {
-                var msg = MessageBuilder.Create(null, ID, 0, 7, 1, name, prop.Get());
+                var msg = MessageBuilder.Create(null, ID, 0, ServiceCommand.REFRESH, 1, name, prop.Get());
 
                 try
                 {
