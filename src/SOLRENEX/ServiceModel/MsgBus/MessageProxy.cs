@@ -29,7 +29,7 @@ namespace SOLRENEX.ServiceModel.MsgBus
 			var funcID = ReflectionExtension.GetAttribute<FuncIDAttribute>(method).ID;
 			var msgSend = MessageBuilder.CreateQuery(serviceID, channelID, funcID, methodMsg.Args);
 			var answer = channel.Query(msgSend);
-			if (answer.Error != 1) throw new ErrorException(answer.Error,
+			if (answer.Error != ErrorCode.OK) throw new ErrorException(answer.Error,
 				"Command: {0} - {1}", answer.Command, answer.GetParam<string>(0));
 			var ret = new Queue<object>(answer.Payload);
 			object mret = null;

@@ -21,7 +21,7 @@ namespace SOLRENEX.ServiceModel.MsgBus.Client
 
             var msg = MessageBuilder.CreateQuery(service.ServiceID, service.ChannelID, ServiceCommand.SET_VAR, Name, nv);
             var res = ((IChannel<Message>)service).Query(msg);
-            if (res.Error != 1)
+            if (res.Error != ErrorCode.OK)
             {
                 throw new Exception(string.Format("Set {0} : {1}", Name, (string)res.Payload[0]));
             }
@@ -37,7 +37,7 @@ namespace SOLRENEX.ServiceModel.MsgBus.Client
         {
             var msg = MessageBuilder.CreateQuery(service.ServiceID, service.ChannelID, ServiceCommand.REFRESH, Name);
             var res = ((IChannel<Message>)service).Query(msg);
-            if (res.Error != 1)
+            if (res.Error != ErrorCode.OK)
             {
                 throw new Exception(string.Format("Refresh {0} : {1}", Name, (string)res.Payload[0]));
             }
@@ -45,7 +45,7 @@ namespace SOLRENEX.ServiceModel.MsgBus.Client
 
         private void Receive(Message message)
         {
-            if (message.Error != 1)
+            if (message.Error != ErrorCode.OK)
                 return;
 
             if (message.Command != ServiceCommand.REFRESH)

@@ -120,7 +120,7 @@ namespace SOLRENEX.ServiceModel.MsgBus.Server
                 // error
                 default:
                     var msg = string.Format("Execute -> {0}: Invalid command ID: {1}", Name, message.Command);
-                    throw new ErrorException(-12, msg);
+                    throw new ErrorException(ErrorCode.INVALID_COMMAND, msg);
             }
         }
 
@@ -137,13 +137,13 @@ namespace SOLRENEX.ServiceModel.MsgBus.Server
         //----------------------------------------------
         public virtual void OpenService(Message message)
         {
-            var msg = MessageBuilder.Create(message, 1, ID, "Open service successful");
+            var msg = MessageBuilder.Create(message, ErrorCode.OK, ID, "Open service successful");
             Send(msg);
         }
 
         public virtual void CloseService(Message message)
         {
-            var msg = MessageBuilder.Create(message, 1, "Close service successful");
+            var msg = MessageBuilder.Create(message, ErrorCode.OK, "Close service successful");
             Send(msg);
         }
 
@@ -157,7 +157,7 @@ namespace SOLRENEX.ServiceModel.MsgBus.Server
         //----------------------------------------------
         private void RefreshAll(Message message)
         {
-            var msg = MessageBuilder.Create(message, 1, "OK");
+            var msg = MessageBuilder.Create(message, ErrorCode.OK, "OK");
             Send(msg);
 
             foreach (var item in all)
@@ -167,18 +167,18 @@ namespace SOLRENEX.ServiceModel.MsgBus.Server
                     var name = item.Name;
                     var value = item.Prop.Get();
 
-                    Send(MessageBuilder.Create(message.Sender, ID, message.ChannelID, ServiceCommand.REFRESH, 1, name, value));
+                    Send(MessageBuilder.Create(message.Sender, ID, message.ChannelID, ServiceCommand.REFRESH, ErrorCode.OK, name, value));
                 }
             }
 
-            Send(MessageBuilder.Create(message.Sender, ID, message.ChannelID, ServiceCommand.REFRESH, 1, "sync-all", true));
+            Send(MessageBuilder.Create(message.Sender, ID, message.ChannelID, ServiceCommand.REFRESH, ErrorCode.OK, "sync-all", true));
         }
 
         private void Refresh(Message message)
         {
             var name = (string)message.Payload[0];
             var value = all.Get(name).Get();
-            var msg = MessageBuilder.Create(message, 1, name, value);
+            var msg = MessageBuilder.Create(message, ErrorCode.OK, name, value);
             Send(msg);
         }
 
@@ -187,7 +187,7 @@ namespace SOLRENEX.ServiceModel.MsgBus.Server
             var n = (string)message.Payload[0];
             var v = message.Payload[1];
             var prop = all.Get(n);
-            var msg = MessageBuilder.Create(message, 1, "OK");
+            var msg = MessageBuilder.Create(message, ErrorCode.OK, "OK");
 
             prop.Set(v);
             Send(msg);
@@ -195,7 +195,7 @@ namespace SOLRENEX.ServiceModel.MsgBus.Server
 
         private void Ping(Message message)
         {
-            var msg = MessageBuilder.Create(message, 1);
+            var msg = MessageBuilder.Create(message, ErrorCode.OK);
             Send(msg);
         }
 
@@ -204,7 +204,7 @@ namespace SOLRENEX.ServiceModel.MsgBus.Server
         {
             if (visible)
             {
-                var msg = MessageBuilder.Create(null, ID, 0, ServiceCommand.REFRESH, 1, name, prop.Get());
+                var msg = MessageBuilder.Create(null, ID, 0, ServiceCommand.REFRESH, ErrorCode.OK, name, prop.Get());
 
                 try
                 {
@@ -307,7 +307,7 @@ namespace SOLRENEX.ServiceModel.MsgBus.Server
             var s = TryGetService<T>();
             if (s == null)
             {
-                throw new ErrorException(-9, "Unknown service type: {0}", typeof(T).PrettyName());
+                throw new ErrorException(ErrorCode.INVALID_SERVICE_TYPE, "Unknown service type: {0}", typeof(T).PrettyName());
             }
             return s;
         }
@@ -317,7 +317,7 @@ namespace SOLRENEX.ServiceModel.MsgBus.Server
             var s = TryGetService<T>(name);
             if (s == null)
             {
-                throw new ErrorException(-11, "Unknown service name: {0}", name);
+                throw new ErrorException(ErrorCode.INVALID_SERVICE_NAME, "Unknown service name: {0}", name);
             }
             return s;
         }
@@ -396,7 +396,7 @@ namespace SOLRENEX.ServiceModel.MsgBus.Server
             var name = (string)message.Payload[0];
             if (!serviceNameMap.ContainsKey(name))
             {
-                throw new ErrorException(-11, String.Format("OpenService: Invalid service name:{0}", name));
+                throw new ErrorException(ErrorCode.INVALID_SERVICE_NAME, String.Format("OpenService: Invalid service name:{0}", name));
             }
 
             if (name != Name)
@@ -425,13 +425,13 @@ namespace SOLRENEX.ServiceModel.MsgBus.Server
         {
             if (String.IsNullOrEmpty(source))
             {
-                throw new ErrorException(-11, "Service name is empty");
+                throw new ErrorException(ErrorCode.INVALID_SERVICE_NAME, "Service name is empty");
             }
 
             var service = TryGetService<Service>(source);
             if (service == null)
             {
-                throw new ErrorException(-11, String.Format("Service: {0} not exists", source));
+                throw new ErrorException(ErrorCode.INVALID_SERVICE_NAME, String.Format("Service: {0} not exists", source));
             }
 
             return service.GetProperty(name);
@@ -474,14 +474,14 @@ namespace SOLRENEX.ServiceModel.MsgBus.Server
                 {
                     logger.Error(ex.Message);
 
-                    var respond = MessageBuilder.Create(message, 0, ex.Message);
+                    var respond = MessageBuilder.Create(message, ErrorCode.UNKNOWN, ex.Message);
                     Send(respond);
                 }
             }
             else
             {
                 string msg2 = string.Format("Service.Receive -> invalid service id:{0}", serviceID);
-                var msg3 = MessageBuilder.Create(message, -10, msg2);
+                var msg3 = MessageBuilder.Create(message, ErrorCode.INVALID_SERVICE_ID, msg2);
                 Send(msg3);
             }
         }

@@ -42,7 +42,7 @@ namespace SOLRENEX.ServiceModel.MsgBus.Server
         {
             if (!propList.ContainsKey(name))
             {
-                throw new ErrorException(-13, string.Format("Unknown property: " + name));
+                throw new ErrorException(ErrorCode.INVALID_PROPERTY_NAME, string.Format("Unknown property: " + name));
             }
 
             return propList[name].Prop;
