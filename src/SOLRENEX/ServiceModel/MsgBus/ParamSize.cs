@@ -7,7 +7,7 @@ namespace SOLRENEX.ServiceModel.MsgBus
 			return size[(int)type];
 		}
 
-		private static readonly int[] size = { 0, 4, 8, 0, 0, 8, 1, 1, 2, 4 };
+		private static readonly int[] size = { UNKNOWN, INT32, DOUBLE, STRING, BYTEARRAY, LONG, BOOL, BYTE, INT16, FLOAT };
 		private const int UNKNOWN = 0;
 		private const int INT32 = 4;
 		private const int DOUBLE = 8;
