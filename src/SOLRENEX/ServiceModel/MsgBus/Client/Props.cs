@@ -20,7 +20,7 @@ namespace SOLRENEX.ServiceModel.MsgBus.Client
             nv = AdjustValue(nv);
 
             var msg = MessageBuilder.CreateQuery(service.ServiceID, service.ChannelID, ServiceCommand.SET_VAR, Name, nv);
-            var res = ((IChannel<Message>)service).Query(msg);
+            var res = service.Query(msg);
             if (res.Error != ErrorCode.OK)
             {
                 throw new Exception(string.Format("Set {0} : {1}", Name, (string)res.Payload[0]));
@@ -36,7 +36,7 @@ namespace SOLRENEX.ServiceModel.MsgBus.Client
         public void Refersh()
         {
             var msg = MessageBuilder.CreateQuery(service.ServiceID, service.ChannelID, ServiceCommand.REFRESH, Name);
-            var res = ((IChannel<Message>)service).Query(msg);
+            var res = service.Query(msg);
             if (res.Error != ErrorCode.OK)
             {
                 throw new Exception(string.Format("Refresh {0} : {1}", Name, (string)res.Payload[0]));
