@@ -27,9 +27,9 @@ namespace SOLRENEX.ServiceModel
 		public Named Resolve(string name)
 		{
 			if (string.IsNullOrEmpty(name)) return this;
-			int count = name.IndexOf('.');
-			var mine = count >= 0 ? name.Substring(0, count) : name;
-			var other = count >= 0 ? name.Substring(count + 1) : string.Empty;
+			int dot = name.IndexOf('.');
+			var mine = dot >= 0 ? name.Substring(0, dot) : name;
+			var other = dot >= 0 ? name.Substring(dot + 1) : string.Empty;
 			if (dict.ContainsKey(mine)) return dict[mine].Resolve(other);
 			return null;
 		}
