@@ -184,12 +184,12 @@ namespace SOLRENEX.ServiceModel.MsgBus.Server
 
         private void SetProperty(Message message)
         {
-            var n = (string)message.Payload[0];
-            var v = message.Payload[1];
-            var prop = all.Get(n);
+            var name = (string)message.Payload[0];
+            var value = message.Payload[1];
+            var prop = all.Get(name);
             var msg = MessageBuilder.Create(message, ErrorCode.OK, "OK");
 
-            prop.Set(v);
+            prop.Set(value);
             Send(msg);
         }
 
@@ -480,9 +480,9 @@ namespace SOLRENEX.ServiceModel.MsgBus.Server
             }
             else
             {
-                string msg2 = string.Format("Service.Receive -> invalid service id:{0}", serviceID);
-                var msg3 = MessageBuilder.Create(message, ErrorCode.INVALID_SERVICE_ID, msg2);
-                Send(msg3);
+                string text = string.Format("Service.Receive -> invalid service id:{0}", serviceID);
+                var respond = MessageBuilder.Create(message, ErrorCode.INVALID_SERVICE_ID, text);
+                Send(respond);
             }
         }
     }
