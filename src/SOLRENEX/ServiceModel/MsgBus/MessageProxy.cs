@@ -44,8 +44,8 @@ namespace SOLRENEX.ServiceModel.MsgBus
 			{
 				if (pi.IsOut || pi.ParameterType.IsByRef)
 				{
-					var idx = ReadObject(pi.ParameterType, ret);
-					outParm.Add(idx);
+					var value = ReadObject(pi.ParameterType, ret);
+					outParm.Add(value);
 				}
 				else
 				{

@@ -111,12 +111,12 @@ namespace SOLRENEX.ServiceModel.MsgBus
 
         public byte[] GetBytes()
         {
-            var sl = new Serializer();
+            var packet = new Serializer();
 
-            sl.Put(sr.Count);
-            sl.AddRange(sr);
+            packet.Put(sr.Count);
+            packet.AddRange(sr);
 
-            return sl.ToArray();
+            return packet.ToArray();
         }
 
         //-------------------------------------------
