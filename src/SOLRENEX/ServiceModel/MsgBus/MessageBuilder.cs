@@ -4,9 +4,7 @@ namespace SOLRENEX.ServiceModel.MsgBus
 	{
 		public static Message CreateQuery(int serviceID, int channelID, int command, params object[] args)
 		{
-			var seq = SeqID.Generate();
-			var msg = new Message(null, seq, serviceID, channelID, command, ErrorCode.OK, args);
-			return msg;
+			return new Message(null, SeqID.Generate(), serviceID, channelID, command, ErrorCode.OK, args);
 		}
 
 		public static Message Create(Message src, int error, params object[] args)
@@ -17,8 +15,7 @@ namespace SOLRENEX.ServiceModel.MsgBus
 		public static Message Create(IDispatcher<Message> sender, int serviceID, int channelID, int command, int error, params object[] args)
 		{
 			SeqID.Generate();
-			var msg = new Message(sender, 0, serviceID, channelID, command, error, args);
-			return msg;
+			return new Message(sender, 0, serviceID, channelID, command, error, args);
 		}
 	}
 }
