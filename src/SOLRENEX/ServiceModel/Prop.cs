@@ -23,9 +23,9 @@ namespace SOLRENEX.ServiceModel
 
 		public override void Set(object value)
 		{
-			var queryValue = Convert(value);
-			queryValue = AdjustValue(queryValue);
-			SetModel(queryValue);
+			var newValue = Convert(value);
+			newValue = AdjustValue(newValue);
+			SetModel(newValue);
 		}
 
 		public Task SetAsync(object value)

@@ -16,10 +16,10 @@ namespace SOLRENEX.ServiceModel.MsgBus.Client
 
         public override void Set(object value)
         {
-            var nv = Convert(value);
-            nv = AdjustValue(nv);
+            var newValue = Convert(value);
+            newValue = AdjustValue(newValue);
 
-            var msg = MessageBuilder.CreateQuery(service.ServiceID, service.ChannelID, ServiceCommand.SET_VAR, Name, nv);
+            var msg = MessageBuilder.CreateQuery(service.ServiceID, service.ChannelID, ServiceCommand.SET_VAR, Name, newValue);
             var res = service.Query(msg);
             if (res.Error != ErrorCode.OK)
             {
