@@ -88,9 +88,7 @@ namespace SOLRENEX.ServiceModel.MsgBus.Server
 
         public virtual void Execute(Message message)
         {
-            int cmd = message.Command;
-
-            switch (cmd)
+            switch (message.Command)
             {
                 // open service
                 case ServiceCommand.OPEN:
