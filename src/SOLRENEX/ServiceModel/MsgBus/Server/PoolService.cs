@@ -88,39 +88,37 @@ namespace SOLRENEX.ServiceModel.MsgBus.Server
 
         public virtual void Execute(Message message)
         {
-            int cmd = message.Command;
-
-            switch (cmd)
+            switch (message.Command)
             {
                 // open service
-                case 1:
+                case ServiceCommand.OPEN:
                     OpenService(message);
                     break;
                 // close service
-                case 2:
+                case ServiceCommand.CLOSE:
                     CloseService(message);
                     break;
                 // set prop
-                case 3:
-                case 4:
-                case 5:
-                case 6:
-                case 9:
+                case ServiceCommand.SET_BOOL:
+                case ServiceCommand.SET_INT:
+                case ServiceCommand.SET_LONG:
+                case ServiceCommand.SET_TEXT:
+                case ServiceCommand.SET_VAR:
                     SetProperty(message);
                     break;
-                case 7:
+                case ServiceCommand.REFRESH:
                     Refresh(message);
                     break;
-                case 8:
+                case ServiceCommand.REFRESH_ALL:
                     RefreshAll(message);
                     break;
-                case 1000:
+                case ServiceCommand.PING:
                     Ping(message);
                     break;
                 // error
                 default:
                     var msg = string.Format("Execute -> {0}: Invalid command ID: {1}", Name, message.Command);
-                    throw new ErrorException(-12, msg);
+                    throw new ErrorException(ErrorCode.INVALID_COMMAND, msg);
             }
         }
 
@@ -137,13 +135,13 @@ namespace SOLRENEX.ServiceModel.MsgBus.Server
         //----------------------------------------------
         public virtual void OpenService(Message message)
         {
-            var msg = MessageBuilder.Create(message, 1, ID, "Open service successful");
+            var msg = MessageBuilder.Create(message, ErrorCode.OK, ID, "Open service successful");
             Send(msg);
         }
 
         public virtual void CloseService(Message message)
         {
-            var msg = MessageBuilder.Create(message, 1, "Close service successful");
+            var msg = MessageBuilder.Create(message, ErrorCode.OK, "Close service successful");
             Send(msg);
         }
 
@@ -157,7 +155,7 @@ namespace SOLRENEX.ServiceModel.MsgBus.Server
         //----------------------------------------------
         private void RefreshAll(Message message)
         {
-            var msg = MessageBuilder.Create(message, 1, "OK");
+            var msg = MessageBuilder.Create(message, ErrorCode.OK, "OK");
             Send(msg);
 
             foreach (var item in all)
@@ -167,35 +165,35 @@ namespace SOLRENEX.ServiceModel.MsgBus.Server
                     var name = item.Name;
                     var value = item.Prop.Get();
 
-                    Send(MessageBuilder.Create(message.Sender, ID, message.ChannelID, 7, 1, name, value));
+                    Send(MessageBuilder.Create(message.Sender, ID, message.ChannelID, ServiceCommand.REFRESH, ErrorCode.OK, name, value));
                 }
             }
 
-            Send(MessageBuilder.Create(message.Sender, ID, message.ChannelID, 7, 1, "sync-all", true));
+            Send(MessageBuilder.Create(message.Sender, ID, message.ChannelID, ServiceCommand.REFRESH, ErrorCode.OK, "sync-all", true));
         }
 
         private void Refresh(Message message)
         {
             var name = (string)message.Payload[0];
             var value = all.Get(name).Get();
-            var msg = MessageBuilder.Create(message, 1, name, value);
+            var msg = MessageBuilder.Create(message, ErrorCode.OK, name, value);
             Send(msg);
         }
 
         private void SetProperty(Message message)
         {
-            var n = (string)message.Payload[0];
-            var v = message.Payload[1];
-            var prop = all.Get(n);
-            var msg = MessageBuilder.Create(message, 1, "OK");
+            var name = (string)message.Payload[0];
+            var value = message.Payload[1];
+            var prop = all.Get(name);
+            var msg = MessageBuilder.Create(message, ErrorCode.OK, "OK");
 
-            prop.Set(v);
+            prop.Set(value);
             Send(msg);
         }
 
         private void Ping(Message message)
         {
-            var msg = MessageBuilder.Create(message, 1);
+            var msg = MessageBuilder.Create(message, ErrorCode.OK);
             Send(msg);
         }
 
@@ -204,7 +202,7 @@ namespace SOLRENEX.ServiceModel.MsgBus.Server
         {
             if (visible)
             {
-                var msg = MessageBuilder.Create(null, ID, 0, 7, 1, name, prop.Get());
+                var msg = MessageBuilder.Create(null, ID, 0, ServiceCommand.REFRESH, ErrorCode.OK, name, prop.Get());
 
                 try
                 {
@@ -307,7 +305,7 @@ namespace SOLRENEX.ServiceModel.MsgBus.Server
             var s = TryGetService<T>();
             if (s == null)
             {
-                throw new ErrorException(-9, "Unknown service type: {0}", typeof(T).PrettyName());
+                throw new ErrorException(ErrorCode.INVALID_SERVICE_TYPE, "Unknown service type: {0}", typeof(T).PrettyName());
             }
             return s;
         }
@@ -317,7 +315,7 @@ namespace SOLRENEX.ServiceModel.MsgBus.Server
             var s = TryGetService<T>(name);
             if (s == null)
             {
-                throw new ErrorException(-11, "Unknown service name: {0}", name);
+                throw new ErrorException(ErrorCode.INVALID_SERVICE_NAME, "Unknown service name: {0}", name);
             }
             return s;
         }
@@ -396,7 +394,7 @@ namespace SOLRENEX.ServiceModel.MsgBus.Server
             var name = (string)message.Payload[0];
             if (!serviceNameMap.ContainsKey(name))
             {
-                throw new ErrorException(-11, String.Format("OpenService: Invalid service name:{0}", name));
+                throw new ErrorException(ErrorCode.INVALID_SERVICE_NAME, String.Format("OpenService: Invalid service name:{0}", name));
             }
 
             if (name != Name)
@@ -425,13 +423,13 @@ namespace SOLRENEX.ServiceModel.MsgBus.Server
         {
             if (String.IsNullOrEmpty(source))
             {
-                throw new ErrorException(-11, "Service name is empty");
+                throw new ErrorException(ErrorCode.INVALID_SERVICE_NAME, "Service name is empty");
             }
 
             var service = TryGetService<Service>(source);
             if (service == null)
             {
-                throw new ErrorException(-11, String.Format("Service: {0} not exists", source));
+                throw new ErrorException(ErrorCode.INVALID_SERVICE_NAME, String.Format("Service: {0} not exists", source));
             }
 
             return service.GetProperty(name);
@@ -474,15 +472,15 @@ namespace SOLRENEX.ServiceModel.MsgBus.Server
                 {
                     logger.Error(ex.Message);
 
-                    var respond = MessageBuilder.Create(message, 0, ex.Message);
+                    var respond = MessageBuilder.Create(message, ErrorCode.UNKNOWN, ex.Message);
                     Send(respond);
                 }
             }
             else
             {
-                string msg2 = string.Format("Service.Receive -> invalid service id:{0}", serviceID);
-                var msg3 = MessageBuilder.Create(message, -10, msg2);
-                Send(msg3);
+                string text = string.Format("Service.Receive -> invalid service id:{0}", serviceID);
+                var respond = MessageBuilder.Create(message, ErrorCode.INVALID_SERVICE_ID, text);
+                Send(respond);
             }
         }
     }

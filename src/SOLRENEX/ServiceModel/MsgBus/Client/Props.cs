@@ -16,12 +16,12 @@ namespace SOLRENEX.ServiceModel.MsgBus.Client
 
         public override void Set(object value)
         {
-            var nv = Convert(value);
-            nv = AdjustValue(nv);
+            var newValue = Convert(value);
+            newValue = AdjustValue(newValue);
 
-            var msg = MessageBuilder.CreateQuery(service.ServiceID, service.ChannelID, 9, Name, nv);	// CMD 9
-            var res = ((IChannel<Message>)service).Query(msg);
-            if (res.Error != 1)
+            var msg = MessageBuilder.CreateQuery(service.ServiceID, service.ChannelID, ServiceCommand.SET_VAR, Name, newValue);
+            var res = service.Query(msg);
+            if (res.Error != ErrorCode.OK)
             {
                 throw new Exception(string.Format("Set {0} : {1}", Name, (string)res.Payload[0]));
             }
@@ -35,9 +35,9 @@ namespace SOLRENEX.ServiceModel.MsgBus.Client
 
         public void Refersh()
         {
-            var msg = MessageBuilder.CreateQuery(service.ServiceID, service.ChannelID, 7, Name);
-            var res = ((IChannel<Message>)service).Query(msg);
-            if (res.Error != 1)
+            var msg = MessageBuilder.CreateQuery(service.ServiceID, service.ChannelID, ServiceCommand.REFRESH, Name);
+            var res = service.Query(msg);
+            if (res.Error != ErrorCode.OK)
             {
                 throw new Exception(string.Format("Refresh {0} : {1}", Name, (string)res.Payload[0]));
             }
@@ -45,10 +45,10 @@ namespace SOLRENEX.ServiceModel.MsgBus.Client
 
         private void Receive(Message message)
         {
-            if (message.Error != 1)
+            if (message.Error != ErrorCode.OK)
                 return;
 
-            if (message.Command != 7)
+            if (message.Command != ServiceCommand.REFRESH)
                 return;
 
             if (!((string)message.Payload[0]).Equals(Name, StringComparison.OrdinalIgnoreCase))
