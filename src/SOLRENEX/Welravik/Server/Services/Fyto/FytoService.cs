@@ -23,9 +23,6 @@ namespace SOLRENEX.Welravik.Server.Services.Fyto
     {
         #region Fields
         public const string TypeID = "welravik";
-        private const int StartProgramCommand = 200;
-        private const int StopProgramCommand = 201;
-        private const int NoErrorCode = 1;
         private static readonly ILogger logger = Logger.GetLogger(typeof(FytoService));
         #endregion 
         public FytoService(IPoolService pool, FytoConfig cfg, string path)
@@ -152,10 +149,10 @@ namespace SOLRENEX.Welravik.Server.Services.Fyto
         {
             switch (pck.Command)
             {
-                case StartProgramCommand:
+                case FytoCommand.FytoStart:
                     StartProtocol(pck);
                     return;
-                case StopProgramCommand:
+                case FytoCommand.FytoStop:
                     StopProtocol(pck);
                     return;
             }
@@ -324,7 +321,7 @@ namespace SOLRENEX.Welravik.Server.Services.Fyto
             }
             logger.Info("Starting protocol on demand client");
             StartProtocol(time);
-            var resp = MessageBuilder.Create(msg, NoErrorCode);
+            var resp = MessageBuilder.Create(msg, ErrorCode.OK);
             Send(resp);            
         }
 
@@ -333,7 +330,7 @@ namespace SOLRENEX.Welravik.Server.Services.Fyto
         {
             logger.Info("Stoping protocol on demand client");
             StopProtocol(true);
-            var resp = MessageBuilder.Create(msg, NoErrorCode);
+            var resp = MessageBuilder.Create(msg, ErrorCode.OK);
             Send(resp);
         }        
 
