@@ -8,6 +8,7 @@ using SOLRENEX.ServiceModel.MsgBus;
 using SOLRENEX.ServiceModel.MsgBus.Server;
 using SOLRENEX.Utils;
 using SOLRENEX.Utils.Loggers;
+using SOLRENEX.Welravik.Common;
 using System.Globalization;
 
 namespace SOLRENEX.Welravik.Server.Services.DFStore
@@ -22,9 +23,6 @@ namespace SOLRENEX.Welravik.Server.Services.DFStore
     public class DFStoreService : Service
     {
         public const string TypeID = "df-store";
-        private const int GetFileCommand = 350;
-        private const int ParamTypeMissError = -18;
-        private const int NoErrorCode = 1;
 
         private static readonly ILogger logger = Logger.GetLogger(typeof(DFStoreService));
 
@@ -55,7 +53,7 @@ namespace SOLRENEX.Welravik.Server.Services.DFStore
         List<TrackVar> dvars = new List<TrackVar>();
         public override void Execute(Message pck)
         {
-            if (pck.Command == GetFileCommand)
+            if (pck.Command == DFStoreCommand.GetFile)
             {
                 GetFile(pck);
                 return;
@@ -165,7 +163,7 @@ namespace SOLRENEX.Welravik.Server.Services.DFStore
             }
             catch
             {
-                throw new ErrorException(ParamTypeMissError, "DFStoreService.GetFile -> Invalid param type");
+                throw new ErrorException(ErrorCode.INVALID_PARAM_TYPE, "DFStoreService.GetFile -> Invalid param type");
             }
 
             byte[] buff = new byte[0];
@@ -175,7 +173,7 @@ namespace SOLRENEX.Welravik.Server.Services.DFStore
                 buff = File.ReadAllBytes(file);
             }
 
-            Message resp = MessageBuilder.Create(msg, NoErrorCode, buff);
+            Message resp = MessageBuilder.Create(msg, ErrorCode.OK, buff);
             Send(resp);
         }
 
