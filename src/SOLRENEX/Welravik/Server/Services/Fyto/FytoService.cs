@@ -179,7 +179,7 @@ namespace SOLRENEX.Welravik.Server.Services.Fyto
                     Insert(reg, var.Name, true);
                     continue;
                 }
-                if (type == "light-led-ex")
+                if (type == LightRegulatorEx.ID)
                 {
                     LightRegulatorEx reg = new LightRegulatorEx(pool, (FytoConfig.LightLedRegulatorEx)var);
                     regulators.Add(reg);                    
