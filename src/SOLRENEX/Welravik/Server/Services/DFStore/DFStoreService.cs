@@ -156,7 +156,7 @@ namespace SOLRENEX.Welravik.Server.Services.DFStore
         protected void GetFile(Message msg)
         {
             DateTime time = default(DateTime);
-            var txt = (String)msg.GetArgument<string>(0);
+            var txt = msg.GetArgument<string>(0);
             try
             {
                 time = DateTime.Parse(txt, CultureInfo.InvariantCulture);

@@ -79,7 +79,7 @@ namespace SOLRENEX.Welravik.Server.Services.DbStorage
             }
             if (value is string)
             {
-                return (string) value;
+                return value;
             }
 
             throw new Exception(string.Format("Unexpected type: {0}", value.GetType()));

@@ -86,13 +86,13 @@ namespace SOLRENEX.Welravik.Server.Services.ProtocolManager
         {
             switch (msg.Command)
             {
-                case (int)ProtocolStorageCommand.StoreSlot:
+                case ProtocolStorageCommand.StoreSlot:
                     StoreSlot(msg);
                     break;
-                case (int)ProtocolStorageCommand.ReadSlot:
+                case ProtocolStorageCommand.ReadSlot:
                     ReadSlot(msg);
                     break;
-                case (int)ProtocolStorageCommand.ReadSlots:
+                case ProtocolStorageCommand.ReadSlots:
                     ReadSlots(msg);
                     break;
                 default:
@@ -104,7 +104,7 @@ namespace SOLRENEX.Welravik.Server.Services.ProtocolManager
         private void ReadSlots(Message msg)
         {
             var str = JsonConvert.SerializeObject(Data);
-            var re = MessageBuilder.Create(msg, (int)ErrorCode.OK, str);
+            var re = MessageBuilder.Create(msg, ErrorCode.OK, str);
             Send(re);
         }
 
@@ -112,7 +112,7 @@ namespace SOLRENEX.Welravik.Server.Services.ProtocolManager
         {
             var order = msg.GetArgument<int>(0);
             var str = JsonConvert.SerializeObject(this[order]);
-            var re = MessageBuilder.Create(msg, (int)ErrorCode.OK, str);
+            var re = MessageBuilder.Create(msg, ErrorCode.OK, str);
             Send(re);
         }
         
@@ -126,7 +126,7 @@ namespace SOLRENEX.Welravik.Server.Services.ProtocolManager
             CheckOrder(slot.Order);
 
             Store(slot);
-            Message re = MessageBuilder.Create(msg, (int)ErrorCode.OK);
+            Message re = MessageBuilder.Create(msg, ErrorCode.OK);
             Send(re);
             TextData.SetModel(JsonConvert.SerializeObject(Data));
             SlotChange.SetModel(JsonConvert.SerializeObject(slot));
