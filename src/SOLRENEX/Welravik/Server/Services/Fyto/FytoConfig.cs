@@ -88,26 +88,26 @@ namespace SOLRENEX.Welravik.Server.Services.Fyto
                 if (v.CompareName("from"))
                 {
                     string name = (string)v.Attribute("source");
-                    string name2 = Names.Combine(prefix, name);
-                    EnumerateVars(v, name2, list);
+                    string childPrefix = Names.Combine(prefix, name);
+                    EnumerateVars(v, childPrefix, list);
                 }
                 if (v.CompareName("box"))
                 {
                     string name = (string)v.Attribute("name");
-                    string name2 = Names.Combine(prefix, name);
-                    EnumerateVars(v, name2, list);
+                    string childPrefix = Names.Combine(prefix, name);
+                    EnumerateVars(v, childPrefix, list);
                 }
                 if (v.CompareName("section"))
                 {
                     string name = (string)v.Attribute("name");
-                    string name2 = Names.Combine(prefix, name);
-                    EnumerateVars(v, name2, list);
+                    string childPrefix = Names.Combine(prefix, name);
+                    EnumerateVars(v, childPrefix, list);
                 }
                 if (v.CompareName("group"))
                 {
                     string name = (string)v.Attribute("name");
-                    string name2 = Names.Combine(prefix, name);
-                    EnumerateVars(v, name2, list);
+                    string childPrefix = Names.Combine(prefix, name);
+                    EnumerateVars(v, childPrefix, list);
                 }
                 if (v.CompareName("var"))
                 {
