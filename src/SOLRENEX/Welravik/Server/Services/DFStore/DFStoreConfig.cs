@@ -43,29 +43,29 @@ namespace SOLRENEX.Welravik.Server.Services.DFStore
             {
                 if (element.Name == "group")
                 {
-                    string separator = (string)element.Attribute("name");
-                    string current = Names.Combine(prefix, separator);
+                    string name = (string)element.Attribute("name");
+                    string current = Names.Combine(prefix, name);
                     EnumerateVars(element, current, list);
                     continue;
                 }
                 if (element.Name == "from")
                 {
-                    string address = (string)element.Attribute("source");
-                    string current = Names.Combine(prefix, address);
+                    string source = (string)element.Attribute("source");
+                    string current = Names.Combine(prefix, source);
                     EnumerateVars(element, current, list);
                     continue;
                 }
                 if (element.CompareName("box"))
                 {
-                    string separator = (string)element.Attribute("name");
-                    string current = Names.Combine(prefix, separator);
+                    string name = (string)element.Attribute("name");
+                    string current = Names.Combine(prefix, name);
                     EnumerateVars(element, current, list);
                     continue;
                 }
                 if (element.CompareName("section"))
                 {
-                    string separator = (string)element.Attribute("name");
-                    string current = Names.Combine(prefix, separator);
+                    string name = (string)element.Attribute("name");
+                    string current = Names.Combine(prefix, name);
                     EnumerateVars(element, current, list);
                     continue;
                 }
