@@ -49,7 +49,7 @@ namespace SOLRENEX.Welravik.Server.Services.Fyto
             GenerateDerived(pool, cfg);
             GenerateVariables(pool, cfg);            
 
-            program = new PhaseProgram(pvar);
+            program = new PhaseProgram(phaseVars);
             program.OnProgress += program_OnProgress;
             program.OnStart += program_OnStart;
             program.OnEnd += program_OnEnd;
@@ -84,7 +84,7 @@ namespace SOLRENEX.Welravik.Server.Services.Fyto
         #endregion
         #region Variables
         string homePath;
-        PhaseVars pvar = new PhaseVars();
+        PhaseVars phaseVars = new PhaseVars();
         bool RunAtAtartup = true;
         #endregion
 
@@ -209,7 +209,7 @@ namespace SOLRENEX.Welravik.Server.Services.Fyto
                 Insert(prop, alias, true);
 
                 var pvar = prop as IPhaseVar ?? new PropertyVar(prop);
-                this.pvar.Add(alias, pvar);
+                phaseVars.Add(alias, pvar);
 
                 if (prop is ILight)
                 {
