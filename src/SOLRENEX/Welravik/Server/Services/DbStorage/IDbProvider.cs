@@ -8,7 +8,7 @@ namespace SOLRENEX.Welravik.Server.Services.DbStorage
 	{
 		DbConnection CreateConnection();
 		void InsertValues(string table, IEnumerable<InsertTuple> values);
-		void CheckTable(string table, IEnumerable<ColumnInfo> values);
+		void CheckTable(string table, IEnumerable<ColumnInfo> columns);
 		void WriteLog(string table, LogMessage message);
 	}
 }
