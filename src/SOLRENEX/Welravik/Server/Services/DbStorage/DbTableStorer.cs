@@ -16,7 +16,7 @@ namespace SOLRENEX.Welravik.Server.Services.DbStorage
 
 		private DbTableConfig tablecfg;
 		private IPoolService pool;
-		private bool updateTable;
+		private bool tableUpdated;
 		private IDbProvider db;
 
 		public event Action<DbTableStorer> OnAfterInsert;
@@ -99,7 +99,7 @@ namespace SOLRENEX.Welravik.Server.Services.DbStorage
 		{
 			try
 			{
-				if (!updateTable)
+				if (!tableUpdated)
 				{
 					UpdateTable();
 				}
@@ -121,7 +121,7 @@ namespace SOLRENEX.Welravik.Server.Services.DbStorage
 				Select(item => new ColumnInfo() { Name = item.Column, Type = item.Type });
 
 			db.CheckTable(TableName, columns);
-			updateTable = true;
+			tableUpdated = true;
 		}
 
 		protected void StoreValues()
