@@ -1,5 +1,5 @@
 -- Tables that DbStorageService ("db-storage") writes in the sample config (config/configure.xml).
--- MysSqlProvider inserts `date` plus the configured columns and adds a missing column itself
+-- MySqlProvider inserts `date` plus the configured columns and adds a missing column itself
 -- (ALTER TABLE ... ADD), but it never creates a table: each <table name=".."> must exist.
 CREATE TABLE IF NOT EXISTS `climate` (
 	`id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,

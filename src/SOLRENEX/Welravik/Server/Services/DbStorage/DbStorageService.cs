@@ -27,7 +27,7 @@ namespace SOLRENEX.Welravik.Server.Services.DbStorage
 			this.cfg = cfg;
 			this.Insert(Fail, true);
 
-			IDbProvider prov = new MysSqlProvider(cfg.Db);
+			IDbProvider prov = new MySqlProvider(cfg.Db);
 
 			foreach (DbTableConfig tablecfg in cfg.Tables)
 			{

@@ -7,11 +7,11 @@ using System.Linq;
 
 namespace SOLRENEX.Welravik.Server.Services.DbStorage
 {
-	public class MysSqlProvider : IDbProvider
+	public class MySqlProvider : IDbProvider
 	{
 		private DbConfig dbConfig;
 
-		public MysSqlProvider(DbConfig dbConfig)
+		public MySqlProvider(DbConfig dbConfig)
 		{
 			this.dbConfig = dbConfig;
 		}
