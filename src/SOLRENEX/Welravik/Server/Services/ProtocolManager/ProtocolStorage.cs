@@ -104,16 +104,16 @@ namespace SOLRENEX.Welravik.Server.Services.ProtocolManager
         private void ReadSlots(Message msg)
         {
             var str = JsonConvert.SerializeObject(Data);
-            var re = MessageBuilder.Create(msg, ErrorCode.OK, str);
-            Send(re);
+            var resp = MessageBuilder.Create(msg, ErrorCode.OK, str);
+            Send(resp);
         }
 
         private void ReadSlot(Message msg)
         {
             var order = msg.GetArgument<int>(0);
             var str = JsonConvert.SerializeObject(this[order]);
-            var re = MessageBuilder.Create(msg, ErrorCode.OK, str);
-            Send(re);
+            var resp = MessageBuilder.Create(msg, ErrorCode.OK, str);
+            Send(resp);
         }
         
         private void StoreSlot(Message msg)
@@ -126,8 +126,8 @@ namespace SOLRENEX.Welravik.Server.Services.ProtocolManager
             CheckOrder(slot.Order);
 
             Store(slot);
-            Message re = MessageBuilder.Create(msg, ErrorCode.OK);
-            Send(re);
+            Message resp = MessageBuilder.Create(msg, ErrorCode.OK);
+            Send(resp);
             TextData.SetModel(JsonConvert.SerializeObject(Data));
             SlotChange.SetModel(JsonConvert.SerializeObject(slot));
         }
