@@ -136,13 +136,11 @@ namespace SOLRENEX.Welravik.Server.Services.DFStore
         private DateTime FileNameToDate(string txt)
         {
             txt = Path.GetFileNameWithoutExtension(txt);
-            DateTime time = DateTime.ParseExact(txt, DateFormat, CultureInfo.InvariantCulture);
-            return time;
+            return DateTime.ParseExact(txt, DateFormat, CultureInfo.InvariantCulture);
         }
         private string DateToFileName(DateTime time)
         {
-            string result = Path.Combine(DataPath, time.ToString(DateFormat, CultureInfo.InvariantCulture) + FileExt);
-            return result;
+            return Path.Combine(DataPath, time.ToString(DateFormat, CultureInfo.InvariantCulture) + FileExt);
         }
 
         private const string DateFormat = "d.MM.yyyy";

@@ -27,8 +27,7 @@ namespace SOLRENEX.Welravik.Server.Services.DbStorage
 				Password = dbConfig.Password
 			};
 
-			var conn = new MySqlConnection(builder.ConnectionString);
-			return conn;
+			return new MySqlConnection(builder.ConnectionString);
 		}
 
 		public void InsertValues(string table, IEnumerable<InsertTuple> values)
