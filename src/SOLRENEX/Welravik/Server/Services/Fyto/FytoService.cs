@@ -23,9 +23,6 @@ namespace SOLRENEX.Welravik.Server.Services.Fyto
     {
         #region Fields
         public const string TypeID = "welravik";
-        private const int StartProgramCommand = 200;
-        private const int StopProgramCommand = 201;
-        private const int NoErrorCode = 1;
         private static readonly ILogger logger = Logger.GetLogger(typeof(FytoService));
         #endregion 
         public FytoService(IPoolService pool, FytoConfig cfg, string path)
@@ -52,7 +49,7 @@ namespace SOLRENEX.Welravik.Server.Services.Fyto
             GenerateDerived(pool, cfg);
             GenerateVariables(pool, cfg);            
 
-            program = new PhaseProgram(pvar);
+            program = new PhaseProgram(phaseVars);
             program.OnProgress += program_OnProgress;
             program.OnStart += program_OnStart;
             program.OnEnd += program_OnEnd;
@@ -87,7 +84,7 @@ namespace SOLRENEX.Welravik.Server.Services.Fyto
         #endregion
         #region Variables
         string homePath;
-        PhaseVars pvar = new PhaseVars();
+        PhaseVars phaseVars = new PhaseVars();
         bool RunAtAtartup = true;
         #endregion
 
@@ -152,10 +149,10 @@ namespace SOLRENEX.Welravik.Server.Services.Fyto
         {
             switch (pck.Command)
             {
-                case StartProgramCommand:
+                case FytoCommand.FytoStart:
                     StartProtocol(pck);
                     return;
-                case StopProgramCommand:
+                case FytoCommand.FytoStop:
                     StopProtocol(pck);
                     return;
             }
@@ -182,7 +179,7 @@ namespace SOLRENEX.Welravik.Server.Services.Fyto
                     Insert(reg, var.Name, true);
                     continue;
                 }
-                if (type == "light-led-ex")
+                if (type == LightRegulatorEx.ID)
                 {
                     LightRegulatorEx reg = new LightRegulatorEx(pool, (FytoConfig.LightLedRegulatorEx)var);
                     regulators.Add(reg);                    
@@ -212,7 +209,7 @@ namespace SOLRENEX.Welravik.Server.Services.Fyto
                 Insert(prop, alias, true);
 
                 var pvar = prop as IPhaseVar ?? new PropertyVar(prop);
-                this.pvar.Add(alias, pvar);
+                phaseVars.Add(alias, pvar);
 
                 if (prop is ILight)
                 {
@@ -324,7 +321,7 @@ namespace SOLRENEX.Welravik.Server.Services.Fyto
             }
             logger.Info("Starting protocol on demand client");
             StartProtocol(time);
-            var resp = MessageBuilder.Create(msg, NoErrorCode);
+            var resp = MessageBuilder.Create(msg, ErrorCode.OK);
             Send(resp);            
         }
 
@@ -333,7 +330,7 @@ namespace SOLRENEX.Welravik.Server.Services.Fyto
         {
             logger.Info("Stoping protocol on demand client");
             StopProtocol(true);
-            var resp = MessageBuilder.Create(msg, NoErrorCode);
+            var resp = MessageBuilder.Create(msg, ErrorCode.OK);
             Send(resp);
         }        
 

@@ -7,11 +7,11 @@ using System.Linq;
 
 namespace SOLRENEX.Welravik.Server.Services.DbStorage
 {
-	public class MysSqlProvider : IDbProvider
+	public class MySqlProvider : IDbProvider
 	{
 		private DbConfig dbConfig;
 
-		public MysSqlProvider(DbConfig dbConfig)
+		public MySqlProvider(DbConfig dbConfig)
 		{
 			this.dbConfig = dbConfig;
 		}
@@ -27,8 +27,7 @@ namespace SOLRENEX.Welravik.Server.Services.DbStorage
 				Password = dbConfig.Password
 			};
 
-			var conn = new MySqlConnection(builder.ConnectionString);
-			return conn;
+			return new MySqlConnection(builder.ConnectionString);
 		}
 
 		public void InsertValues(string table, IEnumerable<InsertTuple> values)

@@ -8,6 +8,7 @@ using SOLRENEX.ServiceModel.MsgBus;
 using SOLRENEX.ServiceModel.MsgBus.Server;
 using SOLRENEX.Utils;
 using SOLRENEX.Utils.Loggers;
+using SOLRENEX.Welravik.Common;
 using System.Globalization;
 
 namespace SOLRENEX.Welravik.Server.Services.DFStore
@@ -22,9 +23,6 @@ namespace SOLRENEX.Welravik.Server.Services.DFStore
     public class DFStoreService : Service
     {
         public const string TypeID = "df-store";
-        private const int GetFileCommand = 350;
-        private const int ParamTypeMissError = -18;
-        private const int NoErrorCode = 1;
 
         private static readonly ILogger logger = Logger.GetLogger(typeof(DFStoreService));
 
@@ -55,7 +53,7 @@ namespace SOLRENEX.Welravik.Server.Services.DFStore
         List<TrackVar> dvars = new List<TrackVar>();
         public override void Execute(Message pck)
         {
-            if (pck.Command == GetFileCommand)
+            if (pck.Command == DFStoreCommand.GetFile)
             {
                 GetFile(pck);
                 return;
@@ -138,13 +136,11 @@ namespace SOLRENEX.Welravik.Server.Services.DFStore
         private DateTime FileNameToDate(string txt)
         {
             txt = Path.GetFileNameWithoutExtension(txt);
-            DateTime time = DateTime.ParseExact(txt, DateFormat, CultureInfo.InvariantCulture);
-            return time;
+            return DateTime.ParseExact(txt, DateFormat, CultureInfo.InvariantCulture);
         }
         private string DateToFileName(DateTime time)
         {
-            string result = Path.Combine(DataPath, time.ToString(DateFormat, CultureInfo.InvariantCulture) + FileExt);
-            return result;
+            return Path.Combine(DataPath, time.ToString(DateFormat, CultureInfo.InvariantCulture) + FileExt);
         }
 
         private const string DateFormat = "d.MM.yyyy";
@@ -158,14 +154,14 @@ namespace SOLRENEX.Welravik.Server.Services.DFStore
         protected void GetFile(Message msg)
         {
             DateTime time = default(DateTime);
-            var txt = (String)msg.GetArgument<string>(0);
+            var txt = msg.GetArgument<string>(0);
             try
             {
                 time = DateTime.Parse(txt, CultureInfo.InvariantCulture);
             }
             catch
             {
-                throw new ErrorException(ParamTypeMissError, "DFStoreService.GetFile -> Invalid param type");
+                throw new ErrorException(ErrorCode.INVALID_PARAM_TYPE, "DFStoreService.GetFile -> Invalid param type");
             }
 
             byte[] buff = new byte[0];
@@ -175,7 +171,7 @@ namespace SOLRENEX.Welravik.Server.Services.DFStore
                 buff = File.ReadAllBytes(file);
             }
 
-            Message resp = MessageBuilder.Create(msg, NoErrorCode, buff);
+            Message resp = MessageBuilder.Create(msg, ErrorCode.OK, buff);
             Send(resp);
         }
 
