@@ -63,7 +63,7 @@ namespace SOLRENEX.Welravik.ClientServices
         {
             string SlotStr = JsonConvert.SerializeObject(slot);
 
-            Message query = MessageBuilder.CreateQuery(ServiceID, ChannelID, 500, SlotStr);
+            Message query = MessageBuilder.CreateQuery(ServiceID, ChannelID, ProtocolStorageCommand.StoreSlot, SlotStr);
             Message response = Query(query);
 
             if (response.Error != ErrorCode.OK)
@@ -74,7 +74,7 @@ namespace SOLRENEX.Welravik.ClientServices
 
         public ProtocolSlot Read(int order)
         {            
-            Message query = MessageBuilder.CreateQuery(ServiceID, ChannelID, 501, order);
+            Message query = MessageBuilder.CreateQuery(ServiceID, ChannelID, ProtocolStorageCommand.ReadSlot, order);
             Message response = Query(query);
 
             if (response.Error != ErrorCode.OK)
@@ -87,7 +87,7 @@ namespace SOLRENEX.Welravik.ClientServices
 
         public ProtocolSlot[] ReadSlots()
         {
-            Message query = MessageBuilder.CreateQuery(ServiceID, ChannelID, 502);
+            Message query = MessageBuilder.CreateQuery(ServiceID, ChannelID, ProtocolStorageCommand.ReadSlots);
             Message response = Query(query);
 
             if (response.Error != ErrorCode.OK)
