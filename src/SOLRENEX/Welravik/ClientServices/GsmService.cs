@@ -62,7 +62,7 @@ namespace SOLRENEX.Welravik.ClientServices
         private string[] ReadNumbers(Message message)
         {
             var list = new List<string>();
-            foreach (var item in (object[])message.Payload)
+            foreach (var item in message.Payload)
             {
                 if (item.GetType() != typeof(string)) throw new Exception("Invalid param type");
                 list.Add((string)item);

@@ -34,7 +34,7 @@ namespace SOLRENEX.Welravik.ClientServices
         }
         private void SlotChange_OnChange(Property prop)
         {
-            ProtocolSlot slot = JsonConvert.DeserializeObject<ProtocolSlot>((string)(object)prop.Get());
+            ProtocolSlot slot = JsonConvert.DeserializeObject<ProtocolSlot>((string)prop.Get());
             if(OnSlotChange != null)
             {
                 OnSlotChange.Invoke(slot);
@@ -68,7 +68,7 @@ namespace SOLRENEX.Welravik.ClientServices
 
             if (response.Error != ErrorCode.OK)
             {
-                throw new Exception($"Store slot fail: {(string)((object[])response.Payload)[0]}");
+                throw new Exception($"Store slot fail: {(string)response.Payload[0]}");
             }
         }
 
@@ -79,10 +79,10 @@ namespace SOLRENEX.Welravik.ClientServices
 
             if (response.Error != ErrorCode.OK)
             {
-                throw new Exception($"Read slot fail: {(string)((object[])response.Payload)[0]}");
+                throw new Exception($"Read slot fail: {(string)response.Payload[0]}");
             }
 
-            return JsonConvert.DeserializeObject<ProtocolSlot>((string)((object[])response.Payload)[0]);
+            return JsonConvert.DeserializeObject<ProtocolSlot>((string)response.Payload[0]);
         }
 
         public ProtocolSlot[] ReadSlots()
@@ -92,10 +92,10 @@ namespace SOLRENEX.Welravik.ClientServices
 
             if (response.Error != ErrorCode.OK)
             {
-                throw new Exception($"Read slots fail: {(string)((object[])response.Payload)[0]}");
+                throw new Exception($"Read slots fail: {(string)response.Payload[0]}");
             }
 
-            ProtocolSlot[] slots = JsonConvert.DeserializeObject<ProtocolSlot[]>((string)((object[])response.Payload)[0]);
+            ProtocolSlot[] slots = JsonConvert.DeserializeObject<ProtocolSlot[]>((string)response.Payload[0]);
             Data = slots;
             return slots;
         }
@@ -117,7 +117,7 @@ namespace SOLRENEX.Welravik.ClientServices
         {
             try
             {
-                string text = (string)(object)prop.Get();
+                string text = (string)prop.Get();
                 Data = JsonConvert.DeserializeObject<ProtocolSlot[]>(text);
             }
             catch (Exception e)

@@ -64,7 +64,7 @@ namespace SOLRENEX.Welravik.ClientServices
 
         void data_OnChange(Property prop)
         {
-            string text = (string)(object)prop.Get();
+            string text = (string)prop.Get();
             if (string.IsNullOrEmpty(text) == true)
             {
                 return;
