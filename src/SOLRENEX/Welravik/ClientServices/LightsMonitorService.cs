@@ -37,8 +37,8 @@ namespace SOLRENEX.Welravik.ClientServices
 		{
 			try
 			{
-				var tnum = LightType.GetId(type);
-				var req = MessageBuilder.CreateQuery(ServiceID, ChannelID, LightsMonitorCommand.SetMotoHour, tnum, index, uptime);
+				var typeId = LightType.GetId(type);
+				var req = MessageBuilder.CreateQuery(ServiceID, ChannelID, LightsMonitorCommand.SetMotoHour, typeId, index, uptime);
 				var rsp = channel.Query(req);
 				if (rsp.Error != ErrorCode.OK) throw new Exception(rsp.GetParam<string>(0));
 			}
