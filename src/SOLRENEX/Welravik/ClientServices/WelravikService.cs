@@ -141,7 +141,7 @@ namespace SOLRENEX.Welravik.ClientServices
 
 			public Section(IService service, string sec, XmlElement el)
 			{
-				var lt = new List<NamedBool>();
+				var lights = new List<NamedBool>();
 				foreach (XmlNode item in el)
 				{
 					if (item.NodeType == XmlNodeType.Element)
@@ -154,7 +154,7 @@ namespace SOLRENEX.Welravik.ClientServices
 							var type = eitem.GetAttribute("type"); 
 							var nb = new NamedBool(service, sec+name, caption);
 							if (nb.Name.Contains("global-disable")) Disable = nb;
-							if (nb.Name.Contains("light") && nb.Name.Contains("disable")) lt.Add(nb);
+							if (nb.Name.Contains("light") && nb.Name.Contains("disable")) lights.Add(nb);
 						}
 						if (eitem.Name == "plcint")
 						{
@@ -166,7 +166,7 @@ namespace SOLRENEX.Welravik.ClientServices
 						}
 					}
 				}
-				Lights = lt.ToArray(); 
+				Lights = lights.ToArray(); 
 			}
 
 			public class NamedBool : BoolProp
