@@ -112,10 +112,10 @@ namespace SOLRENEX.Welravik.ClientServices
 			CodeTxt = new TextProp(this, "CodeTxt");
 			var xcfg = new XmlConfig();
 			xcfg.ReadFrom(text);
-			GenerateSection(xcfg);
+			GenerateSections(xcfg);
 		}
 
-		private void GenerateSection(XmlConfig xcfg)
+		private void GenerateSections(XmlConfig xcfg)
 		{
 			var secs = new List<Section>();
 			var sections = xcfg.GetCfgSections();
