@@ -34,7 +34,7 @@ namespace SOLRENEX.Welravik.ClientServices
         }
         private void SlotChange_OnChange(Property prop)
         {
-            ProtocolSlot slot = JsonConvert.DeserializeObject<ProtocolSlot>((string)(object)prop.Get());
+            ProtocolSlot slot = JsonConvert.DeserializeObject<ProtocolSlot>((string)prop.Get());
             if(OnSlotChange != null)
             {
                 OnSlotChange.Invoke(slot);
@@ -63,39 +63,39 @@ namespace SOLRENEX.Welravik.ClientServices
         {
             string SlotStr = JsonConvert.SerializeObject(slot);
 
-            Message query = MessageBuilder.CreateQuery(ServiceID, ChannelID, 500, SlotStr);
+            Message query = MessageBuilder.CreateQuery(ServiceID, ChannelID, ProtocolStorageCommand.StoreSlot, SlotStr);
             Message response = Query(query);
 
             if (response.Error != ErrorCode.OK)
             {
-                throw new Exception($"Store slot fail: {(string)((object[])response.Payload)[0]}");
+                throw new Exception($"Store slot fail: {(string)response.Payload[0]}");
             }
         }
 
         public ProtocolSlot Read(int order)
         {            
-            Message query = MessageBuilder.CreateQuery(ServiceID, ChannelID, 501, order);
+            Message query = MessageBuilder.CreateQuery(ServiceID, ChannelID, ProtocolStorageCommand.ReadSlot, order);
             Message response = Query(query);
 
             if (response.Error != ErrorCode.OK)
             {
-                throw new Exception($"Read slot fail: {(string)((object[])response.Payload)[0]}");
+                throw new Exception($"Read slot fail: {(string)response.Payload[0]}");
             }
 
-            return JsonConvert.DeserializeObject<ProtocolSlot>((string)((object[])response.Payload)[0]);
+            return JsonConvert.DeserializeObject<ProtocolSlot>((string)response.Payload[0]);
         }
 
         public ProtocolSlot[] ReadSlots()
         {
-            Message query = MessageBuilder.CreateQuery(ServiceID, ChannelID, 502);
+            Message query = MessageBuilder.CreateQuery(ServiceID, ChannelID, ProtocolStorageCommand.ReadSlots);
             Message response = Query(query);
 
             if (response.Error != ErrorCode.OK)
             {
-                throw new Exception($"Read slots fail: {(string)((object[])response.Payload)[0]}");
+                throw new Exception($"Read slots fail: {(string)response.Payload[0]}");
             }
 
-            ProtocolSlot[] slots = JsonConvert.DeserializeObject<ProtocolSlot[]>((string)((object[])response.Payload)[0]);
+            ProtocolSlot[] slots = JsonConvert.DeserializeObject<ProtocolSlot[]>((string)response.Payload[0]);
             Data = slots;
             return slots;
         }
@@ -117,7 +117,7 @@ namespace SOLRENEX.Welravik.ClientServices
         {
             try
             {
-                string text = (string)(object)prop.Get();
+                string text = (string)prop.Get();
                 Data = JsonConvert.DeserializeObject<ProtocolSlot[]>(text);
             }
             catch (Exception e)
