@@ -109,11 +109,11 @@ namespace SOLRENEX.Hardware.Byte7
         /// <returns></returns>
         public static Packet Parse(byte[] data)
         {
-            if (data.Length != 7)
+            if (data.Length != LENGTH)
                 throw new Exception("Data length is wrong");
             
             byte crc = 0;
-            for (int i = 0; i < 7; i++)
+            for (int i = 0; i < LENGTH; i++)
                 crc ^= data[i];
             if (crc != 0)
                 throw new CrcException();
