@@ -123,8 +123,8 @@ namespace SOLRENEX.Hardware.Fmtp {
 		void CheckCRC(ByteBuffer buffer, ushort seqID, ushort len) {
 			// collect data
 			List<byte> list = new List<byte>();
-			list.AddRange(BitConverter.GetBytes((uint)0x50_54_4D_46));	// FMTP
-			list.AddRange(BitConverter.GetBytes((ushort)seqID));
+			list.AddRange(BitConverter.GetBytes(Const.PACKET_HDR));	// FMTP
+			list.AddRange(BitConverter.GetBytes(seqID));
 			list.AddRange(BitConverter.GetBytes((ushort)(len - 1)));	// len without crc byte
 			int pos = buffer.Pos;
 			int n = pos + len - 1;  // len without crc byte
