@@ -34,7 +34,7 @@ namespace SOLRENEX.Hardware.SimplePacket
 
             lock (locker)
             {
-                IPAddress anyAddr = IPAddress.Parse("255.255.255.255");
+                IPAddress limitedBroadcast = IPAddress.Parse("255.255.255.255");
                 List<NetworkInfo> addrList = GetNetworkInterfaces();
                 byte[] data = Encoding.ASCII.GetBytes("PING");
                 UdpClient client = new UdpClient();
@@ -45,14 +45,14 @@ namespace SOLRENEX.Hardware.SimplePacket
                 {
                     foreach (var n in addrList)
                     {
-                        if (n.Broadcast.Equals(anyAddr))
+                        if (n.Broadcast.Equals(limitedBroadcast))
                             continue;
                         IPEndPoint ep = new IPEndPoint(n.Broadcast, 4000);
                         try
                         {
                             client.Send(data, data.Length, ep);
                             client.Client.ReceiveTimeout = (int)TimeSpan.FromSeconds(10).TotalMilliseconds;
-                            byte[] request = client.Receive(ref recvEP);
+                            byte[] reply = client.Receive(ref recvEP);
                         }
                         catch (System.Exception)
                         {
