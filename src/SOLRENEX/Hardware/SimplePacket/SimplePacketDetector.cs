@@ -79,9 +79,7 @@ namespace SOLRENEX.Hardware.SimplePacket
                     {
                         if (addr.Address.AddressFamily != AddressFamily.InterNetworkV6)
                         {
-                            IPAddress a = addr.Address;
-                            IPAddress m = addr.IPv4Mask;
-                            addrList.Add(new NetworkInfo(a, m));
+                            addrList.Add(new NetworkInfo(addr.Address, addr.IPv4Mask));
                         }
                     }
                 }
