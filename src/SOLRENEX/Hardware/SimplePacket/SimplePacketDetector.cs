@@ -47,7 +47,7 @@ namespace SOLRENEX.Hardware.SimplePacket
                     {
                         if (n.Broadcast.Equals(limitedBroadcast))
                             continue;
-                        IPEndPoint ep = new IPEndPoint(n.Broadcast, 4000);
+                        IPEndPoint ep = new IPEndPoint(n.Broadcast, Fluorcam.Const.PORT);
                         try
                         {
                             client.Send(data, data.Length, ep);
@@ -60,7 +60,7 @@ namespace SOLRENEX.Hardware.SimplePacket
                         }
                     }
 
-                    IPEndPoint serverEP = new IPEndPoint(IPAddress.Broadcast, 4000);
+                    IPEndPoint serverEP = new IPEndPoint(IPAddress.Broadcast, Fluorcam.Const.PORT);
                 }
 
                 client.Close();
