@@ -20,8 +20,7 @@ namespace SOLRENEX.Hardware.SimplePacket
         private int GetSeq()
         {
             if (Data.Length < 4) throw new Exception("Packet length is less than 4 bytes");
-            int offset = 0;
-            return BitConverter.ToInt32(Data, offset);
+            return BitConverter.ToInt32(Data, 0);
         }
     }
 }
