@@ -160,12 +160,10 @@ namespace SOLRENEX.Hardware.SimplePacket.Fluorcam
 
         public void SetDAC(int addr, int reg, int value)
         {
-            int reg_addr = value;
-
             byte command = (byte)(0x98 + 2 * addr);
             byte reg_cmd = (byte)(0x10 + 2 * reg);
-            byte b_hi = (byte)(reg_addr >> 2);
-            byte b_lo = (byte)(reg_addr << 6);
+            byte b_hi = (byte)(value >> 2);
+            byte b_lo = (byte)(value << 6);
             Command req = new Command();
             req.PutCommand("EC");
 
