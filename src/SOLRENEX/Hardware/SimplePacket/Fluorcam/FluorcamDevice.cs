@@ -201,8 +201,8 @@ namespace SOLRENEX.Hardware.SimplePacket.Fluorcam
 
             List<byte> lst = new List<byte>();
             lst.Add((byte)'V');
-            lst.Add((byte)len);
-            lst.Add((byte)addr);
+            lst.Add(len);
+            lst.Add(addr);
             req.Put(lst.ToArray());
             Command ans = Query(req, TimeSpan.FromSeconds(2));
             ans.CheckOK("EC");
@@ -222,8 +222,8 @@ namespace SOLRENEX.Hardware.SimplePacket.Fluorcam
 
             List<byte> lst = new List<byte>();
             lst.Add((byte)'W');
-            lst.Add((byte)len);
-            lst.Add((byte)addr);
+            lst.Add(len);
+            lst.Add(addr);
             req.Put(lst.ToArray());
             Command ans = Query(req, TimeSpan.FromSeconds(2));
             ans.CheckOK("EC");
