@@ -144,7 +144,7 @@ namespace SOLRENEX.Hardware.SimplePacket.Fluorcam.Fake
             {
                 case (byte)'S':
                     {
-                        byte les = cmd.ReadByte();
+                        byte count = cmd.ReadByte();
                         break;
                     }
                 case (byte)'@':
