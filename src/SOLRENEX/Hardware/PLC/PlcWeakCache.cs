@@ -76,13 +76,13 @@ namespace SOLRENEX.Hardware.PLC
 
         public void Clear()
         {
-            int index = cache.Keys.Count;
-            foreach (int val in cache.Keys.Skip(position).Take(ahead).ToArray())
+            int count = cache.Keys.Count;
+            foreach (int addr in cache.Keys.Skip(position).Take(ahead).ToArray())
             {
-                cache.Remove(val);
+                cache.Remove(addr);
             }
             position += ahead;
-            if (position > index)
+            if (position > count)
                 position = 0;
 
 
