@@ -63,15 +63,15 @@ namespace SOLRENEX.Hardware.Fmtp
             return cache[devName];
         }
 
-        private static Dictionary<int, CommandDef> getCommandsRecursively(string devName)
+        private static Dictionary<int, CommandDef> getCommandsRecursively(string fileName)
         {
             Dictionary<int, CommandDef> temp = new Dictionary<int, CommandDef>();
 
-            var path = devName;
+            var path = fileName;
             var fullPath = Path.Combine(DEF_PATH, path);
 
             if (!File.Exists(fullPath))
-                throw new Exception(string.Format("File {0} with command definition does not exist", devName));
+                throw new Exception(string.Format("File {0} with command definition does not exist", fileName));
 
             XDocument document = XDocument.Load(fullPath);
 
