@@ -65,7 +65,7 @@ namespace SOLRENEX.Hardware.Fmtp
 
         private static Dictionary<int, CommandDef> getCommandsRecursively(string fileName)
         {
-            Dictionary<int, CommandDef> temp = new Dictionary<int, CommandDef>();
+            Dictionary<int, CommandDef> commands = new Dictionary<int, CommandDef>();
 
             var path = fileName;
             var fullPath = Path.Combine(DEF_PATH, path);
@@ -76,7 +76,7 @@ namespace SOLRENEX.Hardware.Fmtp
             XDocument document = XDocument.Load(fullPath);
 
             XElement root = document.Root;
-            getCommands(root, temp);
+            getCommands(root, commands);
 
             var includes = document.XPathSelectElements("/set/include");
             foreach (var include in includes)
@@ -92,14 +92,14 @@ namespace SOLRENEX.Hardware.Fmtp
 
                 foreach (var command in getCommandsRecursively(path))
                 {
-                    temp.Add(command.Key, command.Value);
+                    commands.Add(command.Key, command.Value);
                 }
             }
 
-            return temp;
+            return commands;
         }
 
-        private static void getCommands(XElement parent, Dictionary<int, CommandDef> temp)
+        private static void getCommands(XElement parent, Dictionary<int, CommandDef> commands)
         {
             foreach (var child in parent.Elements())
             {
@@ -107,14 +107,14 @@ namespace SOLRENEX.Hardware.Fmtp
                 {
                     CommandDef cmdDef = getCommand(child);
 
-                    if (temp.ContainsKey(cmdDef.ID)) 
+                    if (commands.ContainsKey(cmdDef.ID)) 
                         throw new Exception("Multiple same IDs");
 
-                    temp.Add(cmdDef.ID, cmdDef);
+                    commands.Add(cmdDef.ID, cmdDef);
                 }
 
                 if (child.HasElements)
-                    getCommands(child, temp);
+                    getCommands(child, commands);
             }
         }
 
