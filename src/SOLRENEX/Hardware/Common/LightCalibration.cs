@@ -95,8 +95,8 @@ namespace SOLRENEX.Hardware.Common
 
             var maximumExcitationEnergy = calData.MaxE;
             var maximumIllumnationPower = calData.MaxP;
-            var calData_E = maximumExcitationEnergy / maximumIllumnationPower * percent;
-            var result = (-B + Math.Sqrt(B * B - 4 * A * (C - calData_E)))/(2 * A);
+            var energy = maximumExcitationEnergy / maximumIllumnationPower * percent;
+            var result = (-B + Math.Sqrt(B * B - 4 * A * (C - energy)))/(2 * A);
             return result;
         }
 
