@@ -19,7 +19,7 @@ namespace SOLRENEX.Hardware.SimplePacket
         PacketState state;
 
         private object locker = new object();
-        private object rcvlocker = new object();
+        private object sendLocker = new object();
 
 
         public SimplePacketProcessor(ITransport transport)
@@ -77,7 +77,7 @@ namespace SOLRENEX.Hardware.SimplePacket
 
         public override void Send(Packet message)
         {
-            lock (rcvlocker)
+            lock (sendLocker)
             {
                 int len = message.Data.Length;
                 byte[] header = BitConverter.GetBytes(len);
