@@ -160,12 +160,10 @@ namespace SOLRENEX.Hardware.SimplePacket.Fluorcam
 
         public void SetDAC(int addr, int reg, int value)
         {
-            int reg_addr = value;
-
             byte command = (byte)(0x98 + 2 * addr);
             byte reg_cmd = (byte)(0x10 + 2 * reg);
-            byte b_hi = (byte)(reg_addr >> 2);
-            byte b_lo = (byte)(reg_addr << 6);
+            byte b_hi = (byte)(value >> 2);
+            byte b_lo = (byte)(value << 6);
             Command req = new Command();
             req.PutCommand("EC");
 
@@ -203,8 +201,8 @@ namespace SOLRENEX.Hardware.SimplePacket.Fluorcam
 
             List<byte> lst = new List<byte>();
             lst.Add((byte)'V');
-            lst.Add((byte)len);
-            lst.Add((byte)addr);
+            lst.Add(len);
+            lst.Add(addr);
             req.Put(lst.ToArray());
             Command ans = Query(req, TimeSpan.FromSeconds(2));
             ans.CheckOK("EC");
@@ -224,8 +222,8 @@ namespace SOLRENEX.Hardware.SimplePacket.Fluorcam
 
             List<byte> lst = new List<byte>();
             lst.Add((byte)'W');
-            lst.Add((byte)len);
-            lst.Add((byte)addr);
+            lst.Add(len);
+            lst.Add(addr);
             req.Put(lst.ToArray());
             Command ans = Query(req, TimeSpan.FromSeconds(2));
             ans.CheckOK("EC");

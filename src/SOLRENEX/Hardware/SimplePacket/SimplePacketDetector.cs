@@ -34,7 +34,7 @@ namespace SOLRENEX.Hardware.SimplePacket
 
             lock (locker)
             {
-                IPAddress anyAddr = IPAddress.Parse("255.255.255.255");
+                IPAddress limitedBroadcast = IPAddress.Parse("255.255.255.255");
                 List<NetworkInfo> addrList = GetNetworkInterfaces();
                 byte[] data = Encoding.ASCII.GetBytes("PING");
                 UdpClient client = new UdpClient();
@@ -45,14 +45,14 @@ namespace SOLRENEX.Hardware.SimplePacket
                 {
                     foreach (var n in addrList)
                     {
-                        if (n.Broadcast.Equals(anyAddr))
+                        if (n.Broadcast.Equals(limitedBroadcast))
                             continue;
-                        IPEndPoint ep = new IPEndPoint(n.Broadcast, 4000);
+                        IPEndPoint ep = new IPEndPoint(n.Broadcast, Fluorcam.Const.PORT);
                         try
                         {
                             client.Send(data, data.Length, ep);
                             client.Client.ReceiveTimeout = (int)TimeSpan.FromSeconds(10).TotalMilliseconds;
-                            byte[] request = client.Receive(ref recvEP);
+                            byte[] reply = client.Receive(ref recvEP);
                         }
                         catch (System.Exception)
                         {
@@ -60,7 +60,7 @@ namespace SOLRENEX.Hardware.SimplePacket
                         }
                     }
 
-                    IPEndPoint serverEP = new IPEndPoint(IPAddress.Broadcast, 4000);
+                    IPEndPoint serverEP = new IPEndPoint(IPAddress.Broadcast, Fluorcam.Const.PORT);
                 }
 
                 client.Close();
@@ -79,9 +79,7 @@ namespace SOLRENEX.Hardware.SimplePacket
                     {
                         if (addr.Address.AddressFamily != AddressFamily.InterNetworkV6)
                         {
-                            IPAddress a = addr.Address;
-                            IPAddress m = addr.IPv4Mask;
-                            addrList.Add(new NetworkInfo(a, m));
+                            addrList.Add(new NetworkInfo(addr.Address, addr.IPv4Mask));
                         }
                     }
                 }
