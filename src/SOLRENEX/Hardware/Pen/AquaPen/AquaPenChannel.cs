@@ -12,23 +12,19 @@ namespace SOLRENEX.Hardware.Pen.AquaPen {
     }
     public string WH() {
       CommandWH cmd = new CommandWH();
-      var channel = Query(cmd);
-      return (string)channel.Answer[0];
+      return (string)Query(cmd).Answer[0];
     }
     public string VE() {
       CommandVE cmd = new CommandVE();
-      var channel = Query(cmd);
-      return (string)channel.Answer[0];
+      return (string)Query(cmd).Answer[0];
     }
     public byte[] MR(int from, int to) {
       CommandMR cmd = new CommandMR(from, to);
-      var channel = Query(cmd);
-      return (byte[])channel.Answer[0];
+      return (byte[])Query(cmd).Answer[0];
     }
     public byte[] DI() {
       CommandDI cmd = new CommandDI();
-      var channel = Query(cmd);
-      return (byte[])channel.Answer[0];
+      return (byte[])Query(cmd).Answer[0];
     }
     public void ME() {
       CommandME cmd = new CommandME();
@@ -36,23 +32,19 @@ namespace SOLRENEX.Hardware.Pen.AquaPen {
     }
     public int MS() {
       CommandMS cmd = new CommandMS();
-      var channel = Query(cmd);
-      return (int)channel.Answer[0];
+      return (int)Query(cmd).Answer[0];
     }
     public int MC() {
       CommandMC cmd = new CommandMC();
-      var channel = Query(cmd);
-      return (int)channel.Answer[0];
+      return (int)Query(cmd).Answer[0];
     }
     public int ML() {
       CommandML cmd = new CommandML();
-      var channel = Query(cmd);
-      return (int)channel.Answer[0];
+      return (int)Query(cmd).Answer[0];
     }
     public Protocol[] GP() {
       CommandGP cmd = new CommandGP();
-      var channel = Query(cmd);
-      return (Protocol[])channel.Answer[0];
+      return (Protocol[])Query(cmd).Answer[0];
     }
     public void RP(Protocol protocol) {
       CommandRP cmd = new CommandRP(protocol);
@@ -60,18 +52,15 @@ namespace SOLRENEX.Hardware.Pen.AquaPen {
     }
     public byte[] RPWithData(Protocol protocol, TimeSpan waitTime){
       var cmd = new CommandRPWithData(protocol,waitTime);
-      var channel = Query(cmd);
-      return (byte[])channel.RawData;
+      return Query(cmd).RawData;
     }
     public byte[] Ft() {
       var cmd = new CommandFt();
-      var channel = Query(cmd);
-      return channel.RawData;
+      return Query(cmd).RawData;
     }
     public byte[] Qy() {
       var cmd = new CommandQy();
-      var channel = Query(cmd);
-      return channel.RawData;
+      return Query(cmd).RawData;
     }
     protected override void PingDevice() {
       string name = WH().ToLower();
@@ -79,8 +68,7 @@ namespace SOLRENEX.Hardware.Pen.AquaPen {
       var busy = name.IndexOf("busy") >= 0;
       Busy.Set(busy);
       if (string.IsNullOrEmpty(Version)) {
-        string version = VE();
-        Version = version;
+        Version = VE();
       }
     }
   }

@@ -102,8 +102,7 @@ namespace SOLRENEX.Hardware.Pen.FluorPen
             Busy.Set(busy);
             if (string.IsNullOrEmpty(Version))
             {
-                var ver = VE();
-                Version = ver;
+                Version = VE();
             }
         }
 

@@ -19,8 +19,7 @@ namespace SOLRENEX.Hardware.Pen.SpectraPen
 
         public override void Execute(SerialIO io)
         {
-            var answer = Commands.SPC(io, command, data);
-            Answer = answer;
+            Answer = Commands.SPC(io, command, data);
         }
 
         public override string ToString()

@@ -79,8 +79,7 @@ namespace SOLRENEX.Hardware.Pen.SpectraPen
                 throw new Exception("Wrong name");
             if (String.IsNullOrEmpty(Version))
             {
-                var buf = VE();
-                Version = buf;
+                Version = VE();
             }
         }
     }
