@@ -85,8 +85,8 @@ namespace SOLRENEX.Hardware.Pen.FluorPen
                 switch (responce[5]) 
                 {
                     case 0x04:                        
-                        tmpF = (int)DataConvert.ToInt16(responce, 6);
-                        tmp1F = (int)DataConvert.ToInt16(responce, 8);
+                        tmpF = DataConvert.ToInt16(responce, 6);
+                        tmp1F = DataConvert.ToInt16(responce, 8);
                         break;
                         
                     case 0x0B:
@@ -129,10 +129,10 @@ namespace SOLRENEX.Hardware.Pen.FluorPen
                 {
                     case 0x01:
                         {
-                            tmpF = (int)DataConvert.ToInt16(responce, 6);
-                            tmp1F = (int)DataConvert.ToInt16(responce, 8);
-                            tmpFm = (int)DataConvert.ToInt16(responce, 10);
-                            tmpWm = (int)DataConvert.ToInt16(responce, 12);
+                            tmpF = DataConvert.ToInt16(responce, 6);
+                            tmp1F = DataConvert.ToInt16(responce, 8);
+                            tmpFm = DataConvert.ToInt16(responce, 10);
+                            tmpWm = DataConvert.ToInt16(responce, 12);
                         }
                         break;
                     case 0x0C:

@@ -69,8 +69,8 @@ namespace SOLRENEX.Hardware.Fmtp.Fake.Parts {
             Mode = 0x00;
             ValveInit = false;
             FlowWarn = 0.05f;
-            valves.Add(1, new Valve(((byte)0x01)));
-            valves.Add(2, new Valve(((byte)0x02)));
+            valves.Add(1, new Valve(0x01));
+            valves.Add(2, new Valve(0x02));
             CO2InAir = false;
             CO2InAirPpm = 0x00;
         }

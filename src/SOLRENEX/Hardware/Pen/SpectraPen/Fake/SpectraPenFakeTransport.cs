@@ -191,7 +191,7 @@ namespace SOLRENEX.Hardware.Pen.SpectraPen.Fake
                 }
                 taskRun = true;
                 var array = await WaitingAsync();
-                res.AddRange((IEnumerable<byte>)array);
+                res.AddRange(array);
                 res.Add(0);            
             }
 
@@ -205,13 +205,13 @@ namespace SOLRENEX.Hardware.Pen.SpectraPen.Fake
                     byte[] tempArray2 = BitConverter.GetBytes(100u);
 
                     res.Add((byte)Commands.DataFlags.SCOPE);
-                    res.AddRange((IEnumerable<byte>)tempArray);
-                    res.AddRange((IEnumerable<byte>)tempArray2);
+                    res.AddRange(tempArray);
+                    res.AddRange(tempArray2);
 
                     arrayList.Add((byte)Commands.DataFlags.SINGLE_VALUE);
-                    arrayList.AddRange((IEnumerable<byte>)tempArray);
+                    arrayList.AddRange(tempArray);
                     var par = (float)(rand.Next(10000, 50000) * 0.95);
-                    arrayList.AddRange((IEnumerable<byte>)BitConverter.GetBytes(par));
+                    arrayList.AddRange(BitConverter.GetBytes(par));
                     return arrayList.ToArray();
                 });
             }

@@ -72,7 +72,7 @@ namespace SOLRENEX.Hardware.Fmtp.Fake.Parts.MultiCultivator
             static Random rand = new Random();   // ignore Sonar, fake
 
             public ODMeasure() {
-                OD = (float)(rand.Next() / 0.9f);
+                OD = rand.Next() / 0.9f;
                 Flash = (ushort)rand.Next();
                 Background = (ushort)rand.Next();
             }
