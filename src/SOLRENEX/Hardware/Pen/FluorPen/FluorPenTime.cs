@@ -54,69 +54,63 @@ namespace SOLRENEX.Hardware.Pen.FluorPen
 
         private uint getSecond() 
         {
-            uint temp = (uint)(Value & 0x3F);
-            return temp;            
+            return Value & 0x3F;            
         }
         private void setSecond(uint value) 
         {
             uint newVal = (uint)(Value & 0xFFFFFFFFFFFFFFC0);
-            newVal |= (uint)(value & 0x3F);
+            newVal |= value & 0x3F;
             Value = newVal;
         }
         private uint getMinute()
         {
-            uint temp = (uint)((Value >> 6) & 0x3F);
-            return temp;
+            return (Value >> 6) & 0x3F;
         }
         private void setMinute(uint value)
         {
             uint newVal = (uint)(Value & 0xFFFFFFFFFFFFF03F);
-            newVal |= (uint)((value & 0x3F) << 6);
+            newVal |= (value & 0x3F) << 6;
             Value = newVal;
         }
         private uint getHour()
         {
-            uint temp = (uint)((Value >> 12) & 0x1F);
-            return temp;
+            return (Value >> 12) & 0x1F;
         }
         private void setHour(uint value)
         {
             uint newVal = (uint)(Value & 0xFFFFFFFFFFFE0FFF);
-            newVal |= (uint)((value & 0x1F) << 12);
+            newVal |= (value & 0x1F) << 12;
             Value = newVal;
         }
         private uint getDay()
         {
-            uint temp = (uint)((Value >> 17) & 0x1F);
-            return temp;
+            return (Value >> 17) & 0x1F;
         }
         private void setDay(uint value)
         {
             uint newVal = (uint)(Value & 0xFFFFFFFFFFC1FFFF);
-            newVal |= (uint)((value & 0x1F) << 17);
+            newVal |= (value & 0x1F) << 17;
             Value = newVal;
         }
         private uint getMonth()
         {
-            uint temp = (uint)((Value >> 22) & 0x0F);
-            return temp;
+            return (Value >> 22) & 0x0F;
         }
         private void setMonth(uint value)
         {
             uint newVal = (uint)(Value & 0xFFFFFFFC3FFFFF);
-            newVal |= (uint)((value & 0x1F) << 22);
+            newVal |= (value & 0x1F) << 22;
             Value = newVal;
         }
         private uint getYear()
         {
-            uint temp = (uint)((Value >> 26) & 0x3F);
-            return temp + 2000;
+            return ((Value >> 26) & 0x3F) + 2000;
         }
         private void setYear(uint value)
         {
             if (value >= 2000) value -= 2000;
             uint newVal = (uint)(Value & 0x000000003FFFFFF);
-            newVal |= (uint)((value & 0x3F) << 26);
+            newVal |= (value & 0x3F) << 26;
             Value = newVal;
         }        
     }
