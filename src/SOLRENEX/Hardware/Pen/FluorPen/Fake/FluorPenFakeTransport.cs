@@ -108,9 +108,9 @@ namespace SOLRENEX.Hardware.Pen.FluorPen.Fake {
       private Random rand = new Random();
       public SimRPQ(PenMemory memory): base(memory) {}
       public override void Execute(SOLRENEX.ServiceModel.IO.ByteBuffer inputBuffer, SOLRENEX.ServiceModel.IO.ByteBuffer outputBuffer) {
-        memory.Write((byte)0);
+        memory.Write(FluorPenConst.ID_TIME);
         memory.Write(DateTime.Now);
-        memory.Write((byte)0x1);
+        memory.Write(FluorPenConst.ID_QY);
         memory.Write((ushort)(FluorPenConst.FO_FLASH + rand.Next(FluorPenConst.FO_FLASH_RANGE_MIN, FluorPenConst.FO_FLASH_RANGE_MAX)));
         memory.Write((ushort)(FluorPenConst.FO_BCKG + rand.Next(FluorPenConst.FO_BCKG_RANGE_MIN, FluorPenConst.FO_BCKG_RANGE_MAX)));
         memory.Write(FluorPenConst.FM_FLASH);
@@ -124,9 +124,9 @@ namespace SOLRENEX.Hardware.Pen.FluorPen.Fake {
       private Random rand = new Random();
       public SimRPQLong(PenMemory memory): base(memory) {}
       public override void Execute(SOLRENEX.ServiceModel.IO.ByteBuffer inputBuffer, SOLRENEX.ServiceModel.IO.ByteBuffer outputBuffer) {
-        memory.Write((byte)0);
+        memory.Write(FluorPenConst.ID_TIME);
         memory.Write(DateTime.Now);
-        memory.Write((byte)(0xC));
+        memory.Write(FluorPenConst.ID_QY_LONG);
         memory.Write((uint)(FluorPenConst.FO_FLASH + rand.Next(FluorPenConst.FO_FLASH_RANGE_MIN, FluorPenConst.FO_FLASH_RANGE_MAX)));
         memory.Write((uint)(FluorPenConst.FO_BCKG + rand.Next(FluorPenConst.FO_BCKG_RANGE_MIN, FluorPenConst.FO_BCKG_RANGE_MAX)));
         memory.Write((uint)FluorPenConst.FM_FLASH);
@@ -144,9 +144,9 @@ namespace SOLRENEX.Hardware.Pen.FluorPen.Fake {
         this.memory = memory;
       }
       public override void Execute(SOLRENEX.ServiceModel.IO.ByteBuffer inputBuffer, SOLRENEX.ServiceModel.IO.ByteBuffer outputBuffer) {
-        memory.Write((byte)0);
+        memory.Write(FluorPenConst.ID_TIME);
         memory.Write(DateTime.Now);
-        memory.Write((byte)0x4);
+        memory.Write(FluorPenConst.ID_FT);
         memory.Write((ushort)(FluorPenConst.FO_FLASH + rand.Next(FluorPenConst.FO_FLASH_RANGE_MIN, FluorPenConst.FO_FLASH_RANGE_MAX)));
         memory.Write((ushort)(FluorPenConst.FO_BCKG + rand.Next(FluorPenConst.FO_BCKG_RANGE_MIN, FluorPenConst.FO_BCKG_RANGE_MAX)));
         outputBuffer.PutText("OK");
@@ -161,9 +161,9 @@ namespace SOLRENEX.Hardware.Pen.FluorPen.Fake {
         this.memory = memory;
       }
       public override void Execute(SOLRENEX.ServiceModel.IO.ByteBuffer inputBuffer, SOLRENEX.ServiceModel.IO.ByteBuffer outputBuffer) {
-        memory.Write((byte)0);
+        memory.Write(FluorPenConst.ID_TIME);
         memory.Write(DateTime.Now);
-        memory.Write((byte)0xB);
+        memory.Write(FluorPenConst.ID_FT_LONG);
         memory.Write((uint)(FluorPenConst.FO_FLASH + rand.Next(FluorPenConst.FO_FLASH_RANGE_MIN, FluorPenConst.FO_FLASH_RANGE_MAX)));
         memory.Write((uint)(FluorPenConst.FO_BCKG + rand.Next(FluorPenConst.FO_BCKG_RANGE_MIN, FluorPenConst.FO_BCKG_RANGE_MAX)));
 
