@@ -211,7 +211,7 @@ namespace SOLRENEX.Hardware.Gsm {
             Thread.Sleep(100);
             string res = ReadResponse(io, timeout);
 
-            if (res.EndsWith("\r\nNO CARRIER\r\n") || res.EndsWith("\r\nERROR\r\n"))
+            if (res.EndsWith(GsmConst.NO_CARRIER) || res.EndsWith(GsmConst.ERROR))
             {
                 throw new GsmException(string.Format("Problem with command '{0}': {1}", command, errorMessage));
             }
@@ -241,7 +241,7 @@ namespace SOLRENEX.Hardware.Gsm {
                         throw new NoResponseException("No data received");
                     }
                 }
-            } while (!res.EndsWith("\r\nOK\r\n") && !res.EndsWith("\r\n> ") && !res.EndsWith("\r\nERROR\r\n") && !res.EndsWith(",15") && !res.EndsWith("\r\nNO CARRIER\r\n"));
+            } while (!res.EndsWith(GsmConst.OK) && !res.EndsWith("\r\n> ") && !res.EndsWith(GsmConst.ERROR) && !res.EndsWith(",15") && !res.EndsWith(GsmConst.NO_CARRIER));
             return res;
         }
     }

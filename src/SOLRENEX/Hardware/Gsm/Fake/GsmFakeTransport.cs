@@ -205,7 +205,7 @@ namespace SOLRENEX.Hardware.Gsm.Fake {
                         cmd = new SimCLCK(cmdText, fakeModem);
                     else
                     {
-                        outputBuffer.PutText("\r\nERROR\r\n");
+                        outputBuffer.PutText(GsmConst.ERROR);
                     }
                 }
 
@@ -247,7 +247,7 @@ namespace SOLRENEX.Hardware.Gsm.Fake {
                 {
                     CopyBufferData(inputBuffer, outputBuffer);
                 }
-                outputBuffer.PutText("\r\nOK\r\n");
+                outputBuffer.PutText(GsmConst.OK);
                 done = true;
             }
         }
@@ -563,13 +563,13 @@ namespace SOLRENEX.Hardware.Gsm.Fake {
 
         public static void SetError(SimCommand simCommand, ByteBuffer buffer)
         {
-            buffer.PutText("\r\nERROR\r\n");
+            buffer.PutText(GsmConst.ERROR);
             simCommand.done = true;
         }
 
         public static void SetOK(SimCommand simCommand, ByteBuffer buffer)
         {
-            buffer.PutText("\r\nOK\r\n");
+            buffer.PutText(GsmConst.OK);
             simCommand.done = true;
         }
     }

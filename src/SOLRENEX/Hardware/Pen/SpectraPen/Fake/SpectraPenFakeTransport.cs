@@ -59,7 +59,7 @@ namespace SOLRENEX.Hardware.Pen.SpectraPen.Fake
         			string read = SimCommand.ReadCommand(inputBuffer);
         			switch(read) 
         			{
-        				case "WH": cmd = new SimWH("SpectraPen"); break;
+        				case "WH": cmd = new SimWH(SpectraPenConst.NAME); break;
         				case "VE": cmd = new SimVE(SpectraPenConst.VERSION); break;
         				case "MR": cmd = new SimMR(memory); break;
         				case "ML": cmd = new SimML(memory); break;
