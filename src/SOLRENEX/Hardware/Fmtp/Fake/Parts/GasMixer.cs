@@ -23,7 +23,7 @@ namespace SOLRENEX.Hardware.Fmtp.Fake.Parts {
 		const short GasIntoTheAir = 1070;
 		const short GasIntoTheAirWrite = 1071;
 		const short CO2InAirPpCRead = 1072;
-		const short CO2InAirPpCReadWrite = 1073;
+		const short CO2InAirPpCWrite = 1073;
 
 		const short Ok = 100;
 		const short RetBoolSingle = 102;
@@ -221,7 +221,7 @@ namespace SOLRENEX.Hardware.Fmtp.Fake.Parts {
                     return new Command(GasMixer.RetUShortSingle, message.SeqID, CO2InAirPpm);
 
                 //zapis ppm zawatrtosci CO2 w gazie
-                case Parts.GasMixer.CO2InAirPpCReadWrite: {
+                case Parts.GasMixer.CO2InAirPpCWrite: {
                     UInt16 v = (UInt16)message.Data[0];
                     if (v > 5000 || v < 0)
                     {

@@ -17,15 +17,15 @@ namespace SOLRENEX.Hardware.Fmtp.Fake.Parts
         {
             get
             {
-                return Convert.ToUInt32((DateTime.Now - upTime).TotalMilliseconds / 100d);
+                return Convert.ToUInt32((DateTime.Now - startTime).TotalMilliseconds / 100d);
             }
             protected set { }
         }
 
         protected Random rnd = new Random(); // ignore Sonar, fake
-        private DateTime upTime;
+        private DateTime startTime;
         public UserlandCore() {
-            upTime = DateTime.Now;
+            startTime = DateTime.Now;
             ConfigString = "configuration";
             ResetCount = (uint)rnd.Next(1, 100);
             I2CResetCount = (ushort)rnd.Next(1, 50);

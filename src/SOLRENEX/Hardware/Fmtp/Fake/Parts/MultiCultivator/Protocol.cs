@@ -12,7 +12,7 @@ namespace SOLRENEX.Hardware.Fmtp.Fake.Parts.MultiCultivator
         /// <summary>
         /// Один протокол
         /// </summary>
-        class Pr
+        class VesselProtocol
         {
             public byte VesselID { get; private set; }
             public byte State { get; private set; }
@@ -25,7 +25,7 @@ namespace SOLRENEX.Hardware.Fmtp.Fake.Parts.MultiCultivator
             public UInt32 Phase2Light { get; private set; }
             public UInt32 Phase2Dark { get; private set; }
             public UInt16 Phase2Repeat { get; private set; }
-            public Pr(byte VesselID)
+            public VesselProtocol(byte VesselID)
             {
                 this.VesselID = VesselID;
             }
