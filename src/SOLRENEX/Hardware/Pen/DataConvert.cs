@@ -22,28 +22,28 @@ namespace SOLRENEX.Hardware.Pen
           Type type = data.GetType();
           if (type.IsArray)
           {
-              Type type2 = type.GetElementType();
+              Type elementType = type.GetElementType();
               if (((Array)data).Rank != 1)
               throw new Exception("I can work with only 1 dimension array");
-              if (type2 == typeof(byte))
+              if (elementType == typeof(byte))
                 return GetBytes((byte[])data);
               else
-                if (type2 == typeof(short))
+                if (elementType == typeof(short))
                   return GetBytes((short[])data);
                 else
-                  if (type2 == typeof(ushort))
+                  if (elementType == typeof(ushort))
                     return GetBytes((ushort[])data);
                   else
-                    if (type2 == typeof(int))
+                    if (elementType == typeof(int))
                       return GetBytes((int[])data);
                     else
-                      if (type2 == typeof(uint))
+                      if (elementType == typeof(uint))
                         return GetBytes((uint[])data);
                       else
-                        if (type2 == typeof(float))
+                        if (elementType == typeof(float))
                           return GetBytes((float[])data);
                         else
-                          if (type2 == typeof(double))
+                          if (elementType == typeof(double))
                             return GetBytes((double[])data);
           }
           else
@@ -237,9 +237,9 @@ namespace SOLRENEX.Hardware.Pen
       {
           public int msec;
 
-          public Wait(int sec)
+          public Wait(int msec)
           {
-              msec = sec;
+              this.msec = msec;
           }
       }
 

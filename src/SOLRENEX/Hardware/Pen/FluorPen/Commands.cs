@@ -53,9 +53,9 @@ namespace SOLRENEX.Hardware.Pen.FluorPen
         {
             lock (io) 
             {
-                var begin = SOLRENEX.Hardware.Pen.Commands.MS(io, timeout);
-                var end = SOLRENEX.Hardware.Pen.Commands.ML(io, timeout);
-                return begin - end;
+                var size = SOLRENEX.Hardware.Pen.Commands.MS(io, timeout);
+                var last = SOLRENEX.Hardware.Pen.Commands.ML(io, timeout);
+                return size - last;
             }
         }
 
