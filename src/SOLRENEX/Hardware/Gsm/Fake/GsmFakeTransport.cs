@@ -430,14 +430,14 @@ namespace SOLRENEX.Hardware.Gsm.Fake {
                     if (splitCmdText[0].Substring(splitCmdText[0].IndexOf("\"") + 1, splitCmdText[0].LastIndexOf("\"") - splitCmdText[0].IndexOf("\"") - 1) != "SC")
                         throw new Exception();
 
-                    int t;
-                    if (!int.TryParse(splitCmdText[1], out t))
+                    int mode;
+                    if (!int.TryParse(splitCmdText[1], out mode))
                         throw new Exception();
 
-                    if (t != 0 && t != 1)
+                    if (mode != 0 && mode != 1)
                         throw new Exception();
 
-                    bool enable = t == 1 ? true : false;
+                    bool enable = mode == 1 ? true : false;
 
                     splitCmdText[2] = splitCmdText[2].Replace("\"", string.Empty);
                     int[] pin = PinCode.ConvertToInt(splitCmdText[2]);

@@ -193,12 +193,12 @@ namespace SOLRENEX.Hardware.Pen.FluorPen.Fake {
     }
 
     private class SimMS: SimCommand {
-      private int memoryStorage;
+      private int memorySize;
       public SimMS(PenMemory memory): base() {
-        memoryStorage = memory.MemorySize;
+        memorySize = memory.MemorySize;
       }
       public override void Execute(SOLRENEX.ServiceModel.IO.ByteBuffer inputBuffer, SOLRENEX.ServiceModel.IO.ByteBuffer outputBuffer) {
-        outputBuffer.PutText(memoryStorage.ToString());
+        outputBuffer.PutText(memorySize.ToString());
         outputBuffer.Put((byte)0);
         done = true;
       }

@@ -474,17 +474,17 @@ namespace SOLRENEX.Hardware.Pen.SpectraPen.Fake
             public override void Execute(ByteBuffer inputBuffer, ByteBuffer outputBuffer)
             {
                 byte[] temp = new byte[6*2];
-                ushort[] sendData = new ushort[6];
+                ushort[] timeData = new ushort[6];
 
                 inputBuffer.ReadByte(); //спецификатор ASCIIZ
                 int count = BitConverter.ToInt32(inputBuffer.ReadArray(4), 0);
                 if (count != 6) throw new Exception(String.Format("Wrong count of parameters <Await: 6, Actual: {0}", count));
 
                 inputBuffer.ReadArray(temp, 0, count*2);
-                Buffer.BlockCopy(temp, 0, sendData, 0, temp.Length);
+                Buffer.BlockCopy(temp, 0, timeData, 0, temp.Length);
 
                 inputBuffer.ReadByte();
-                spectraTime.SetTime(sendData);
+                spectraTime.SetTime(timeData);
                 outputBuffer.Put((byte)0);
                 done = true;
             }
