@@ -172,8 +172,7 @@ namespace SOLRENEX.Hardware.Fmtp.Fake.Parts {
 
 				//Ustawia czy zawory zostały adoptowane pod nowe przepływomierze. 
 				case Parts.GasMixer.WriteValvesInit: {
-                        bool s = (bool)message.Data[0];
-                        ValveInit = s;
+                        ValveInit = (bool)message.Data[0];
                         return new Command(GasMixer.Ok, message.SeqID);
                 }
 
@@ -183,8 +182,7 @@ namespace SOLRENEX.Hardware.Fmtp.Fake.Parts {
 
                 //Zapis Odczyt peenetowej wartości dla oflagowania za duży przepływ.
                 case Parts.GasMixer.WriteFlowWarn: {
-					float p = (float)message.Data[0];
-                    FlowWarn = p;
+					FlowWarn = (float)message.Data[0];
                     return new Command(GasMixer.Ok, message.SeqID);                   
                 }
 
@@ -211,8 +209,7 @@ namespace SOLRENEX.Hardware.Fmtp.Fake.Parts {
 
                 //Zapis czy gaz "CO2" wchodzi z "air"
                 case Parts.GasMixer.GasIntoTheAirWrite: {
-                    bool gc = (bool)message.Data[0];
-                    CO2InAir = gc;
+                    CO2InAir = (bool)message.Data[0];
                     return new Command(GasMixer.Ok, message.SeqID);
                 }
 

@@ -27,12 +27,10 @@ namespace SOLRENEX.Hardware.Fmtp.Fake.Parts.MultiCultivator
                 case ((short)SOLRENEX.Fmtp.MCCommandSet.GET_TROFFSET): // Текущий offset термостата
                     return new Command((short)MCCommandSet.PC_TROFFSET, message.SeqID, TempOffset);
                 case ((short)SOLRENEX.Fmtp.MCCommandSet.SET_TROFFSET): // Установить смещение температуры
-                    float Offset = (float)message.Data[0];
-                    TempOffset = Offset;
+                    TempOffset = (float)message.Data[0];
                     return new Command((short)MCCommandSet.RET_OK, message.SeqID);
                 case ((short)SOLRENEX.Fmtp.MCCommandSet.SET_THERMOSTATSTATE):
-                    bool state = (bool)message.Data[0];
-                    TrState = state;
+                    TrState = (bool)message.Data[0];
                     return new Command((short)MCCommandSet.RET_OK, message.SeqID);
 
                 case ((short)SOLRENEX.Fmtp.MCCommandSet.GET_THERMOSTATSTATE):
