@@ -439,12 +439,12 @@ namespace SOLRENEX.Hardware.Pen.SpectraPen.Fake
             public override void Execute(ByteBuffer inputBuffer, ByteBuffer outputBuffer)
             {
                
-                var temp = timeToUshort();
-                var sendData = new byte[temp.Length * 2];
-                Buffer.BlockCopy(temp, 0, sendData, 0, sendData.Length);
+                var timeData = timeToUshort();
+                var sendData = new byte[timeData.Length * 2];
+                Buffer.BlockCopy(timeData, 0, sendData, 0, sendData.Length);
 
                 outputBuffer.Put((byte)Commands.DataFlags.ASCIIZ);
-                outputBuffer.Put(temp.Length);
+                outputBuffer.Put(timeData.Length);
                 outputBuffer.Put(sendData);
                 outputBuffer.Put((byte)0);
                 done = true;
