@@ -34,23 +34,23 @@ namespace MySql.Data.JP.QueryBuilding
         /// </summary>
         protected string GetParamClause()
         {
-            List<string> temp = new List<string>();
+            List<string> paramClauses = new List<string>();
             this.QueryParams.Clear();
-            foreach (var entityData in this.ParamPairs)
+            foreach (var paramPair in this.ParamPairs)
             {
                 // 自動生成されたパラメータ名
-                string paramName = string.Format("@p_{0}", entityData.ColumnName);
+                string paramName = string.Format("@p_{0}", paramPair.ColumnName);
                 // DBに挿入するための値はパラメータ名と共に保持しておく
-                this.QueryParams.Add(new MySqlParameter(paramName, entityData.ColumnValue));
+                this.QueryParams.Add(new MySqlParameter(paramName, paramPair.ColumnValue));
 
                 // パラメータ節を作る
                 string paramClause = string.Format("{0}={1}",
-                    entityData.ColumnName,
+                    paramPair.ColumnName,
                     paramName);
-                temp.Add(paramClause);
+                paramClauses.Add(paramClause);
             }
             // 各パラメータ節をつなげる
-            return string.Join(", ", temp);
+            return string.Join(", ", paramClauses);
         }
     }
 }
