@@ -49,7 +49,7 @@ namespace MySql.Data.JP.QueryBuilding
         /// <summary>
         /// NULL比較方法
         /// </summary>
-        private NullComparsion NComparsion;
+        private NullComparsion Comparison;
 
         /// <summary>
         /// NULL比較子の文字列取得
@@ -71,10 +71,10 @@ namespace MySql.Data.JP.QueryBuilding
         }
 
         // コンストラクタ
-        public FilterNull(string columnName, NullComparsion nComparsion)
+        public FilterNull(string columnName, NullComparsion comparison)
             : base(columnName)
         {
-            this.NComparsion = nComparsion;
+            this.Comparison = comparison;
         }
 
         /// <summary>
@@ -83,7 +83,7 @@ namespace MySql.Data.JP.QueryBuilding
         public string BuildFilterClause()
         {
             string filter = string.Format("{0} {1}",
-                this.ColumnName, GetComparsionString(this.NComparsion));
+                this.ColumnName, GetComparsionString(this.Comparison));
             return filter;
         }
     }
