@@ -60,16 +60,16 @@ namespace MySql.Data.JP.QueryBuilding
                     foreach (DbParameter elem in sqlFilterClause.SqlDataParameters)
                     {
                         // 現状のうち同じものがないか確認
-                        bool addOpe = true;
+                        bool isNewParam = true;
                         foreach (DbParameter existParam in this.SqlDataParameters)
                         {
                             if (elem.ParameterName == existParam.ParameterName)
                             {
-                                addOpe = false;
+                                isNewParam = false;
                                 break;
                             }
                         }
-                        if (addOpe == true)
+                        if (isNewParam == true)
                         {
                             this.SqlDataParameters.Add(elem);
                         }
