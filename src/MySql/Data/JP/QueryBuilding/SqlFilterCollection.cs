@@ -144,28 +144,28 @@ namespace MySql.Data.JP.QueryBuilding
 
         public string BuildFilterClause()
         {
-            string applied = string.Empty;
+            string filter = string.Empty;
             this.SqlDataParameters.Clear();
             if (this.Count > 0)
             {
-                List<string> paramClause = new List<string>();
+                List<string> paramNames = new List<string>();
                 for (int i = 0; i < this.Count; ++i)
                 {
                     object value = this[i];
 
                     string paramName = String.Format("@fin_{0}_{1}_{2}",
                         this.ColumnName, i, UniqueCounter.GetCoutner());
-                    paramClause.Add(paramName);
+                    paramNames.Add(paramName);
                     // パラメータリストに追加しておく
                     this.SqlDataParameters.Add(new MySqlParameter(paramName, value));
                 }
 
-                applied += this.ColumnName +
+                filter += this.ColumnName +
                     GetInVariantText(InVariant) +
-                    "( " + string.Join(", ", paramClause) + " )";
+                    "( " + string.Join(", ", paramNames) + " )";
             }
 
-            return applied;
+            return filter;
         }
 
         /// <summary>
