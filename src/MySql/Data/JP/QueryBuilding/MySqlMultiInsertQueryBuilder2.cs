@@ -7,7 +7,7 @@ namespace MySql.Data.JP.QueryBuilding
         /// <summary>
         /// 各行のデータ生成物を保持する
         /// </summary>
-        List<string> DataClause = new List<string>();
+        List<string> RowClauses = new List<string>();
 
         /// <summary>
         /// コンストラクタ
@@ -27,12 +27,12 @@ namespace MySql.Data.JP.QueryBuilding
         {
             string rowClause =
             base.ProcessRowData(rowValues);
-            this.DataClause.Add(rowClause);
+            this.RowClauses.Add(rowClause);
         }
 
         protected override string GetValueClause()
         {
-            return FormatDataClauses(this.DataClause);
+            return FormatDataClauses(this.RowClauses);
         }
     }
 }
