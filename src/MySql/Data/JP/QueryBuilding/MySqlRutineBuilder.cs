@@ -20,10 +20,9 @@ namespace MySql.Data.JP.QueryBuilding
         /// </summary><returns>SQL文</returns>
         public override string BuildQuery()
         {
-            string rutine = string.Format("CALL {0}({1})",
+            return string.Format("CALL {0}({1})",
                 this.RutineName,
                 GetParamPart());
-            return rutine;
         }
 
         public override void AddParam(object value)
@@ -36,8 +35,7 @@ namespace MySql.Data.JP.QueryBuilding
 
         private string GetParamPart()
         {
-            string paramClause = string.Join(", ", ParamNames);
-            return paramClause;
+            return string.Join(", ", ParamNames);
         }
     }
 }
