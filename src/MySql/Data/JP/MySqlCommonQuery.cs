@@ -27,8 +27,7 @@ namespace MySql.Data.JP
             connStrBuilder.ConnectionProtocol =
                 MySqlConnectionProtocol.Tcp;
 
-            string connStr = connStrBuilder.ConnectionString;
-            return connStr;
+            return connStrBuilder.ConnectionString;
         }
 
         /// <summary>
