@@ -51,8 +51,7 @@ namespace MySql.Data.JP.QueryBuilding
         /// </summary>
         private string GetColumnClause()
         {
-            string clause = "( " + string.Join(", ", this.Columns) + " )";
-            return clause;
+            return "( " + string.Join(", ", this.Columns) + " )";
         }
 
         /// <summary>
