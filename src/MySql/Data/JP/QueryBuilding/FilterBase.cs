@@ -82,9 +82,8 @@ namespace MySql.Data.JP.QueryBuilding
         /// </summary>
         public string BuildFilterClause()
         {
-            string filter = string.Format("{0} {1}",
+            return string.Format("{0} {1}",
                 this.ColumnName, GetComparsionString(this.Comparison));
-            return filter;
         }
     }
 
