@@ -13,63 +13,53 @@ namespace MySql.Data.JP
         public static string GetString(this DbDataReader reader, string columnName)
         {
             int ordinal = reader.GetOrdinal(columnName);
-            string value = reader.GetString(ordinal);
-            return value;
+            return reader.GetString(ordinal);
         }
         public static float GetFloat(this DbDataReader reader, string columnName)
         {
             int ordinal = reader.GetOrdinal(columnName);
-            float value = reader.GetFloat(ordinal);
-            return value;
+            return reader.GetFloat(ordinal);
         }
         public static double GetDouble(this DbDataReader reader, string columnName)
         {
             int ordinal = reader.GetOrdinal(columnName);
-            double value = reader.GetDouble(ordinal);
-            return value;
+            return reader.GetDouble(ordinal);
         }
         public static DateTime GetDateTime(this DbDataReader reader, string columnName)
         {
             int ordinal = reader.GetOrdinal(columnName);
-            DateTime value = reader.GetDateTime(ordinal);
-            return value;
+            return reader.GetDateTime(ordinal);
         }
         public static short GetInt16(this DbDataReader reader, string columnName)
         {
             int ordinal = reader.GetOrdinal(columnName);
-            short value = reader.GetInt16(ordinal);
-            return value;
+            return reader.GetInt16(ordinal);
         }
         public static int GetInt32(this DbDataReader reader, string columnName)
         {
             int ordinal = reader.GetOrdinal(columnName);
-            int value = reader.GetInt32(ordinal);
-            return value;
+            return reader.GetInt32(ordinal);
         }
         public static long GetInt64(this DbDataReader reader, string columnName)
         {
             int ordinal = reader.GetOrdinal(columnName);
-            long value = reader.GetInt64(ordinal);
-            return value;
+            return reader.GetInt64(ordinal);
         }
         public static bool IsDBNull(this DbDataReader reader, string columnName)
         {
             int ordinal = reader.GetOrdinal(columnName);
-            bool value = reader.IsDBNull(ordinal);
-            return value;
+            return reader.IsDBNull(ordinal);
         }
         public static bool GetBoolean(this DbDataReader reader, string columnName)
         {
             int ordinal = reader.GetOrdinal(columnName);
-            bool value = reader.GetBoolean(ordinal);
-            return value;
+            return reader.GetBoolean(ordinal);
         }
         public static byte GetByte(this DbDataReader reader,
             string columnName)
         {
             int ordinal = reader.GetOrdinal(columnName);
-            byte value = reader.GetByte(ordinal);
-            return value;
+            return reader.GetByte(ordinal);
         }
     }
 }
