@@ -23,10 +23,7 @@ namespace MySql.Data.JP
         /// <returns>MySql用SQL接続情報</returns>
         public override DbConnection BuildConnection()
         {
-            DbConnection conn =
-                new MySqlConnection(this.ConnectionString);
-
-            return conn;
+            return new MySqlConnection(this.ConnectionString);
         }
     }
 }
