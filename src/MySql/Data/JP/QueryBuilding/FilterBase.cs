@@ -49,7 +49,7 @@ namespace MySql.Data.JP.QueryBuilding
         /// <summary>
         /// NULL比較方法
         /// </summary>
-        private NullComparsion NComparsion;
+        private NullComparsion Comparison;
 
         /// <summary>
         /// NULL比較子の文字列取得
@@ -71,10 +71,10 @@ namespace MySql.Data.JP.QueryBuilding
         }
 
         // コンストラクタ
-        public FilterNull(string columnName, NullComparsion nComparsion)
+        public FilterNull(string columnName, NullComparsion comparison)
             : base(columnName)
         {
-            this.NComparsion = nComparsion;
+            this.Comparison = comparison;
         }
 
         /// <summary>
@@ -82,9 +82,8 @@ namespace MySql.Data.JP.QueryBuilding
         /// </summary>
         public string BuildFilterClause()
         {
-            string filter = string.Format("{0} {1}",
-                this.ColumnName, GetComparsionString(this.NComparsion));
-            return filter;
+            return string.Format("{0} {1}",
+                this.ColumnName, GetComparsionString(this.Comparison));
         }
     }
 
