@@ -1,4 +1,4 @@
-// Stand-in for the AdysTech InfluxDB client (AdysTech.InfluxDB.Client.Net), written from its callers in 001_Server.
+// Stand-in for the AdysTech InfluxDB client (AdysTech.InfluxDB.Client.Net), written from its callers in src/PlantScreen/Services/Influx.
 // It talks to an InfluxDB 1.x server over its HTTP API: /query for statements, /write for line protocol.
 using System;
 using System.Collections.Generic;

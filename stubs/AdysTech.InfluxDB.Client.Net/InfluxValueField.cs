@@ -1,4 +1,4 @@
-// Stand-in for the AdysTech InfluxDB client (AdysTech.InfluxDB.Client.Net), written from its callers in 001_Server.
+// Stand-in for the AdysTech InfluxDB client (AdysTech.InfluxDB.Client.Net), written from its callers in src/PlantScreen/Services/Influx.
 using System;
 
 namespace AdysTech.InfluxDB.Client.Net
