@@ -517,11 +517,11 @@ namespace SOLRENEX.Welravik.Server.Services.Gsm
             try
             {
                 this.SendSMS(no, subject, body);
-                ack = msg.Create(1); 
+                ack = msg.Create(ErrorCode.OK); 
             }
             catch (Exception ex)
             {
-                ack = msg.Create(0, ex.Message); 
+                ack = msg.Create(ErrorCode.UNKNOWN, ex.Message); 
             }
             this.Send(ack);
         }
@@ -532,7 +532,7 @@ namespace SOLRENEX.Welravik.Server.Services.Gsm
         void CmdAddPhone(Message msg)
         {
             this.AddPhone(msg.GetArgument<string>(0), msg.GetArgument<string>(1));
-            this.Send(msg.Create(1));
+            this.Send(msg.Create(ErrorCode.OK));
         }
         /// <summary>
         /// Prijem paketu RemovePhone
@@ -541,7 +541,7 @@ namespace SOLRENEX.Welravik.Server.Services.Gsm
         void CmdRemovePhone(Message msg)
         {
             this.RemovePhone(msg.GetArgument<string>(0));
-            this.Send(msg.Create(1));
+            this.Send(msg.Create(ErrorCode.OK));
         }
         /// <summary>
         /// Prijem paketu GetNumbers: cisla jsou parametry odpovedi
@@ -549,7 +549,7 @@ namespace SOLRENEX.Welravik.Server.Services.Gsm
         /// <param name="msg">GSM protokol</param>
         void CmdGetNumbers(Message msg)
         {
-            this.Send(msg.Create(1, this.GetNumbers().Cast<object>().ToArray()));
+            this.Send(msg.Create(ErrorCode.OK, this.GetNumbers().Cast<object>().ToArray()));
         }
         /// <summary>
         /// Prijem paketu SendMultiSMS: SMS na vsechna cisla ze seznamu
@@ -567,11 +567,11 @@ namespace SOLRENEX.Welravik.Server.Services.Gsm
                 {
                     this.SendSMS(no, subject, body);
                 }
-                ack = msg.Create(1); 
+                ack = msg.Create(ErrorCode.OK); 
             }
             catch (Exception ex)
             {
-                ack = msg.Create(0, ex.Message); 
+                ack = msg.Create(ErrorCode.UNKNOWN, ex.Message); 
             }
             this.Send(ack);
         }
@@ -585,11 +585,11 @@ namespace SOLRENEX.Welravik.Server.Services.Gsm
             try
             {
                 bool p = this.TestPresent();
-                ack = msg.Create(p ? 1 : -100); 
+                ack = msg.Create(p ? ErrorCode.OK : ErrorCode.HARDWARE_FAIL); 
             }
             catch (Exception ex)
             {
-                ack = msg.Create(0, ex.Message); 
+                ack = msg.Create(ErrorCode.UNKNOWN, ex.Message); 
             }
             this.Send(ack);
         }
