@@ -33,7 +33,7 @@ namespace SOLRENEX.Welravik.Server.Services.Monitor
         void prop_OnChange(Property prop)
         {
             bool  test = this.prop.Value == level;
-            State = test == false ? DetectorState.ok: TranslateToTxt(typ);
+            State = test == false ? DetectorState.ok: TranslateFromTxt(typ);
             if (test) Date = DateTime.Now;
             InvokeSignal(this);
         }

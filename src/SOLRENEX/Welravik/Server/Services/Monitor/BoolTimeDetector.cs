@@ -42,7 +42,7 @@ namespace SOLRENEX.Welravik.Server.Services.Monitor
 
         void timer_Elapsed(object sender, ElapsedEventArgs e)
         {
-            State = TranslateToTxt(typ);
+            State = TranslateFromTxt(typ);
             Date = DateTime.Now;
             InvokeSignal(this);
             
@@ -58,7 +58,7 @@ namespace SOLRENEX.Welravik.Server.Services.Monitor
             else
             {
                 timer.Stop();
-                bool tripped = State == TranslateToTxt(typ);
+                bool tripped = State == TranslateFromTxt(typ);
                 State = DetectorState.ok;
                 if (tripped) InvokeSignal(this);
             }

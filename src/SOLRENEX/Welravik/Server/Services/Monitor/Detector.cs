@@ -95,7 +95,7 @@ namespace SOLRENEX.Welravik.Server.Services.Monitor
         /// <summary>
         /// The state a rule of type typ ("warn", "error") trips to.
         /// </summary>
-        protected DetectorState TranslateToTxt(string typ)
+        protected DetectorState TranslateFromTxt(string typ)
         {
             if (string.Equals(typ, "warn", StringComparison.OrdinalIgnoreCase))
                 return DetectorState.warn;

@@ -43,10 +43,10 @@ namespace SOLRENEX.Welravik.Server.Services.Monitor
         private void TestMax(Property prop)
         {
             bool test = this.prop.Value >= level || this.prop.Value <= levelMin;
-            if (test && State == TranslateToTxt(typ))
+            if (test && State == TranslateFromTxt(typ))
                 return;
 
-            State =  test ? TranslateToTxt(typ): DetectorState.ok;
+            State =  test ? TranslateFromTxt(typ): DetectorState.ok;
             if (test) Date = DateTime.Now;
             InvokeSignal(this);
         }

@@ -36,7 +36,7 @@ namespace SOLRENEX.Welravik.Server.Services.Monitor
         void PropOnChange(Property prop)
           {
          bool test = warn.Value || error.Value;
-              State = test == true ? TranslateToTxt(typ): DetectorState.ok;
+              State = test == true ? TranslateFromTxt(typ): DetectorState.ok;
               if (test) Date = DateTime.Now;
          InvokeSignal(this);
           }
