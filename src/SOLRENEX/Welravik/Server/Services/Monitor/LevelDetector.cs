@@ -9,7 +9,7 @@ namespace SOLRENEX.Welravik.Server.Services.Monitor
     {
 
         private IntProp prop;
-        private int level = int.MaxValue;
+        private int levelMax = int.MaxValue;
         private int levelMin = int.MinValue;
         private string message;
         private string typ;
@@ -23,13 +23,13 @@ namespace SOLRENEX.Welravik.Server.Services.Monitor
 
             if (!string.IsNullOrEmpty(max))
             {
-                level = int.Parse(max);
+                levelMax = int.Parse(max);
             }
             if (!string.IsNullOrEmpty(min))
             {
                 levelMin = int.Parse(min);
             }
-            prop.OnChange += TestMax;
+            prop.OnChange += TestLevel;
 
             prop.OnValueSet += Prop_OnValueSet;
         }
@@ -37,12 +37,12 @@ namespace SOLRENEX.Welravik.Server.Services.Monitor
         private void Prop_OnValueSet(Property prop)
         {
             prop.OnValueSet -= Prop_OnValueSet;
-            if (State == DetectorState.init) TestMax(prop);
+            if (State == DetectorState.init) TestLevel(prop);
         }
 
-        private void TestMax(Property prop)
+        private void TestLevel(Property prop)
         {
-            bool test = this.prop.Value >= level || this.prop.Value <= levelMin;
+            bool test = this.prop.Value >= levelMax || this.prop.Value <= levelMin;
             if (test && State == TranslateFromTxt(typ))
                 return;
 
