@@ -138,7 +138,7 @@ namespace SOLRENEX.Welravik.Server.Services.Monitor
             {
                 get { return ReadAttributeDef<string>("max", string.Empty); }
             }
-            public RuleType TypeID
+            public RuleType RuleType
             {
                 get { return GetRuleType(); }
             }

@@ -52,7 +52,7 @@ namespace SOLRENEX.Welravik.Server.Services.Monitor
 
         private void GenerateDetectors(PoolService pool, MonitorConfig cfg)
         {
-            Dictionary<RuleType, Func<PoolService, MonitorConfig.Rule, Detector>> f = new Dictionary<RuleType, Func<PoolService, MonitorConfig.Rule, Detector>>()
+            Dictionary<RuleType, Func<PoolService, MonitorConfig.Rule, Detector>> creators = new Dictionary<RuleType, Func<PoolService, MonitorConfig.Rule, Detector>>()
             {
                 { RuleType.Bool, CreateBool},
                { RuleType.State, CreateState},
@@ -65,8 +65,7 @@ namespace SOLRENEX.Welravik.Server.Services.Monitor
 
             foreach (var item in cfg.Rules)
             {
-                RuleType t = item.TypeID;
-                Detector det = f[t](pool, item);
+                Detector det = creators[item.RuleType](pool, item);
 
                 var sett = data.GetSettings(det.Name);
                 det.Assign(sett);
