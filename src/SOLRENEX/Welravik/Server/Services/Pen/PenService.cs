@@ -153,10 +153,10 @@ namespace SOLRENEX.Welravik.Server.Services.Pen
             Ft_new.Set(false);
 
             Ft_Timer.Interval = ftSec * 1000;
-            Ft_Timer.Elapsed += MT_Elapsed;
+            Ft_Timer.Elapsed += Ft_Timer_Elapsed;
             Ft_Timer.Enabled = autoRun;
             Qy_timer.Interval = qySec * 1000;
-            Qy_timer.Elapsed += ST_Elapsed;
+            Qy_timer.Elapsed += Qy_timer_Elapsed;
             Qy_timer.Enabled = autoRun;
 
             base.Start();
@@ -182,7 +182,7 @@ namespace SOLRENEX.Welravik.Server.Services.Pen
         #region 设置单位测量数据
 
         private bool innerQY = false;
-        private void ST_Elapsed(object sender, ElapsedEventArgs e)
+        private void Qy_timer_Elapsed(object sender, ElapsedEventArgs e)
         {
             if (innerQY) return;
             innerQY = true;
@@ -201,7 +201,7 @@ namespace SOLRENEX.Welravik.Server.Services.Pen
         }
 
         private bool innerFt = false;
-        private void MT_Elapsed(object sender, ElapsedEventArgs e)
+        private void Ft_Timer_Elapsed(object sender, ElapsedEventArgs e)
         {
             if (innerFt) return;
             innerFt = true;
