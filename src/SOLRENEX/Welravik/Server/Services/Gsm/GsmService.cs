@@ -33,7 +33,7 @@ namespace SOLRENEX.Welravik.Server.Services.Gsm
         /// Pouziva se pro serializaci do XML.
         /// </summary>
         List<Phone> phones = new List<Phone>();
-        XmlSerializer s;
+        XmlSerializer serializer;
         string path;
 
         /// <summary>
@@ -42,7 +42,7 @@ namespace SOLRENEX.Welravik.Server.Services.Gsm
         /// <param name="path">adresar pro soubor phone.xml</param>
         public FileDbPhoneList(string path)
         {
-            this.s = new XmlSerializer(this.phones.GetType());  
+            this.serializer = new XmlSerializer(this.phones.GetType());  
             this.path = Path.Combine(path, "phone.xml"); 
             this.LoadNumbers();
         }
@@ -100,7 +100,7 @@ namespace SOLRENEX.Welravik.Server.Services.Gsm
         {
             using (FileStream fs = new FileStream(this.path, FileMode.Create))
             {
-                this.s.Serialize(fs, this.phones);
+                this.serializer.Serialize(fs, this.phones);
             }
         }
         /// <summary>
@@ -113,7 +113,7 @@ namespace SOLRENEX.Welravik.Server.Services.Gsm
             {
                 using (FileStream fs = new FileStream(this.path, FileMode.OpenOrCreate))
                 {
-                    this.phones = (List<Phone>)this.s.Deserialize(fs);  
+                    this.phones = (List<Phone>)this.serializer.Deserialize(fs);  
                 }
             }
         }

@@ -14,14 +14,14 @@ namespace SOLRENEX.Welravik.Server.Services.Monitor
     public class FileDbRuleList : IRuleList
     {
         private static readonly ILogger logger = Logger.GetLogger(typeof(FileDbRuleList));
-        XmlSerializer s;
+        XmlSerializer serializer;
         string path;
 
         List<Rule> rules = new List<Rule>();
 
         public FileDbRuleList(string path)
         {
-            s = new XmlSerializer(rules.GetType());
+            serializer = new XmlSerializer(rules.GetType());
             this.path = Path.Combine(path, "rule.xml");
             LoadRules();
         }
@@ -67,7 +67,7 @@ namespace SOLRENEX.Welravik.Server.Services.Monitor
         {
             using (FileStream fs = new FileStream(path, FileMode.Create))
             {
-                s.Serialize(fs, rules);
+                serializer.Serialize(fs, rules);
             }
         }
 
@@ -77,7 +77,7 @@ namespace SOLRENEX.Welravik.Server.Services.Monitor
                 return;
             using (FileStream fs = new FileStream(path, FileMode.OpenOrCreate))
             {
-                rules = (List<Rule>)s.Deserialize(fs);
+                rules = (List<Rule>)serializer.Deserialize(fs);
                
             }
         }
