@@ -152,12 +152,12 @@ namespace SOLRENEX.Welravik.Server
 
           pages[i].SmptControl.Attach(servers[i].mail, servers[i].mail, servers[i].mail);
           pages[i].GsmControl.Attach(servers[i].gsm, servers[i].gsm, GSM_REGEX);
-          pages[i].fctrl.buttonShuttdown.Click += delegate(object sender, EventArgs args)
+          pages[i].welravikControl.buttonShuttdown.Click += delegate(object sender, EventArgs args)
           {
             logger.Info("User click to shutdown button");
             this.Close();
           };
-          pages[i].fctrl.buttonHide.Click += delegate(object sender, EventArgs args)
+          pages[i].welravikControl.buttonHide.Click += delegate(object sender, EventArgs args)
           {
             SwitchToLogin();
           };

@@ -25,27 +25,27 @@ namespace SOLRENEX.Welravik.Server
 
   class WelravikPage : TabPage
   {
-    public WelravikControl fctrl;
+    public WelravikControl welravikControl;
 
-    public KerberosControl KerberosControl { get { return fctrl.kerberosControl; } }
-    public GsmControl GsmControl { get { return fctrl.gsmControl; } }
-    public SmtpControl SmptControl { get { return fctrl.smtpControl; } }
-    public MonitorControl Monitor { get { return fctrl.monitorControl; } }
-    public MsgBusControl BusControl { get { return fctrl.busControl; } }
-    public LightCalibrationControl LightCalibrationControl { get { return fctrl.lightCalibrationControl; } }
+    public KerberosControl KerberosControl { get { return welravikControl.kerberosControl; } }
+    public GsmControl GsmControl { get { return welravikControl.gsmControl; } }
+    public SmtpControl SmptControl { get { return welravikControl.smtpControl; } }
+    public MonitorControl Monitor { get { return welravikControl.monitorControl; } }
+    public MsgBusControl BusControl { get { return welravikControl.busControl; } }
+    public LightCalibrationControl LightCalibrationControl { get { return welravikControl.lightCalibrationControl; } }
 
     public WelravikPage()
     {
-      fctrl = new WelravikControl();
-      this.Controls.Add(fctrl);
-      fctrl.Dock = DockStyle.Fill;
+      welravikControl = new WelravikControl();
+      this.Controls.Add(welravikControl);
+      welravikControl.Dock = DockStyle.Fill;
       this.BackColor = SystemColors.Control;
       this.UseVisualStyleBackColor = false;
     }
 
     internal void Add(string caption, UserControl control)
     {
-      fctrl.AddPage(caption, control);
+      welravikControl.AddPage(caption, control);
     }
 
     public void RemoveKerberosControl()
@@ -55,7 +55,7 @@ namespace SOLRENEX.Welravik.Server
 
     public void RemoveLightCalibrationControl()
     {
-      (fctrl.Controls["tabControl1"] as TabControl).Controls.RemoveByKey("tabPage1");
+      (welravikControl.Controls["tabControl1"] as TabControl).Controls.RemoveByKey("tabPage1");
     }
   }
 }
