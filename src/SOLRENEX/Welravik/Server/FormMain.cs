@@ -95,13 +95,13 @@ namespace SOLRENEX.Welravik.Server
         string path = paths[i];
         var xconfig = XConfig.ParseFile(local);
         
-        var service = xconfig.GetSection<DeviceConfig>("device");
+        var device = xconfig.GetSection<DeviceConfig>("device");
 
         pages[i] = new WelravikPage();
-        pages[i].Text = service.Name;
+        pages[i].Text = device.Name;
         this.tabControlProgram.TabPages.Add(pages[i]);
 
-        servers[i] = new WelravikServer(path, local, service);
+        servers[i] = new WelravikServer(path, local, device);
       }
     }
 
