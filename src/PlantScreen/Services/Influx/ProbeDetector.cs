@@ -71,9 +71,9 @@ namespace PlantScreen.Services.Influx
 		private void IntChange(Property prop)
 		{
 			var value = (int)prop.Get();
-			var newState = value < levelMin ||
+			var outOfRange = value < levelMin ||
 				value > levelMax;
-			State = newState ? DetectorState.error : DetectorState.ok;
+			State = outOfRange ? DetectorState.error : DetectorState.ok;
 			Value = value;
 			InvokeSignal(this);
 		}
