@@ -29,9 +29,9 @@ namespace SOLRENEX.Welravik.Server.Services.LightCalibration
         {
             Insert(Ready, false);
 
-            FytoService[] ss = pool.TryGetServices<FytoService>();
+            FytoService[] services = pool.TryGetServices<FytoService>();
 
-            lights = ss.SelectMany(s => s,
+            lights = services.SelectMany(s => s,
                 (ser, variable) => new { ser, variable })
                 .Where(e => e.variable is ICalibratedLight)
                 .Select(e => e.variable as ICalibratedLight)
