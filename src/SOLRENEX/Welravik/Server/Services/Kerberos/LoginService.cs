@@ -20,9 +20,8 @@ namespace SOLRENEX.Welravik.Server.Services.Kerberos
         {
             var connstr = MySqlAuthenticator.GetMySqlConnectionString(
                 this.cfg.Db.Address, this.cfg.Db.Port, this.cfg.Db.Name, this.cfg.Db.User, this.cfg.Db.Password);
-            MySqlAuthenticator aa = new MySqlAuthenticator(connstr);
-            var ret = aa.GetAuthentization(loginName, password);
-            return ret;
+            MySqlAuthenticator authenticator = new MySqlAuthenticator(connstr);
+            return authenticator.GetAuthentization(loginName, password);
         }
     }
 
