@@ -476,8 +476,7 @@ namespace SOLRENEX.Welravik.Server.Services.Gsm
             try
             {
                 this.gsm.Start();
-                bool m = this.gsm.TestPresent();
-                this.Ready.SetModel(m);
+                this.Ready.SetModel(this.gsm.TestPresent());
             }
             catch (Exception ex)
             {
@@ -584,8 +583,7 @@ namespace SOLRENEX.Welravik.Server.Services.Gsm
             Message ack;
             try
             {
-                bool p = this.TestPresent();
-                ack = msg.Create(p ? ErrorCode.OK : ErrorCode.HARDWARE_FAIL); 
+                ack = msg.Create(this.TestPresent() ? ErrorCode.OK : ErrorCode.HARDWARE_FAIL); 
             }
             catch (Exception ex)
             {

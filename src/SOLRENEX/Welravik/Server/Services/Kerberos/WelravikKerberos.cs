@@ -14,8 +14,7 @@ namespace SOLRENEX.Welravik.Server.Services.Kerberos
          
          public WelravikKerberos(PoolService pool, KerberosConfig cfg, string path) : base(pool, "Data Source=" + System.IO.Path.Combine(path, "passwords.sdf"))
          {
-             string cfgText = cfg.ConfigText;
-             this.Configure = new TextProp("configure", cfgText);
+             this.Configure = new TextProp("configure", cfg.ConfigText);
              base.Insert(this.Configure,true);
          }
     }
