@@ -23,7 +23,6 @@ namespace SOLRENEX.Welravik.Server.Services.Monitor
         public MonitorConfig(XElement root)
             :base(root)
         {
-            var info = (string)Root.Element("info");
         }
 
         private string GetDeviceName()
