@@ -115,10 +115,10 @@ namespace SOLRENEX.Welravik.Server.Services.Pen
             {
                 CommandQy cmd = new CommandQy();
                 var ret = this.channel.Query(cmd);
-                var fmNumer = (int)((object[])ret.Answer)[1];
-                var fmDenom = (int)((object[])ret.Answer)[2];
-                var fmQ = (int)((object[])ret.Answer)[3];
-                var fmQDenom = (int)((object[])ret.Answer)[4];
+                var fmNumer = (int)ret.Answer[1];
+                var fmDenom = (int)ret.Answer[2];
+                var fmQ = (int)ret.Answer[3];
+                var fmQDenom = (int)ret.Answer[4];
                 var numer = fmNumer - fmDenom;
                 var denom = fmQ - fmQDenom;
                 var fvFm = 0.0000;
@@ -150,8 +150,8 @@ namespace SOLRENEX.Welravik.Server.Services.Pen
                 busy.SetModel(true);
                 CommandFt cmd = new CommandFt();
                 var ret = this.channel.Query(cmd);
-                var fm = (int)((object[])ret.Answer)[1];
-                var ft = (int)((object[])ret.Answer)[2];
+                var fm = (int)ret.Answer[1];
+                var ft = (int)ret.Answer[2];
                 var math_ft = fm - ft;
                 if (math_ft < 0) math_ft = 0;
                 this.ft.SetModel(math_ft);

@@ -97,7 +97,7 @@ namespace SOLRENEX.Welravik.Server.Services.PLC.Fake {
     }
 
     public override bool Get() {
-      return (bool)(io[ addr, bit ]);
+      return io[ addr, bit ];
     }
 
     public override void InitFrom( string value ) {
