@@ -60,16 +60,16 @@ namespace SOLRENEX.Welravik.Server.Services.PLC
             protected int GetAddress()
             {
                 string addr = ReadAttribute<string>("addr");
-                string[] limit = addr.Split('.');
-                int value = int.Parse(limit[0]);
+                string[] parts = addr.Split('.');
+                int value = int.Parse(parts[0]);
                 return value;
             }
 
             protected int GetBit()
             {
                 string addr = ReadAttribute<string>("addr");
-                string[] limit = addr.Split('.');
-                int value = int.Parse(limit[1]);
+                string[] parts = addr.Split('.');
+                int value = int.Parse(parts[1]);
                 return value;
             }
 
@@ -151,16 +151,16 @@ namespace SOLRENEX.Welravik.Server.Services.PLC
             protected new int GetAddress()
             {
                 string addr = ReadAttribute<string>("addr");
-                string[] limit = addr.Split(':');
-                int value = int.Parse(limit[0]);
+                string[] parts = addr.Split(':');
+                int value = int.Parse(parts[0]);
                 return value;
             }
 
             private int GetLength()
             {
                 string addr = ReadAttribute<string>("addr");
-                string[] limit = addr.Split(':');
-                int value = int.Parse(limit[1]);
+                string[] parts = addr.Split(':');
+                int value = int.Parse(parts[1]);
                 return value;
             }
         }
