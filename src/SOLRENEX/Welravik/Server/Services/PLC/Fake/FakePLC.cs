@@ -14,7 +14,7 @@ namespace SOLRENEX.Welravik.Server.Services.PLC.Fake
 {
     /// <summary>
     /// Config file for fake plc 
-    /// stores settings in default path C:\Temp
+    /// stores settings in App.DataPath
     /// </summary>
     public class ConfigFile : ValueConfig
     {
@@ -29,7 +29,7 @@ namespace SOLRENEX.Welravik.Server.Services.PLC.Fake
         /// <param name="fakeName"> The name of the fakePlc </param>
         public ConfigFile(string fakeName)
         {
-            filePath = returnName(fakeName);
+            filePath = GetFilePath(fakeName);
         }
 
         /// <summary>
@@ -53,7 +53,7 @@ namespace SOLRENEX.Welravik.Server.Services.PLC.Fake
         /// </summary>
         /// <param name="fakeName"> The name of the fake</param>
         /// <returns></returns>
-        private string  returnName( string fakeName)
+        private string  GetFilePath( string fakeName)
         {
             var fileName = fakeName.Split(',');
             if(fileName.Length > 0)
