@@ -82,18 +82,18 @@ namespace SOLRENEX.Welravik.Server
 
     public void InitializeFyto()
     {
-      string[] locals = null;
+      string[] configFiles = null;
       string[] paths = null;
-      ReadConfig(out locals, out paths);
+      ReadConfig(out configFiles, out paths);
 
-      int count = locals.Length;
+      int count = configFiles.Length;
       pages = new WelravikPage[count];
       servers = new WelravikServer[count];
       for (int i = 0; i < count; i++)
       {
-        string local  = locals[i];
+        string configFile  = configFiles[i];
         string path = paths[i];
-        var xconfig = XConfig.ParseFile(local);
+        var xconfig = XConfig.ParseFile(configFile);
         
         var device = xconfig.GetSection<DeviceConfig>("device");
 
@@ -101,27 +101,27 @@ namespace SOLRENEX.Welravik.Server
         pages[i].Text = device.Name;
         this.tabControlProgram.TabPages.Add(pages[i]);
 
-        servers[i] = new WelravikServer(path, local, device);
+        servers[i] = new WelravikServer(path, configFile, device);
       }
     }
 
-    void ReadConfig(out string[] locals, out string[] paths)
+    void ReadConfig(out string[] configFiles, out string[] paths)
     {
-      locals = Environment.GetCommandLineArgs().Skip(1).ToArray();
-      if (locals.Length == 0)
+      configFiles = Environment.GetCommandLineArgs().Skip(1).ToArray();
+      if (configFiles.Length == 0)
       {
         var current = Path.GetDirectoryName(Application.ExecutablePath);
-        locals = Directory.EnumerateFiles(current, "configure*.xml", SearchOption.AllDirectories).ToArray();
+        configFiles = Directory.EnumerateFiles(current, "configure*.xml", SearchOption.AllDirectories).ToArray();
       }
 
-      var count = locals.Length;
-      CreateServerLocals(out paths, count);
+      var count = configFiles.Length;
+      CreateServerFolders(out paths, count);
 
-      if (locals.Length == 0)
+      if (configFiles.Length == 0)
         throw new Exception("Can not found any configure*.xml");
     }
 
-    private void CreateServerLocals(out string[] paths, int count)
+    private void CreateServerFolders(out string[] paths, int count)
     {
       paths = new string[count];
       string app_data = App.DataPath;
