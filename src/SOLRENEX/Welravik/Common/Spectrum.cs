@@ -62,8 +62,7 @@ namespace SOLRENEX.Welravik.Common
             var result = new SpectraPointMeasure();
             result.MeasureDate = Date;
             for (int i = 0; i < Data.Length; ++i) {
-                var sp = GetSpectraPoint(i);
-                result.Add(sp);
+                result.Add(GetSpectraPoint(i));
             }
             return result;
         }
