@@ -48,12 +48,12 @@ namespace SOLRENEX.Utils {
                 return def;
         }
 
-        public void Read(string Path) {
+        public void Read(string path) {
 
-            using (StreamReader read = new StreamReader(Path, Encoding.UTF8)) {
+            using (StreamReader reader = new StreamReader(path, Encoding.UTF8)) {
                 string text;
 
-                while ((text = read.ReadLine()) != null) {
+                while ((text = reader.ReadLine()) != null) {
                     if (!string.IsNullOrEmpty(text) && char.IsLetter(text[0])) {
                         string[] temp = text.Split(new[] { '=' }, 2);
 
