@@ -55,11 +55,11 @@ namespace SOLRENEX.Utils {
 
                 while ((text = reader.ReadLine()) != null) {
                     if (!string.IsNullOrEmpty(text) && char.IsLetter(text[0])) {
-                        string[] temp = text.Split(new[] { '=' }, 2);
+                        string[] parts = text.Split(new[] { '=' }, 2);
 
-                        if (temp.Length == 1)
-                            values[temp[0]] = string.Empty;
-                        else values[temp[0]] = temp[1];
+                        if (parts.Length == 1)
+                            values[parts[0]] = string.Empty;
+                        else values[parts[0]] = parts[1];
                     }
                 }
             }
