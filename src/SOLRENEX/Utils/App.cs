@@ -5,17 +5,17 @@ using System.IO;
 
 namespace SOLRENEX.Utils {
 	public static class App {
-		private static Mutex mu;
+		private static Mutex mutex;
 		private static bool created;
 		public static SynchronizationContext SyncContext;
 
 		static App() {
 			string name = AppDomain.CurrentDomain.FriendlyName;
-			mu = new Mutex(true, name, out created);
+			mutex = new Mutex(true, name, out created);
 		}
 
 		public static void Done() {
-			mu.Close();
+			mutex.Close();
 		}
 
 		public static bool IsSingle() {
