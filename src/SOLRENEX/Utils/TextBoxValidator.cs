@@ -49,8 +49,8 @@ namespace SOLRENEX.Utils {
 		public static bool AdvNumTextBoxChanged(TextBoxBase tb, double min, double max)
 		{
 			double val = 0;
-			bool stat = double.TryParse(tb.Text, out val);
-			if (stat)
+			bool parsed = double.TryParse(tb.Text, out val);
+			if (parsed)
 			{
 				if (val < min || val > max)
 				{
