@@ -48,18 +48,18 @@ namespace SOLRENEX.Utils {
                 return def;
         }
 
-        public void Read(string Path) {
+        public void Read(string path) {
 
-            using (StreamReader read = new StreamReader(Path, Encoding.UTF8)) {
+            using (StreamReader reader = new StreamReader(path, Encoding.UTF8)) {
                 string text;
 
-                while ((text = read.ReadLine()) != null) {
+                while ((text = reader.ReadLine()) != null) {
                     if (!string.IsNullOrEmpty(text) && char.IsLetter(text[0])) {
-                        string[] temp = text.Split(new[] { '=' }, 2);
+                        string[] parts = text.Split(new[] { '=' }, 2);
 
-                        if (temp.Length == 1)
-                            values[temp[0]] = string.Empty;
-                        else values[temp[0]] = temp[1];
+                        if (parts.Length == 1)
+                            values[parts[0]] = string.Empty;
+                        else values[parts[0]] = parts[1];
                     }
                 }
             }
