@@ -14,13 +14,13 @@ namespace SOLRENEX.Smtp
     {
         private static readonly ILogger logger = Logger.GetLogger(typeof(FileDbEmailList));
 
-        private XmlSerializer s;
+        private XmlSerializer serializer;
         private List<Email> emails = new List<Email>();
         private string filename;
 
         public FileDbEmailList(string filename)
         {
-            s = new XmlSerializer(emails.GetType());
+            serializer = new XmlSerializer(emails.GetType());
             this.filename = filename;
 
             LoadEmails();
@@ -76,7 +76,7 @@ namespace SOLRENEX.Smtp
         {
             using (var fs = new FileStream(filename, FileMode.Create))
             {
-                s.Serialize(fs, emails);
+                serializer.Serialize(fs, emails);
             }
         }
 
@@ -91,7 +91,7 @@ namespace SOLRENEX.Smtp
             {
                 using (var fs = new FileStream(filename, FileMode.OpenOrCreate))
                 {
-                    emails = (List<Email>)s.Deserialize(fs);
+                    emails = (List<Email>)serializer.Deserialize(fs);
                 }
             }
             catch (Exception e)
