@@ -37,7 +37,7 @@ namespace SOLRENEX.Smtp
 
                 if (settings.ValidCertificate)
                 {
-                    ServicePointManager.ServerCertificateValidationCallback = RemoteCertificateValidationCallback;
+                    ServicePointManager.ServerCertificateValidationCallback = AcceptAnyCertificate;
                 }
 
                 MailMessage message = new MailMessage();
@@ -94,7 +94,7 @@ namespace SOLRENEX.Smtp
             smtpClient.Send(message);
         }
 
-        private bool RemoteCertificateValidationCallback(
+        private bool AcceptAnyCertificate(
             object sender,
             X509Certificate certificate,
             X509Chain chain,
