@@ -97,7 +97,7 @@ namespace SOLRENEX.Smtp
             catch (Exception e)
             {
                 logger.Error(e.Message);
-                emails.Add(new Email("support@vendor.example"));
+                emails.Add(new Email(SmtpConst.SUPPORT_MAIL));
                 filename = null; // a file that can't be read is not overwritten
             }
         }

@@ -91,7 +91,7 @@ namespace SOLRENEX.Smtp.SqlCe
             catch (Exception e)
             {
                 logger.Error(e.ToString());
-                emails.Add("support@vendor.example");
+                emails.Add(SmtpConst.SUPPORT_MAIL);
             }
         }
     }
