@@ -41,8 +41,7 @@ namespace SOLRENEX.Smtp.SqlCe
                     throw new Exception("This is not valid email");
                 }
 
-                Email data = new Email(email);
-                dbEmails.InsertOnSubmit(data);
+                dbEmails.InsertOnSubmit(new Email(email));
                 SubmitChanges();
 
                 LoadEmails();
