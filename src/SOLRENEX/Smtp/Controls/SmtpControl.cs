@@ -119,10 +119,10 @@ namespace SOLRENEX.Smtp.Controls
                 var port = int.Parse(portStr);
                 var isSsl = checkEnableSsl.Checked;
                 var from = textBoxFrom.Text;
-                var u = textBoxUser.Text;
+                var user = textBoxUser.Text;
                 var pass = textBoxPassword.Text;
 
-                SmtpSettings s = new SmtpSettings(server, port, from, isSsl, u, pass);
+                SmtpSettings s = new SmtpSettings(server, port, from, isSsl, user, pass);
                 settings.Settings = s;
                 MessageBox.Show("Settings was stored", "Information", MessageBoxButtons.OK, MessageBoxIcon.Information);
             };
