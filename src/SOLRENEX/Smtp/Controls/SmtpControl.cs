@@ -78,8 +78,7 @@ namespace SOLRENEX.Smtp.Controls
 
                 try
                 {
-                    var addr = textBoxAddress.Text;
-                    smtp.SendEmail(addr, "test-smtp", "data");
+                    smtp.SendEmail(textBoxAddress.Text, "test-smtp", "data");
 
                     MessageBox.Show("Test successful", "Information", MessageBoxButtons.OK, MessageBoxIcon.Information);
                 }
@@ -122,8 +121,7 @@ namespace SOLRENEX.Smtp.Controls
                 var user = textBoxUser.Text;
                 var pass = textBoxPassword.Text;
 
-                SmtpSettings s = new SmtpSettings(server, port, from, isSsl, user, pass);
-                settings.Settings = s;
+                settings.Settings = new SmtpSettings(server, port, from, isSsl, user, pass);
                 MessageBox.Show("Settings was stored", "Information", MessageBoxButtons.OK, MessageBoxIcon.Information);
             };
         }
@@ -142,8 +140,7 @@ namespace SOLRENEX.Smtp.Controls
         private void UpdateAddresses(IEmailList data)
         {
             listAddresses.Items.Clear();
-            var addr = data.GetAddresses();
-            listAddresses.Items.AddRange(addr);
+            listAddresses.Items.AddRange(data.GetAddresses());
             buttonRemove.Enabled = (listAddresses.SelectedIndex >= 0);
         }
 
