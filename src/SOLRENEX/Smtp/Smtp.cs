@@ -27,7 +27,7 @@ namespace SOLRENEX.Smtp
 
         public void SendEmail(string addr, string subject, string body)
         {
-            var validation = ServicePointManager.ServerCertificateValidationCallback;
+            var previousCallback = ServicePointManager.ServerCertificateValidationCallback;
             try
             {
                 logger.Debug("!!! SEND EMAIL");
@@ -63,7 +63,7 @@ namespace SOLRENEX.Smtp
             finally
             {
                 // the server's certificate is taken for this mail only, not for the whole process
-                ServicePointManager.ServerCertificateValidationCallback = validation;
+                ServicePointManager.ServerCertificateValidationCallback = previousCallback;
             }
         }
 
