@@ -35,14 +35,14 @@ namespace SOLRENEX.Smtp
                     throw new Exception("This is not valid email");
                 }
 
-                var m = new Email(addr);
+                var email = new Email(addr);
 
                 if (emails.Exists(x => x.Address == addr))
                 {
                     throw new Exception("Email already exists");
                 }
 
-                emails.Add(m);
+                emails.Add(email);
 
                 SubmitChanges();
             }
