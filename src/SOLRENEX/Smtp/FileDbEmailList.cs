@@ -14,13 +14,13 @@ namespace SOLRENEX.Smtp
     {
         private static readonly ILogger logger = Logger.GetLogger(typeof(FileDbEmailList));
 
-        private XmlSerializer s;
+        private XmlSerializer serializer;
         private List<Email> emails = new List<Email>();
         private string filename;
 
         public FileDbEmailList(string filename)
         {
-            s = new XmlSerializer(emails.GetType());
+            serializer = new XmlSerializer(emails.GetType());
             this.filename = filename;
 
             LoadEmails();
@@ -35,14 +35,14 @@ namespace SOLRENEX.Smtp
                     throw new Exception("This is not valid email");
                 }
 
-                var m = new Email(addr);
+                var email = new Email(addr);
 
                 if (emails.Exists(x => x.Address == addr))
                 {
                     throw new Exception("Email already exists");
                 }
 
-                emails.Add(m);
+                emails.Add(email);
 
                 SubmitChanges();
             }
@@ -76,7 +76,7 @@ namespace SOLRENEX.Smtp
         {
             using (var fs = new FileStream(filename, FileMode.Create))
             {
-                s.Serialize(fs, emails);
+                serializer.Serialize(fs, emails);
             }
         }
 
@@ -91,13 +91,13 @@ namespace SOLRENEX.Smtp
             {
                 using (var fs = new FileStream(filename, FileMode.OpenOrCreate))
                 {
-                    emails = (List<Email>)s.Deserialize(fs);
+                    emails = (List<Email>)serializer.Deserialize(fs);
                 }
             }
             catch (Exception e)
             {
                 logger.Error(e.Message);
-                emails.Add(new Email("support@vendor.example"));
+                emails.Add(new Email(SmtpConst.SUPPORT_MAIL));
                 filename = null; // a file that can't be read is not overwritten
             }
         }

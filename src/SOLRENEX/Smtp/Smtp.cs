@@ -27,7 +27,7 @@ namespace SOLRENEX.Smtp
 
         public void SendEmail(string addr, string subject, string body)
         {
-            var validation = ServicePointManager.ServerCertificateValidationCallback;
+            var previousCallback = ServicePointManager.ServerCertificateValidationCallback;
             try
             {
                 logger.Debug("!!! SEND EMAIL");
@@ -37,7 +37,7 @@ namespace SOLRENEX.Smtp
 
                 if (settings.ValidCertificate)
                 {
-                    ServicePointManager.ServerCertificateValidationCallback = RemoteCertificateValidationCallback;
+                    ServicePointManager.ServerCertificateValidationCallback = AcceptAnyCertificate;
                 }
 
                 MailMessage message = new MailMessage();
@@ -63,7 +63,7 @@ namespace SOLRENEX.Smtp
             finally
             {
                 // the server's certificate is taken for this mail only, not for the whole process
-                ServicePointManager.ServerCertificateValidationCallback = validation;
+                ServicePointManager.ServerCertificateValidationCallback = previousCallback;
             }
         }
 
@@ -94,7 +94,7 @@ namespace SOLRENEX.Smtp
             smtpClient.Send(message);
         }
 
-        private bool RemoteCertificateValidationCallback(
+        private bool AcceptAnyCertificate(
             object sender,
             X509Certificate certificate,
             X509Chain chain,

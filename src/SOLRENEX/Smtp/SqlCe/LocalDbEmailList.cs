@@ -41,8 +41,7 @@ namespace SOLRENEX.Smtp.SqlCe
                     throw new Exception("This is not valid email");
                 }
 
-                Email data = new Email(email);
-                dbEmails.InsertOnSubmit(data);
+                dbEmails.InsertOnSubmit(new Email(email));
                 SubmitChanges();
 
                 LoadEmails();
@@ -91,7 +90,7 @@ namespace SOLRENEX.Smtp.SqlCe
             catch (Exception e)
             {
                 logger.Error(e.ToString());
-                emails.Add("support@vendor.example");
+                emails.Add(SmtpConst.SUPPORT_MAIL);
             }
         }
     }
