@@ -1,4 +1,4 @@
--- Users, roles and permissions for the MySQL login (004 MySqlAuthenticator / MySqlUserManagement, 001 LoginService).
+-- Users, roles and permissions for the MySQL login (MySqlAuthenticator / MySqlUserManagement, LoginService).
 -- user_password_hash = lowercase hex SHA-256 of UTF-8 (password + user_login). Run into the welravik database at start.
 -- utf8mb4, not the client's utf8mb3, for the text the procedures return: MySql.Data 6.9 does not know utf8mb3
 SET NAMES utf8mb4;

@@ -16,7 +16,7 @@ namespace Welravik.Tests
 {
 	public class AuthTests
 	{
-		/// <summary>The users service as 001 WelravikKerberos builds it: passwords.sdf in the server's folder</summary>
+		/// <summary>The users service as WelravikKerberos builds it: passwords.sdf in the server's folder</summary>
 		class Users : Kerberos.Server.KerberosService<FytoPermision>
 		{
 			public Users(string path) : base(new PoolService(null), "Data Source=" + Path.Combine(path, "passwords.sdf")) { }
@@ -116,7 +116,7 @@ namespace Welravik.Tests
 
 		static readonly string MySql = MySqlAuthenticator.GetMySqlConnectionString("127.0.0.1", uint.Parse(Port("WELRAVIK_MYSQL_PORT", 13306)), "welravik", "welravik", "welravik");
 
-		/// <summary>A user made through 004's MySqlUserManagement: saved, given a password and a role</summary>
+		/// <summary>A user made through MySqlUserManagement: saved, given a password and a role</summary>
 		static string NewMySqlUser(string password, string role)
 		{
 			var users = new MySqlUserManagement(MySql);
