@@ -153,9 +153,10 @@ namespace Welravik.Tests
 			Assert.Equal(new[] { 10, 15, 20, 25 }, chamber.Values);
 
 			// a protocol that ended by itself starts again; 201 stops it
-			chamber.Target.Set(0);
+			// the start time is sent in whole seconds, so 10 may give way to 15 at once: look for it in Values
+			lock (chamber.Values) chamber.Values.Clear();
 			Assert.Equal(ErrorCode.OK, chamber.Start(null).Error);
-			Bus.WaitUntil(() => chamber.Busy && chamber.Target.Value == 10);
+			Bus.WaitUntil(() => { lock (chamber.Values) return chamber.Busy && chamber.Values.Contains(10); });
 			Assert.Equal(ErrorCode.OK, chamber.Bus.Ask(chamber.Fyto, 201).Error);
 			Bus.WaitUntil(() => !chamber.Busy);
 			var stopped = chamber.Target.Value;
